@@ -1,0 +1,37 @@
+using UnityEngine;
+
+/// <summary>Builds the scenes the way their scene files would, with blank placeholder art.</summary>
+public static class Scenes
+{
+	public const string Start = "Start";
+
+	public static void Register()
+	{
+		EngineHost.RegisterScene(Start, BuildStart);
+	}
+
+	static void Camera()
+	{
+		GameObject cam = EngineHost.NewObject("Main Camera");
+		cam.tag = "MainCamera";
+		cam.AddComponent<Camera>();
+		EngineHost.Activate(cam);
+	}
+
+	/// <summary>The start scene: the Intro splash with two logos, then the video object.</summary>
+	public static void BuildStart()
+	{
+		Camera();
+		GameObject intro = EngineHost.NewObject("Intro");
+		GameObject logo = EngineHost.NewObject("Logo", intro);
+		GameObject video = EngineHost.NewObject("Video", intro);
+		video.SetActive(false);
+		Intro script = intro.AddComponent<Intro>();
+		script.logos = new Texture[] { new Texture2D(512, 256) { name = "logo1" }, new Texture2D(512, 256) { name = "logo2" } };
+		script._logo = logo.AddComponent<GUITexture>();
+		script._video = video;
+		script.fadeDuration = 0.5f;
+		script.standDuration = 1f;
+		EngineHost.Activate(intro);
+	}
+}

@@ -1,0 +1,6 @@
+public interface ISerializer<T>
+{
+	void Serialize(T data, string fileName);
+
+	T Deserialize(string fileName);
+}
