@@ -36,7 +36,7 @@ public class CurrencyPurchase : Purchase
 
         if (offeredCurrency == ECurrency.flower)
         {
-            DisplayMessageAction.DisplayMessage(SimpleLocalization.Localize("info_buyflower_desc").Replace("%nbflower", offeredQuantity.ToString()));
+            DisplayMessageAction.DisplayMessage(Localization.Localize("info_buyflower_desc").Replace("%nbflower", offeredQuantity.ToString()));
             //Analytics app info
             int totalFlowersBought = GlobalConfig.GetTotalFlowersBought();
             // The running flower total is read and rewritten here, then logged; diamond buys leave
@@ -46,7 +46,7 @@ public class CurrencyPurchase : Purchase
         }
         else if (offeredCurrency == ECurrency.diamond)
         {
-            DisplayMessageAction.DisplayMessage(SimpleLocalization.Localize("info_buydiamond_desc").Replace("%nbdiamond", offeredQuantity.ToString()));
+            DisplayMessageAction.DisplayMessage(Localization.Localize("info_buydiamond_desc").Replace("%nbdiamond", offeredQuantity.ToString()));
         }
     }
 

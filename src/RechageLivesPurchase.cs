@@ -9,6 +9,6 @@ public class RechageLivesPurchase : Purchase
 	{
 		GlobalConfig.Instance.RechargeLives();
 		base.OnBuy();
-		DisplayMessageAction.DisplayMessage(SimpleLocalization.Localize("info_fulllife_desc"));
+		DisplayMessageAction.DisplayMessage(Localization.Localize("info_fulllife_desc"));
 	}
 }

@@ -27,7 +27,7 @@ public class UpgradeLivesPurchase : Purchase {
 
 		if(!restoring) {
 			// Feedback
-			DisplayMessageAction.DisplayMessage(SimpleLocalization.Localize("info_upgradelife_desc"));
+			DisplayMessageAction.DisplayMessage(Localization.Localize("info_upgradelife_desc"));
 		}
 	}
 
