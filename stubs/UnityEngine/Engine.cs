@@ -114,6 +114,8 @@ namespace UnityEngine
 			coroutines.Remove(co);
 		}
 
+		internal static void Stop(Coroutine co) { if (co != null) Finish(co); }
+
 		internal static void StopCoroutines(Component owner) { StopCoroutines(owner, null); }
 
 		internal static void StopCoroutines(Component owner, string name)

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	public class GUIStyle { }
+	public class Event { }
 	public class GUILayoutOption { }
 
 	public static class GUI

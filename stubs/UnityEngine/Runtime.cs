@@ -232,6 +232,13 @@ namespace UnityEngine
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 	}
 
+	public static class LayerMask
+	{
+		private static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+		public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] : ""; }
+		public static int NameToLayer(string name) { return Array.IndexOf(names, name); }
+	}
+
 	public class Collider : Behaviour { }
 
 	public class BoxCollider : Collider
