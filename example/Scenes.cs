@@ -18,10 +18,20 @@ public static class Scenes
 		EngineHost.Activate(cam);
 	}
 
-	/// <summary>The start scene: the Intro splash with two logos, then the video object.</summary>
+	/// <summary>The persistent backend managers: ApplicasaMgr, with the action queue as its child.</summary>
+	static void Managers()
+	{
+		GameObject applicasa = EngineHost.NewObject("ApplicasaMgr");
+		applicasa.AddComponent<ApplicasaMgr>();
+		EngineHost.NewObject("ApplicasaActionMgr", applicasa).AddComponent<ApplicasaActionMgr>();
+		EngineHost.Activate(applicasa);
+	}
+
+	/// <summary>The start scene: the persistent managers, the Intro splash with two logos, then the video object.</summary>
 	public static void BuildStart()
 	{
 		Camera();
+		Managers();
 		GameObject intro = EngineHost.NewObject("Intro");
 		GameObject logo = EngineHost.NewObject("Logo", intro);
 		GameObject video = EngineHost.NewObject("Video", intro);

@@ -159,7 +159,7 @@ public class Purchase : ShopGood
             }
             else
             {
-                UIAlert.Alert.OpenAlert(Localization.Localize("Store_transaction_fail"));
+                UIAlert.Alert.OpenAlert(Localization.Localize("Store_transaction_fail"), null);
             }
             
             // Runs right after the request, before any asynchronous store answer arrives.
@@ -178,7 +178,7 @@ public class Purchase : ShopGood
         if (ApplicasaHandlers.purchaseVirtualGoodStatus)
             OnBuy();
         else
-            UIAlert.Alert.OpenAlert(Localization.Localize("Store_transaction_fail"));
+            UIAlert.Alert.OpenAlert(Localization.Localize("Store_transaction_fail"), null);
         
         base.OnVirtualGoodPurchaseSucceed();
     }
@@ -205,7 +205,7 @@ public class Purchase : ShopGood
                 EventPurchaseBought(this);
         }
         else
-            UIAlert.Alert.OpenAlert(Localization.Localize("Store_transaction_fail"));
+            UIAlert.Alert.OpenAlert(Localization.Localize("Store_transaction_fail"), null);
     }
     
     private void SetAnalytics()
