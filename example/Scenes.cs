@@ -18,7 +18,7 @@ public static class Scenes
 		EngineHost.Activate(cam);
 	}
 
-	/// <summary>The start scene: the Intro splash with two logos, then the video object.</summary>
+	/// <summary>The start scene: the Intro splash with two logos, then the video object; the persistent soft patcher.</summary>
 	public static void BuildStart()
 	{
 		Camera();
@@ -33,5 +33,11 @@ public static class Scenes
 		script.fadeDuration = 0.5f;
 		script.standDuration = 1f;
 		EngineHost.Activate(intro);
+
+		GameObject patcher = EngineHost.NewObject("SoftPatcher");
+		SoftPatcher softPatcher = patcher.AddComponent<SoftPatcher>();
+		softPatcher._settingsXml = Resources.Load<TextAsset>("SoftPatcher/Settings");
+		softPatcher._schemaXml = Resources.Load<TextAsset>("SoftPatcher/Schema");
+		EngineHost.Activate(patcher);
 	}
 }
