@@ -1,0 +1,16 @@
+// Stand-in for the 2D sprite library's sound (OTSound): a named sound started on creation; it
+// plays nothing.
+public class OTSound
+{
+	private string name;
+	private float duration;
+
+	public OTSound(string name) { this.name = name; }
+
+	/// <summary>Stops the sound after the given seconds.</summary>
+	public OTSound Duration(float seconds)
+	{
+		duration = seconds;
+		return this;
+	}
+}
