@@ -18,12 +18,13 @@ public static class Scenes
 		EngineHost.Activate(cam);
 	}
 
-	/// <summary>The persistent backend managers: ApplicasaMgr, with the action queue as its child.</summary>
+	/// <summary>The persistent backend managers: ApplicasaMgr, with the action queue and the Amazon store's listener as children.</summary>
 	static void Managers()
 	{
 		GameObject applicasa = EngineHost.NewObject("ApplicasaMgr");
 		applicasa.AddComponent<ApplicasaMgr>();
 		EngineHost.NewObject("ApplicasaActionMgr", applicasa).AddComponent<ApplicasaActionMgr>();
+		EngineHost.NewObject("AmazonIAPMgr", applicasa).AddComponent<AmazonIAPMgr>();
 		EngineHost.Activate(applicasa);
 	}
 

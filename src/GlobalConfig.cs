@@ -94,8 +94,8 @@ public class GlobalConfig
 	}
 
 	/// <summary>
-	/// Starts the outside services: the offerwall, cross-promotion and, on Amazon, the Amazon store
-	/// with its purchase updates.
+	/// Starts the outside services: the offerwall, cross-promotion and, on Amazon, the Amazon
+	/// store's purchase updates (answered to the scene's AmazonIAPMgr).
 	/// </summary>
 	public void InitExternalAPIs()
 	{
@@ -103,15 +103,7 @@ public class GlobalConfig
 		CrossPromoMgr.Init();
 
 		if (DeviceInfo.IsAmazon)
-		{
-			if (UnityEngine.Object.FindObjectOfType(typeof(AmazonIAPMgr)) == null)
-			{
-				GameObject amazon = new GameObject("AmazonIAPMgr");
-				amazon.AddComponent<AmazonIAPMgr>();
-				UnityEngine.Object.DontDestroyOnLoad(amazon);
-			}
 			AmazonIAP.initiatePurchaseUpdatesRequest();
-		}
 	}
 
 	#endregion

@@ -64,7 +64,7 @@ public class PetItem : Item
 	public override void Use()
 	{
 		base.Use();
-		if (Quantity == 0)
+		if (base.Quantity == 0)
 			RechargedTime = DateTime.UtcNow.AddSeconds(rechargeTime);
 	}
 

@@ -25,11 +25,6 @@ public class ShopTests : BackendTest
 		return found.First(g => g.VirtualGoodTitle == title);
 	}
 
-	static GameObject AmazonStore()
-	{
-		return EngineHost.Activate(EngineHost.NewObject("AmazonIAPMgr").AddComponent<AmazonIAPMgr>().gameObject);
-	}
-
 	[Fact]
 	public void CatalogueReadsThePurchasesAndAttachesStoreProductsByTheirOwnCaseRules()
 	{
@@ -140,7 +135,6 @@ public class ShopTests : BackendTest
 		DeviceInfo.IsAmazon = true;
 		UIAlert.Alert.ForceClose();
 		EngineHost.Wait(1);
-		AmazonStore();
 		AmazonIAPMgr.Init();
 		WorldPurchase world = (WorldPurchase)PurchaseMgr.GetPurchaseById("haunted_forest");
 		world.virtualGood = Backend("haunted_forest");
@@ -161,7 +155,9 @@ public class ShopTests : BackendTest
 	public void RestoringRecoversWhatIsNotYetBoughtOrGivesItOnTheBackendButNeverACurrencyPack()
 	{
 		StartBackend();
-		AmazonStore();
+		DeviceInfo.IsAmazon = true;
+		GlobalConfig.Instance.InitExternalAPIs();
+		Assert.True(Logged("purchaseUpdatesRequestSuccessfulEvent. receipt skus: 0"));
 		LevelsMgr.UnlockAllWorldById("w4");
 		AmazonIAPManager.purchaseUpdatesRequestSuccessful(new List<string>(), new List<AmazonReceipt> { new AmazonReceipt { sku = "Paradise_Beach" }, new AmazonReceipt { sku = "wonderland" }, null });
 		Assert.True(PurchaseMgr.GetPurchaseById("paradise_beach").Bought);
@@ -235,6 +231,54 @@ public class ShopTests : BackendTest
 		EngineHost.Wait(1);
 		Assert.Equal(EWindowState.opened, UIAlert.Alert.state);
 		Assert.Equal("The connection to the store failed.", UIAlert.Alert.label.text);
+	}
+
+	[Fact]
+	public void PetsOpenWithTheirLevelAndAnEmptyStockRefillsAfterTheRechargeTime()
+	{
+		StartBackend();
+		PetItem pet = (PetItem)ItemsMgr.GetItemById("pet_heart");
+		Assert.False(pet.Available);
+		LevelsMgr.GetLevelById("1_5").Completed = true;
+		Assert.True(pet.Available);
+		Assert.Equal(1, pet.Quantity);
+		pet.rechargeTime = 1;
+		pet.Use();
+		Assert.Equal(0, pet.Quantity);
+		Assert.Equal(1, pet.SecondsToRecharged);
+		Assert.False(pet.Buy());
+		ApplicasaMgr.GiveVirtualCurrency(3, Applicasa.Currency.SecondaryCurrency);
+		Drain();
+		Assert.True(pet.Buy());
+		Assert.Equal(1, pet.Quantity);
+		pet.Use();
+		System.Threading.Thread.Sleep(1100);
+		Assert.Equal(1, pet.Quantity);
+		Assert.Equal(0, pet.SecondsToRecharged);
+	}
+
+	[Fact]
+	public void HatsOpenWithThePlayerLevelAreRestoredFromTheBackendAndAnOwnedOneTogglesOn()
+	{
+		StartBackend();
+		Hat pirate = (Hat)CustomsMgr.GetCustomById("hat_pirate");
+		Assert.False(pirate.Available);
+		Assert.False(pirate.Buy());
+		GlobalConfig.Instance.PlayerLevel = 3;
+		Assert.True(pirate.Available);
+
+		Applicasa.VirtualGood owned = Backend("hat_pirate");
+		owned.VirtualGoodUserInventory = 1;
+		CustomsMgr.LoadFromApplicasa(new[] { owned, Backend("hat_crown") });
+		Assert.True(pirate.Bought);
+		Assert.False(CustomsMgr.GetCustomById("hat_crown").Bought);
+		Assert.Same(pirate, CustomsMgr.EquipedHat);
+		Assert.True(pirate.Buy());
+		Assert.Null(CustomsMgr.EquipedHat);
+		Assert.True(pirate.Buy());
+		Assert.Same(pirate, CustomsMgr.EquipedHat);
+		Drain();
+		Assert.Equal(0, GlobalConfig.Instance.Flowers);
 	}
 
 	[Fact]
