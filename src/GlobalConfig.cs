@@ -1,5 +1,4 @@
 using System;
-using UnityEngine;
 
 /// <summary>
 /// The player's configuration, reached through Instance and kept in SaveGame: level, lives and

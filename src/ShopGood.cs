@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using UnityEngine;
 
 /// <summary>
 /// Something the shop sells: priced in a currency, bought with in-game currency by Buy, which
