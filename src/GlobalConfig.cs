@@ -10,6 +10,8 @@ public class GlobalConfig
 {
 	public delegate void intDelegate(int value);
 	public static event intDelegate EventPlayerLevelChanged;
+	public delegate void currencyDelegate(int quantity, ECurrency currency);
+	public static event currencyDelegate EventCurrencySpent;
 
 	/// <summary>
 	/// Seconds for one life to come back.
@@ -71,6 +73,7 @@ public class GlobalConfig
 		}
 
 		UpgradesMgr.LoadUpgrades();
+		AchievementsMgr.LoadAchievements();
 		_instance.UpdateBalance();
 	}
 
@@ -137,6 +140,8 @@ public class GlobalConfig
 			return false;
 
 		ApplicasaMgr.UseVirtualCurrency((int)price, ApplicasaMgr.ConvertCurrency(currency));
+		if (EventCurrencySpent != null)
+			EventCurrencySpent((int)price, currency);
 		return true;
 	}
 

@@ -3,6 +3,9 @@
 /// </summary>
 public class Item : ShopGood
 {
+	public delegate void itemDelegate(Item item);
+	public static event itemDelegate EventItemUsed;
+
 	/// <summary>
 	/// The stock before any buy or use.
 	/// </summary>
@@ -27,7 +30,11 @@ public class Item : ShopGood
 	public virtual void Use()
 	{
 		if (Quantity > 0)
+		{
 			Quantity--;
+			if (EventItemUsed != null)
+				EventItemUsed(this);
+		}
 	}
 
 	protected override void OnBuy()

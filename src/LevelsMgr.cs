@@ -4,15 +4,37 @@ using System.Xml;
 using UnityEngine;
 
 /// <summary>
-/// The worlds and their levels, read from xml/levels; the levels' state is kept in the save.
+/// The worlds and their levels, read from xml/levels; the levels' state is kept in the save. Holds
+/// the level and world being played and the lists of what the world map has still to display.
 /// </summary>
 public static class LevelsMgr
 {
+	public delegate void worldDelegate(World world);
+	public static event worldDelegate EventWorldChanged;
+
+	public delegate void levelDelegate(Level level);
+	/// <summary>
+	/// Raised when a run's victory completes the active level.
+	/// </summary>
+	public static event levelDelegate EventLevelCompleted;
+
 	private static List<World> worlds;
 
+	private static World _activeWorld;
+
+	public static Level activeLevel;
+
 	/// <summary>
-	/// Worlds bought since the world map last showed them.
+	/// Set while the player replays the active level after losing it.
 	/// </summary>
+	public static bool isRetrying;
+
+	/// <summary>
+	/// Ids of the levels unlocked, of the levels completed for the first time and of the worlds
+	/// bought since the world map last showed them.
+	/// </summary>
+	public static List<string> levelsUnlockedToDisplay = new List<string>();
+	public static List<string> levelsCompletedToDisplay = new List<string>();
 	public static List<string> worldsBoughtToDisplay = new List<string>();
 
 	public static List<World> WorldList
@@ -22,6 +44,20 @@ public static class LevelsMgr
 			if (worlds == null)
 				LoadLevels();
 			return worlds;
+		}
+	}
+
+	public static World activeWorld
+	{
+		get { return _activeWorld; }
+		set
+		{
+			if (_activeWorld != value)
+			{
+				_activeWorld = value;
+				if (EventWorldChanged != null)
+					EventWorldChanged(value);
+			}
 		}
 	}
 
@@ -41,14 +77,64 @@ public static class LevelsMgr
 		return null;
 	}
 
+	/// <summary>
+	/// The level after the active one in its world's order; null after the world's last level.
+	/// </summary>
+	public static Level GetNextLevel()
+	{
+		if (activeLevel == null)
+			return null;
+		foreach (World world in WorldList)
+		{
+			int index = world.levels.IndexOf(activeLevel);
+			if (index >= 0)
+				return index + 1 < world.levels.Count ? world.levels[index + 1] : null;
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// Opens a bought world and all its levels.
+	/// </summary>
 	public static void UnlockAllWorldById(string id)
 	{
 		World world = GetWorldById(id);
 		if (world != null)
 		{
+			world.Locked = false;
 			foreach (Level level in world.levels)
 				level.Locked = false;
 		}
+	}
+
+	/// <summary>
+	/// A run won: the active level keeps the medals collected (medals[0..2] for medals 1..3) and its
+	/// best rank, is marked completed and EventLevelCompleted is raised.
+	/// </summary>
+	public static void CompleteActiveLevel(GameMode rank, bool[] medals)
+	{
+		Level level = activeLevel;
+		if (level == null)
+			return;
+
+		for (int i = 0; i < medals.Length; i++)
+		{
+			if (medals[i])
+				level.SetMedal(i + 1);
+		}
+		if (rank > level.records.Rank)
+			level.records.Rank = rank;
+		level.Completed = true;
+
+		if (EventLevelCompleted != null)
+			EventLevelCompleted(level);
+	}
+
+	public static void ClearLists()
+	{
+		levelsUnlockedToDisplay.Clear();
+		levelsCompletedToDisplay.Clear();
+		worldsBoughtToDisplay.Clear();
 	}
 
 	private static void LoadLevels()
@@ -69,11 +155,15 @@ public static class LevelsMgr
 			World world = new World();
 			world.id = worldNode.GetAttribute("id");
 			world.name = worldNode.GetAttribute("name");
+			world.unlockedByDefault = worldNode.GetAttribute("unlocked") == "true";
 			foreach (XmlElement levelNode in worldNode.ChildNodes.OfType<XmlElement>())
 			{
-				Level level = new Level();
+				Level level = levelNode.Name == "bonus" ? new BonusLevel() : new Level();
 				level.id = levelNode.GetAttribute("id");
+				level.name = levelNode.GetAttribute("name");
 				level.unlockedByDefault = levelNode.GetAttribute("unlocked") == "true";
+				if (levelNode.HasAttribute("skip"))
+					level.skipValue = int.Parse(levelNode.GetAttribute("skip"));
 				world.levels.Add(level);
 			}
 			worlds.Add(world);
