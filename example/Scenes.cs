@@ -18,10 +18,21 @@ public static class Scenes
 		EngineHost.Activate(cam);
 	}
 
-	/// <summary>The start scene: the Intro splash with two logos, then the video object; the persistent soft patcher.</summary>
+	/// <summary>The persistent backend managers: ApplicasaMgr, with the action queue and the Amazon store's listener as children.</summary>
+	static void Managers()
+	{
+		GameObject applicasa = EngineHost.NewObject("ApplicasaMgr");
+		applicasa.AddComponent<ApplicasaMgr>();
+		EngineHost.NewObject("ApplicasaActionMgr", applicasa).AddComponent<ApplicasaActionMgr>();
+		EngineHost.NewObject("AmazonIAPMgr", applicasa).AddComponent<AmazonIAPMgr>();
+		EngineHost.Activate(applicasa);
+	}
+
+	/// <summary>The start scene: the persistent managers, the Intro splash with two logos, then the video object; the persistent soft patcher.</summary>
 	public static void BuildStart()
 	{
 		Camera();
+		Managers();
 		GameObject intro = EngineHost.NewObject("Intro");
 		GameObject logo = EngineHost.NewObject("Logo", intro);
 		GameObject video = EngineHost.NewObject("Video", intro);

@@ -4,7 +4,8 @@ using UnityEngine;
 // Amazon device, bundles built for Android, ETC1 textures, English text.
 public static class DeviceInfo
 {
-    public static bool IsAmazon { get { return false; } }
+    // False on this machine; a test may set it to stand for an Amazon device.
+    public static bool IsAmazon { get; set; }
 
     public static int AndroidVersion { get { return 4; } }
 

@@ -48,7 +48,7 @@ public class UIWindow : MonoBehaviour {
 	}
 
 	public virtual void Open() {
-		if(state != EWindowState.closed) {
+		if(state == EWindowState.opened || state == EWindowState.opening) {
 			return;
 		}
 		if(!registered && UIAtlasManager.instance != null) {
