@@ -18,14 +18,21 @@ public static class Scenes
 		EngineHost.Activate(cam);
 	}
 
-	/// <summary>The persistent backend managers: ApplicasaMgr, with the action queue and the Amazon store's listener as children.</summary>
+	/// <summary>The persistent backend managers: ApplicasaMgr, with the action queue, the Amazon store's listener and the local notifications as children.</summary>
 	static void Managers()
 	{
 		GameObject applicasa = EngineHost.NewObject("ApplicasaMgr");
 		applicasa.AddComponent<ApplicasaMgr>();
 		EngineHost.NewObject("ApplicasaActionMgr", applicasa).AddComponent<ApplicasaActionMgr>();
 		EngineHost.NewObject("AmazonIAPMgr", applicasa).AddComponent<AmazonIAPMgr>();
+		EngineHost.NewObject("LocalNotesMgr", applicasa).AddComponent<RakooLocalNotesMgr>().notes = new[] {
+			Note("pet_turret"), Note("pet_protector"), Note("pet_scream"), Note("pet_heart"), Note("next_life"), Note("max_life") };
 		EngineHost.Activate(applicasa);
+	}
+
+	static LocalNote Note(string id)
+	{
+		return new LocalNote { id = id, text = "note_" + id };
 	}
 
 	/// <summary>The start scene: the persistent managers, the Intro splash with two logos, then the video object; the persistent soft patcher.</summary>
