@@ -1,5 +1,5 @@
 // Stand-in for the game engine's player loop: the live objects, lifecycle messages found by name,
-// coroutines and the frame order (Start, Update, coroutines, LateUpdate, OnGUI, end of frame, destruction).
+// coroutines and the frame order (Start, FixedUpdate once a frame, Update, coroutines, LateUpdate, OnGUI, end of frame, destruction).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -161,6 +161,7 @@ namespace UnityEngine
 		{
 			Time.Advance(dt);
 			foreach (MonoBehaviour b in LiveBehaviours()) if (!b.started) { b.started = true; Call(b, "Start"); }
+			foreach (MonoBehaviour b in LiveBehaviours()) if (b.started) Call(b, "FixedUpdate");
 			foreach (MonoBehaviour b in LiveBehaviours()) if (b.started) Call(b, "Update");
 			RunCoroutines(false);
 			foreach (MonoBehaviour b in LiveBehaviours()) if (b.started) Call(b, "LateUpdate");

@@ -10,7 +10,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-	public static class EngineHost
+	public static partial class EngineHost
 	{
 		public static float FrameTime = 1f / 30f;
 		public static bool DebugBuild;
@@ -42,6 +42,7 @@ namespace UnityEngine
 			Input.pendingTap = Input.releaseNext = Input.mouseHeld = false;
 			Input.pendingKeys.Clear();
 			Input.keysHeld.Clear();
+			Input.ResetTouches();
 			Input.EndFrame();
 			GUI.pendingClick = null;
 			GUI.drawn.Clear();

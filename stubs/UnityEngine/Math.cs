@@ -170,6 +170,7 @@ namespace UnityEngine
 		public Vector3 scale;
 		public static Matrix4x4 identity { get { return new Matrix4x4 { scale = Vector3.one }; } }
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s) { return new Matrix4x4 { scale = s }; }
+		public static Matrix4x4 Scale(Vector3 s) { return new Matrix4x4 { scale = s }; }
 	}
 
 	public static class Mathf

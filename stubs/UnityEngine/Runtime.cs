@@ -31,7 +31,7 @@ namespace UnityEngine
 
 	public enum KeyCode { None, Escape, Return, Space, Backspace, Menu, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, UpArrow, DownArrow, LeftArrow, RightArrow }
 
-	public static class Input
+	public static partial class Input
 	{
 		internal static bool pendingTap, releaseNext, mouseDown, mouseUp, mouseHeld;
 		internal static readonly HashSet<KeyCode> pendingKeys = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>(), keysHeld = new HashSet<KeyCode>();
@@ -45,7 +45,6 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode key) { return keysHeld.Contains(key); }
 		public static bool anyKey { get { return keysHeld.Count > 0 || mouseHeld; } }
 		public static bool anyKeyDown { get { return keysDown.Count > 0 || mouseDown; } }
-		public static int touchCount { get { return 0; } }
 
 		internal static void BeginFrame()
 		{
@@ -55,6 +54,7 @@ namespace UnityEngine
 			keysHeld.Clear();
 			foreach (KeyCode k in pendingKeys) { keysDown.Add(k); keysHeld.Add(k); }
 			pendingKeys.Clear();
+			NextTouches();
 		}
 
 		internal static void EndFrame() { mouseDown = mouseUp = false; keysDown.Clear(); keysUp.Clear(); }
@@ -215,7 +215,7 @@ namespace UnityEngine
 		public Color color = Color.gray;
 	}
 
-	public class Camera : Behaviour
+	public partial class Camera : Behaviour
 	{
 		public float orthographicSize = 1;
 		public bool orthographic = true;
