@@ -1,5 +1,5 @@
 /*
- * Base of every screen. Open shows the window and runs OnOpening, the Opening coroutine, then
+ * Base of every screen, parented under the UI camera. Open shows the window and runs OnOpening, the Opening coroutine, then
  * OnOpened and EventOpened; Close runs OnClosing and EventClosing, the Closing coroutine, then
  * OnClosed and EventClosed, and hides the window. The default coroutines play openingTween forwards
  * or backwards and wait for it. SpecialClose and SpecialOpen hide and show the window again while
@@ -30,9 +30,11 @@ public class UIWindow : MonoBehaviour {
 	private Coroutine routine;
 
 	/// <summary>
-	/// A window starts closed and hidden until it is opened.
+	/// A window lives under the UI camera, which is kept across scenes, and starts closed and
+	/// hidden until it is opened.
 	/// </summary>
 	protected virtual void Awake() {
+		UIAtlasManager.instance.ParentToCamera(transform);
 		state = EWindowState.closed;
 		gameObject.SetActive(false);
 	}
