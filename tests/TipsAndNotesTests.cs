@@ -28,4 +28,26 @@ public class TipsAndNotesTests : BackendTest
 		EngineHost.SendToAll("OnApplicationQuit");
 		Assert.Equal(new[] { "pet_heart" }, NotificationServices.scheduledLocalNotifications.Select(n => n.alertBody.Contains("heart") ? "pet_heart" : n.alertBody));
 	}
+
+	[Fact]
+	public void TipsFitThePlayersLevelAndWorldAndTutorialsAreFoundById()
+	{
+		Assert.True(TipsMgr.LoadTips());
+		int tips = TipsMgr.tips.Count;
+		Assert.True(TipsMgr.LoadTips());
+		Assert.Equal(tips, TipsMgr.tips.Count);
+		GlobalConfig.Instance.PlayerLevel = 10;
+		LevelsMgr.activeWorld = LevelsMgr.GetWorldById("w4");
+		for (int i = 0; i < 20; i++)
+		{
+			Tip tip = TipsMgr.GetTipToDisplay();
+			Assert.True(tip.minLevel <= 10 && tip.maxLevel >= 10 && (tip.worlds.Count == 0 || tip.worlds.Contains("w4")), tip.id);
+		}
+		TipsMgr.tips.RemoveAll(t => t.id == "run" || t.id == "medals" || t.id == "w4_boss");
+		Assert.Null(TipsMgr.GetTipToDisplay().id);
+		Tutorial hat = TipsMgr.GetTutorial("hat");
+		Assert.Equal("You can now afford a hat in the shop.", hat.tips[0].desc);
+		Assert.Equal("Hat", hat.desc);
+		Assert.Null(TipsMgr.GetTutorial("nothing").id);
+	}
 }
