@@ -30,10 +30,12 @@ public class BoostableObject : ABBSprite
             if (fxSheetUsage.ContainsKey(level))
                 fxSheetUsage[level]++;
             else
+            {
                 fxSheetUsage.Add(level, 1);
 
-            SpriteSheetMgr.LoadSpriteSheet("FX_BoostSign_" + level);
-            SpriteSheetMgr.LoadAnimation("FX_BoostSign_" + level + "_ani");
+                SpriteSheetMgr.LoadSpriteSheet("FX_BoostSign_" + level);
+                SpriteSheetMgr.LoadAnimation("FX_BoostSign_" + level + "_ani");
+            }
         }
 
 

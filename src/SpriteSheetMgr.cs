@@ -64,6 +64,11 @@ public class SpriteSheetMgr : MonoBehaviour
 		AskSheets();
 	}
 
+	public static bool IsSpriteSheetLoaded(string name)
+	{
+		return _sheetUsers.ContainsKey(name);
+	}
+
 	public static void UnloadSpriteSheet(string name)
 	{
 		if (Release(_sheetUsers, name)) _sheets.Remove(name);

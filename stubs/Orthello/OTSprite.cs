@@ -32,7 +32,12 @@ public class OTObject : MonoBehaviour
 		}
 	}
 
-	protected virtual void Awake() { _isReady = true; }
+	/// <summary>Like the library's objects, a sprite is drawn by a mesh renderer on its object.</summary>
+	protected virtual void Awake()
+	{
+		if (GetComponent<MeshRenderer>() == null) gameObject.AddComponent<MeshRenderer>();
+		_isReady = true;
+	}
 }
 
 public class OTSprite : OTObject

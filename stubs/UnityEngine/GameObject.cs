@@ -72,7 +72,7 @@ namespace UnityEngine
 
 		public Component AddComponent(Type type)
 		{
-			Component c = (Component)Activator.CreateInstance(type);
+			Component c = (Component)Activator.CreateInstance(type, true);
 			c.m_gameObject = this;
 			components.Add(c);
 			if (!isTemplate && activeInHierarchy)
@@ -204,7 +204,7 @@ namespace UnityEngine
 			foreach (Component c in components)
 			{
 				if (c is Transform) continue;
-				Component cc = (Component)Activator.CreateInstance(c.GetType());
+				Component cc = (Component)Activator.CreateInstance(c.GetType(), true);
 				cc.m_gameObject = copy;
 				copy.components.Add(cc);
 				map[c] = cc;

@@ -1,0 +1,15 @@
+/// <summary>
+/// What the heroine is doing during a run.
+/// </summary>
+public enum State
+{
+	Running,
+	Dashing,
+	LoveCut,
+	Loving,
+	FruitRunning,
+	MountColliding,
+	MountRunning,
+	Victory,
+	Dead
+}
