@@ -1,8 +1,11 @@
 using UnityEngine;
 
 /// <summary>
-/// The heroine of a run.
+/// The heroine of a run: her animated sprite, what she is doing (state), her invincibility and
+/// her ride on a mount. A damaging object she touches kills her, unless she is invincible; while
+/// dashing she kills it, and while riding the mount takes the hit and kills it.
 /// </summary>
+[RequireComponent(typeof(OTAnimatingSprite))]
 public class AKSprite : MonoBehaviour
 {
 	public delegate void VoidDelegate();
@@ -12,4 +15,119 @@ public class AKSprite : MonoBehaviour
 	/// </summary>
 	public static event ABBSpriteDelegate EventDashKill;
 	public static event VoidDelegate EventFootprint;
+
+	/// <summary>
+	/// The frameset she runs with.
+	/// </summary>
+	public static string runFrameset = "confiant";
+
+	public FXShadow shadow;
+
+	[HideInInspector]
+	public State state = State.Running;
+	[HideInInspector]
+	public bool isRiding;
+
+	private OTAnimatingSprite _sprite;
+	private float invincibleTimer;
+	private bool blinking;
+
+	public OTAnimatingSprite sprite
+	{
+		get
+		{
+			if (_sprite == null)
+				_sprite = GetComponent<OTAnimatingSprite>();
+			return _sprite;
+		}
+	}
+
+	void Awake()
+	{
+		runFrameset = "confiant";
+		SpriteSheetMgr.RegisterType(this.GetType());
+	}
+
+	void Start()
+	{
+		sprite.onCollision = OnCollision;
+		sprite.PlayLoop(runFrameset);
+	}
+
+	void OnDestroy()
+	{
+		SpriteSheetMgr.UnregisterType(this.GetType());
+	}
+
+	void Update()
+	{
+		if (invincibleTimer > 0)
+		{
+			invincibleTimer -= Time.deltaTime;
+			if (blinking)
+				sprite.alpha = invincibleTimer > 0 ? (Mathf.Cos(Mathf.PI * invincibleTimer * 8f) + 1) * 0.5f : 1;
+		}
+		// Back to her run once a played animation is over or the run's frameset changed.
+		if (state == State.Running && (!sprite.isPlaying || sprite.animationFrameset != runFrameset))
+			sprite.PlayLoop(runFrameset);
+	}
+
+	public bool isDead()
+	{
+		return state == State.Dead;
+	}
+
+	public FXShadow GetShadow()
+	{
+		return shadow;
+	}
+
+	/// <summary>
+	/// Nothing hurts her for duration seconds; blink makes her flash meanwhile.
+	/// </summary>
+	public void SetInvicible(float duration, bool blink)
+	{
+		invincibleTimer = duration;
+		blinking = blink;
+	}
+
+	public void StartRiding()
+	{
+		isRiding = true;
+		state = State.MountRunning;
+		UIRidingBar.RidingBar.Open();
+	}
+
+	public void EndRiding()
+	{
+		isRiding = false;
+		if (state == State.MountRunning)
+			state = State.Running;
+		UIRidingBar.RidingBar.Close();
+	}
+
+	private void OnCollision(Collider other)
+	{
+		ABBSprite touched = other.GetComponent<ABBSprite>();
+		if (touched == null || touched._damages <= 0 || !touched.Collidable() || isDead() || SelrorixGlobal.KGO.IsGameOver())
+			return;
+
+		if (isRiding)
+		{
+			BoostMount mount = Boost.CurrentBoost as BoostMount;
+			if (mount != null)
+				mount.Collide(touched);
+			touched.Kill();
+		}
+		else if (state == State.Dashing)
+		{
+			touched.Kill();
+			if (EventDashKill != null) EventDashKill(touched);
+		}
+		else if (invincibleTimer <= 0)
+		{
+			state = State.Dead;
+			SelrorixGlobal.KGO.GameOver(touched);
+		}
+	}
 }

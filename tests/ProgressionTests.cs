@@ -281,8 +281,7 @@ public class ProgressionTests : BackendTest
 		List<Mission> active = MissionsMgr.GetActiveMissions();
 		Assert.Equal(new[] { "KillMission", "EvadeMission", "FootprintMission" }, active.Select(m => m.GetType().Name));
 		Mission[] all = EngineHost.Find("MissionsMgr").GetComponents<Mission>();
-		Assert.Equal(10, all.Length);
-		Assert.True(Logged("Mission type not found : PolKillMission"));
+		Assert.Equal(11, all.Length);
 
 		foreach (Mission m in all) m.enabled = true;
 		Raise(typeof(SelrorixGlobal), "EventEnnemyKilled", Sprite<ABBSprite>());
@@ -295,12 +294,12 @@ public class ProgressionTests : BackendTest
 		Raise(typeof(PetSprite), "EventActivated", Sprite<PetSprite>("pet_heart"));
 		Raise(typeof(RootMaster), "EventRootsActivated");
 		Raise(typeof(CarnivorPlant), "EventScared");
-		Assert.Equal(new[] { 2, 1, 1, 1, 1, 1, 1, 1, 0, 1 }, all.Select(m => m.Progress));
+		Assert.Equal(new[] { 2, 1, 1, 1, 1, 1, 0, 1, 1, 0, 1 }, all.Select(m => m.Progress));
 
 		Assert.Same(active[0], MissionsMgr.GetActiveMissions()[0]);
 		Assert.False(all.Last().enabled);
 		Raise(typeof(CarnivorPlant), "EventFreaked");
-		Assert.Equal(0, all[8].Progress);
+		Assert.Equal(0, all[9].Progress);
 		Assert.False(MissionsMgr.HasMissionCompleted);
 
 		List<Mission> done = new List<Mission>();

@@ -1,0 +1,76 @@
+using UnityEngine;
+
+/// <summary>Builds a run as a level scene would: the view's camera, the music, the heroine with her collect trigger, the run (KGO) and the sprite objects placed in the level.</summary>
+static class RunScene
+{
+	public static SelrorixGlobal Build(string world = "w1")
+	{
+		UpgradesMgr.LoadUpgrades();
+		LevelsMgr.activeWorld = LevelsMgr.GetWorldById(world);
+		LevelsMgr.activeLevel = LevelsMgr.activeWorld.levels[0];
+
+		GameObject cam = EngineHost.NewObject("Main Camera");
+		cam.tag = "MainCamera";
+		cam.AddComponent<Camera>();
+		cam.AddComponent<OTView>();
+		EngineHost.Activate(cam);
+		EngineHost.Activate(EngineHost.NewObject("MusicMgr")).AddComponent<MusicMgr>();
+
+		GameObject hero = EngineHost.NewObject("Selrorix");
+		OTAnimatingSprite sprite = hero.AddComponent<OTAnimatingSprite>();
+		sprite._animationName = "Selrorix_ani";
+		sprite.collidable = true;
+		hero.AddComponent<BoxCollider>();
+		AKSprite heroine = hero.AddComponent<AKSprite>();
+		GameObject trigger = EngineHost.NewObject("CollectTrigger", hero);
+		trigger.AddComponent<OTSprite>();
+		trigger.AddComponent<CollectTrigger>();
+		EngineHost.Activate(hero);
+
+		GameObject run = EngineHost.NewObject("KGO");
+		SelrorixGlobal kgo = run.AddComponent<SelrorixGlobal>();
+		kgo.selrorixSprite = heroine;
+		EngineHost.Activate(run);
+		EngineHost.Step(2);
+		return kgo;
+	}
+
+	/// <summary>A sprite object of the level at x, y: collidable, damaging when damages is above 0.</summary>
+	public static T Place<T>(float x, float y = 0, int damages = 1) where T : ABBSprite
+	{
+		GameObject go = EngineHost.NewObject(typeof(T).Name);
+		go.transform.position = new Vector3(x, y, 0);
+		go.AddComponent<OTSprite>().collidable = true;
+		go.AddComponent<BoxCollider>();
+		T abb = go.AddComponent<T>();
+		abb._damages = damages;
+		EngineHost.Activate(go);
+		return abb;
+	}
+
+	/// <summary>A boost pickup of the level whose boost is the prefab Prefabs/Boosts/boost.</summary>
+	public static BoostableObject Pickup(string boost, int level = 0, float x = 600)
+	{
+		GameObject go = EngineHost.NewObject("Pickup " + boost);
+		go.transform.position = new Vector3(x, 0, 0);
+		go.AddComponent<OTSprite>();
+		go.AddComponent<BoxCollider>();
+		BoostableObject pickup = go.AddComponent<BoostableObject>();
+		pickup.boostGameObject = (GameObject)Resources.Load("Prefabs/Boosts/" + boost);
+		pickup.level = level;
+		EngineHost.Activate(go);
+		return pickup;
+	}
+
+	/// <summary>The host's part of a collision: the sprite of a is told that it touches b.</summary>
+	public static void Touch(Component a, Component b, bool enter = false)
+	{
+		OTObject sprite = a.GetComponent<OTObject>();
+		(enter ? sprite.onEnter : sprite.onCollision)(b.GetComponent<Collider>());
+	}
+
+	public static void Collect(SelrorixGlobal kgo, ABBSprite pickup)
+	{
+		Touch(kgo.selrorixSprite.GetComponentInChildren<CollectTrigger>(), pickup, true);
+	}
+}

@@ -1,0 +1,391 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class RunTests : HostTest
+{
+	public RunTests()
+	{
+		SaveGame.DeleteAll();
+	}
+
+	static GameObject Live(string name)
+	{
+		return EngineHost.Objects.FirstOrDefault(g => g && g.name == name);
+	}
+
+	[Fact]
+	public void LoveBoostCutsInThenItsAuraKillsWhatItTouchesForTheUpgradedDurationAtTheRunsSpeed()
+	{
+		SelrorixGlobal kgo = RunScene.Build();
+		AKSprite heroine = kgo.selrorixSprite;
+		UpgradesMgr.UpgradeItem(EUpgrades.boostLove);
+		BoostableObject pickup = RunScene.Pickup("BoostLove");
+		EngineHost.Step();
+		BoostLove love = Object.FindObjectsOfType<BoostLove>().Single();
+		Assert.Same(pickup.sprite, love.triggerSprite);
+
+		RunScene.Collect(kgo, pickup);
+		UIBoostCutScene panel = UIBoostCutScene.LoveCutScene;
+		Assert.False(pickup.sprite.visible);
+		Assert.Equal(State.LoveCut, heroine.state);
+		Assert.Equal(EWindowState.opening, panel.state);
+		EngineHost.Step();
+		Assert.False(pickup);
+		Assert.True(love);
+
+		Assert.True(EngineHost.WaitUntil(() => heroine.state == State.Loving, 3));
+		OTSprite aura = Live("BoostLoveSprite(Clone)").GetComponent<OTSprite>();
+		Assert.InRange(aura.size.x, 1, 479);
+		EngineHost.Wait(0.4f);
+		Assert.Equal(new Vector2(480, 320), aura.size);
+
+		List<ABBSprite> polKills = new List<ABBSprite>();
+		BoostLove.abbSpriteDelegate onPolKill = polKills.Add;
+		BoostLove.EventPolKill += onPolKill;
+		try
+		{
+			ABBSprite ennemy = RunScene.Place<ABBSprite>(900);
+			CarnivorPlant plant = RunScene.Place<CarnivorPlant>(950);
+			plant.sprite.collidable = false;
+			RunScene.Touch(aura, ennemy, true);
+			RunScene.Touch(aura, plant, true);
+			Assert.Equal(new ABBSprite[] { ennemy, plant }, polKills);
+			EngineHost.Step();
+			Assert.False(ennemy);
+			Assert.False(plant);
+		}
+		finally
+		{
+			BoostLove.EventPolKill -= onPolKill;
+		}
+
+		// 8 s x 1.25 at speed factor 2, counted from the end of the charge.
+		kgo.speedFactor = 2;
+		Assert.Equal(10f, love.Duration);
+		EngineHost.Wait(4.5f);
+		Assert.Equal(State.Loving, heroine.state);
+		EngineHost.Wait(0.4f);
+		Assert.Equal(State.Running, heroine.state);
+		Assert.Same(love, Boost.CurrentBoost);
+		Assert.InRange(aura.size.x, 1, 479);
+		EngineHost.Wait(0.6f);
+		Assert.Null(Boost.CurrentBoost);
+		Assert.False(aura);
+		Assert.False(love);
+	}
+
+	[Fact]
+	public void MountBoostRidesFasterDrainsLifeRefillsOnHitsAndEndsAfterTheLastChance()
+	{
+		SelrorixGlobal kgo = RunScene.Build();
+		AKSprite heroine = kgo.selrorixSprite;
+		int started = 0, ended = 0;
+		BoostMount.VoidDelegate onStart = () => started++, onEnd = () => ended++;
+		BoostMount.EventStartRiding += onStart;
+		BoostMount.EventEndRiding += onEnd;
+		try
+		{
+			BoostableObject pickup = RunScene.Pickup("BoostMount");
+			EngineHost.Step();
+			RunScene.Collect(kgo, pickup);
+			Assert.Equal(State.FruitRunning, heroine.state);
+			EngineHost.Wait(2.8f);
+			Assert.Null(Live("Mount(Clone)"));
+			EngineHost.Wait(0.3f);
+			GameObject mount = Live("Mount(Clone)");
+			Assert.Equal(new Color(1, 0.9f, 0.7f, 1), Live("FX_MountSmoke(Clone)").GetComponent<OTSprite>().tintColor);
+
+			RunScene.Touch(mount.transform, heroine);
+			BoostMount boost = (BoostMount)Boost.CurrentBoost;
+			Assert.Equal(1, started);
+			Assert.True(heroine.isRiding);
+			Assert.Equal(new[] { 15f, 15f, 30f }, new[] { kgo.gameSpeed, kgo.gameSpeedMin, kgo.gameSpeedMax });
+			UIRidingBar bar = UIRidingBar.RidingBar;
+			Assert.Equal(EWindowState.opening, bar.state);
+
+			EngineHost.Wait(1);
+			Assert.InRange(boost.TimeLeft, 89, 91);
+			Assert.InRange(bar.lifeBar.sliderValue, 0.89f, 0.91f);
+
+			ABBSprite ennemy = RunScene.Place<ABBSprite>(900);
+			ennemy._passionGainOnMountHit = 30;
+			RunScene.Touch(heroine, ennemy);
+			Assert.InRange(bar.lifeAddBar.sliderValue, 0.09f, 0.11f);
+			EngineHost.Wait(1.5f);
+			Assert.InRange(boost.TimeLeft, 97, 100);
+			EngineHost.Step();
+			Assert.False(ennemy);
+
+			Assert.True(EngineHost.WaitUntil(() => boost.TimeLeft < 20, 20));
+			EngineHost.Step(2);
+			Assert.Equal("mountCrisis", MusicMgr.Instance.music);
+			Assert.Equal(Color.gray, heroine.sprite.tintColor);
+			Assert.True(heroine.renderer.material.color.a < 1);
+
+			Assert.True(EngineHost.WaitUntil(() => boost.TimeLeft == 0, 20));
+			EngineHost.Wait(0.9f);
+			Assert.True(heroine.isRiding);
+			EngineHost.Wait(0.2f);
+			Assert.False(heroine.isRiding);
+			Assert.Equal(1, ended);
+			Assert.Equal(State.Running, heroine.state);
+			Assert.Equal(10, kgo.gameSpeedMin, 3);
+			Assert.Equal(20, kgo.gameSpeedMax, 3);
+			Assert.Null(Boost.CurrentBoost);
+		}
+		finally
+		{
+			BoostMount.EventStartRiding -= onStart;
+			BoostMount.EventEndRiding -= onEnd;
+		}
+	}
+
+	[Fact]
+	public void PickupsShareTheirLevelsSignSheetAndShowTheirBoostsTexture()
+	{
+		SelrorixGlobal kgo = RunScene.Build("w3");
+		BoostableObject first = RunScene.Pickup("BoostLove", 1);
+		BoostableObject second = RunScene.Pickup("BoostLove", 1);
+		BoostableObject dash = RunScene.Pickup("BoostDash", 2);
+		BoostableObject empty = RunScene.Pickup("Mount", 2);
+		Assert.True(SpriteSheetMgr.IsSpriteSheetLoaded("FX_BoostSign_1"));
+		EngineHost.Step(2);
+		Assert.False(empty);
+		Assert.Equal("boostLove_1", first.sprite.image.name);
+		Assert.Equal("boostBroom_2", dash.sprite.image.name);
+
+		Object.Destroy(first.gameObject);
+		EngineHost.Step();
+		Assert.True(SpriteSheetMgr.IsSpriteSheetLoaded("FX_BoostSign_1"));
+		Object.Destroy(second.gameObject);
+		EngineHost.Step();
+		Assert.False(SpriteSheetMgr.IsSpriteSheetLoaded("FX_BoostSign_1"));
+		Assert.True(SpriteSheetMgr.IsSpriteSheetLoaded("FX_BoostSign_2"));
+		Object.Destroy(dash.gameObject);
+		EngineHost.Step();
+		Assert.False(SpriteSheetMgr.IsSpriteSheetLoaded("FX_BoostSign_2"));
+	}
+
+	[Fact]
+	public void SpiderBossSpeedsTheRunUpFollowsBehindKillsAndLeaves()
+	{
+		SelrorixGlobal kgo = RunScene.Build();
+		BoostableObject pickup = RunScene.Pickup("BoostLove");
+		EngineHost.Step();
+		RunScene.Collect(kgo, pickup);
+
+		GameObject go = EngineHost.NewObject("Arachnide");
+		go.transform.position = new Vector3(0, 100, 0);
+		OTAnimatingSprite body = go.AddComponent<OTAnimatingSprite>();
+		body._animationName = "Arachnide_ani";
+		body.animationFrameset = "run";
+		body.collidable = true;
+		go.AddComponent<BoxCollider>();
+		Arachnide spider = go.AddComponent<Arachnide>();
+		spider.additionalGameSpeed = 4;
+		spider.gameSpeedDelay = 1;
+		spider.entryDelay = 1;
+		spider.distanceDuration = 5000;
+		spider.attackDuration = 0.5f;
+		EngineHost.Activate(go);
+		EngineHost.Step();
+		Assert.Null(Boost.CurrentBoost);
+		Assert.Equal(State.Running, kgo.selrorixSprite.state);
+		Assert.Equal("panick", kgo.selrorixSprite.sprite.animationFrameset);
+
+		EngineHost.Wait(0.5f);
+		Assert.InRange(kgo.gameSpeedMin, 11.5f, 12.5f);
+		Assert.NotEqual(0, OT.view.position.y);
+		EngineHost.Wait(0.6f);
+		Assert.Equal(14, kgo.gameSpeedMin);
+		Assert.Equal(24, kgo.gameSpeedMax);
+		EngineHost.Wait(1.1f);
+		Assert.Equal(0, OT.view.position.y);
+		Assert.Equal(new Vector2(OT.view.position.x - 270, 100), body.position);
+
+		ABBSprite ennemy = RunScene.Place<ABBSprite>(body.position.x);
+		RunScene.Touch(spider, ennemy, true);
+		spider.Kill();
+		EngineHost.Step();
+		Assert.False(ennemy);
+		Assert.True(spider);
+
+		OTAnimatingSprite eye = Live("FX_ArachnidEye(Clone)").GetComponent<OTAnimatingSprite>();
+		RunScene.Place<Cocoon>(body.position.x, 0, 0);
+		EngineHost.Step();
+		Assert.Equal("eye_attack", eye.animationFrameset);
+		EngineHost.Wait(0.6f);
+		Assert.Equal("eye_normal", eye.animationFrameset);
+
+		Assert.True(EngineHost.WaitUntil(() => !body.collidable, 10));
+		Assert.InRange(OT.view.position.x, 5000, 5200);
+		Assert.Equal(10, kgo.gameSpeedMin);
+		Assert.Equal(20, kgo.gameSpeedMax);
+		Assert.Equal("eye_sad", eye.animationFrameset);
+		EngineHost.Wait(1.1f);
+		Assert.False(spider);
+		Assert.Equal("confiant", kgo.selrorixSprite.sprite.animationFrameset);
+	}
+
+	[Fact]
+	public void HudFollowsFlowersMedalsAndTheWayToTheFinish()
+	{
+		LevelsMgr.GetWorldById("w1").levels[0].SetMedal(1);
+		GameObject finish = EngineHost.NewObject("Finish");
+		finish.transform.position = new Vector3(10000, 0, 0);
+		finish.AddComponent<Finish>();
+		EngineHost.Activate(finish);
+		SelrorixGlobal kgo = RunScene.Build();
+
+		kgo.Flowers = 1234;
+		UIFlowers flowers = UIFlowers.Flowers;
+		Assert.Equal("1.234", flowers.flowers.text);
+		EngineHost.Wait(0.5f);
+		flowers.Absorb();
+		Assert.True(flowers.bump.enabled);
+		Assert.Equal(0, flowers.bump.tweenFactor);
+
+		UIMedal medals = UIMedal.Medal;
+		Assert.Equal(new[] { "medal_full", "medal_empty", "medal_empty" }, new[] { medals.medal1, medals.medal2, medals.medal3 }.Select(m => m.spriteName));
+		Assert.Equal(0.5f, medals.medal1.alpha);
+		kgo.CollectMedal(2);
+		Assert.Equal("medal_full", medals.medal2.spriteName);
+		Assert.Equal(1, medals.medal2.alpha);
+
+		UIMiniMap map = UIMiniMap.Minimap;
+		EngineHost.Wait(1);
+		float percent = OT.view.camera.transform.localPosition.x / 10000f;
+		Assert.InRange(percent, 0.1f, 0.2f);
+		Assert.Equal(map._spLineBar.transform.localPosition.x + 295 * percent, map._spFace.transform.localPosition.x, 0);
+	}
+
+	[Fact]
+	public void HudShowsTheBoostTimerAndTheCutScenePanelsComeAndGo()
+	{
+		SelrorixGlobal kgo = RunScene.Build("w3");
+		BoostableObject pickup = RunScene.Pickup("BoostLove");
+		EngineHost.Step();
+		RunScene.Collect(kgo, pickup);
+		UIBoostCutScene panel = UIBoostCutScene.LoveCutScene;
+		TweenPosition top = panel.topEnter;
+		EngineHost.Wait(0.35f);
+		Assert.Equal(EWindowState.opened, panel.state);
+		Assert.InRange(top.transform.localPosition.y, 30, 40);
+		EngineHost.Wait(1);
+		Assert.Equal(EWindowState.closing, panel.state);
+		EngineHost.Wait(0.2f);
+		Assert.InRange(top.transform.localPosition.y, 100, 499);
+		EngineHost.Wait(0.2f);
+		Assert.False(panel);
+
+		UIBoostTimer timer = UIBoostTimer.BoostTimer;
+		Assert.Equal(EWindowState.opened, timer.state);
+		Assert.Equal("power_love_0", timer.icon.spriteName);
+		EngineHost.Wait(2);
+		Boost love = Boost.CurrentBoost;
+		Assert.Equal(love.TimeLeft / love.Duration, timer.timeBar.sliderValue);
+		Assert.InRange(timer.timeBar.sliderValue, 0.6f, 0.8f);
+		Assert.True(EngineHost.WaitUntil(() => timer.state == EWindowState.closed, 10));
+
+		pickup = RunScene.Pickup("BoostDash");
+		EngineHost.Step();
+		RunScene.Collect(kgo, pickup);
+		Assert.Equal(EWindowState.opening, UIBoostCutScene.BroomCutScene.state);
+		EngineHost.Wait(1.7f);
+		Assert.Equal("power_broom_0", timer.icon.spriteName);
+	}
+
+	[Fact]
+	public void ABoostOfTheRunningKindRefillsItAnotherKindReplacesItAndNoneStartsOnceTheRunIsOver()
+	{
+		SelrorixGlobal kgo = RunScene.Build();
+		BoostableObject first = RunScene.Pickup("BoostLove");
+		BoostableObject second = RunScene.Pickup("BoostLove");
+		BoostableObject dash = RunScene.Pickup("BoostDash");
+		BoostableObject late = RunScene.Pickup("BoostLove");
+		EngineHost.Step();
+		RunScene.Collect(kgo, first);
+		BoostLove love = (BoostLove)Boost.CurrentBoost;
+		Assert.True(EngineHost.WaitUntil(() => kgo.selrorixSprite.state == State.Loving, 3));
+		EngineHost.Wait(1);
+		Assert.True(love.TimeLeft < love.Duration);
+
+		RunScene.Collect(kgo, second);
+		EngineHost.Step(2);
+		Assert.Same(love, Boost.CurrentBoost);
+		Assert.True(love.TimeLeft > love.Duration - 0.1f);
+		Assert.False(second);
+		Assert.Equal(2, Object.FindObjectsOfType<BoostLove>().Length);
+
+		RunScene.Collect(kgo, dash);
+		EngineHost.Step();
+		Assert.IsType<BoostDash>(Boost.CurrentBoost);
+		Assert.False(love);
+		Assert.Null(Live("BoostLoveSprite(Clone)"));
+		Assert.Equal(State.Running, kgo.selrorixSprite.state);
+
+		kgo.Victory();
+		RunScene.Collect(kgo, late);
+		EngineHost.Step();
+		Assert.IsType<BoostDash>(Boost.CurrentBoost);
+		Assert.Equal(State.Victory, kgo.selrorixSprite.state);
+		Assert.False(late);
+	}
+
+	[Fact]
+	public void TheRunEndsWhenADamagingObjectHitsHerUnguarded()
+	{
+		SelrorixGlobal kgo = RunScene.Build();
+		AKSprite heroine = kgo.selrorixSprite;
+		int ends = 0;
+		SelrorixGlobal.VoidDelegate onEnd = () => ends++;
+		SelrorixGlobal.EventGameEnd += onEnd;
+		try
+		{
+			ABBSprite flower = RunScene.Place<ABBSprite>(300, 0, 0);
+			ABBSprite ghost = RunScene.Place<ABBSprite>(300);
+			ghost.sprite.collidable = false;
+			ABBSprite rock = RunScene.Place<ABBSprite>(300);
+			RunScene.Touch(heroine, flower);
+			RunScene.Touch(heroine, ghost);
+			heroine.SetInvicible(1, true);
+			RunScene.Touch(heroine, rock);
+			EngineHost.Step();
+			Assert.True(heroine.sprite.alpha < 1);
+			Assert.False(heroine.isDead());
+			EngineHost.Wait(1);
+			Assert.Equal(1, heroine.sprite.alpha);
+			RunScene.Touch(heroine, rock);
+			Assert.True(heroine.isDead());
+			Assert.True(kgo.IsGameOver());
+			Assert.Same(rock, kgo.LastHitObstacle);
+			float x = OT.view.position.x;
+			EngineHost.Step();
+			Assert.Equal(x, OT.view.position.x);
+			Assert.Equal(1, ends);
+		}
+		finally
+		{
+			SelrorixGlobal.EventGameEnd -= onEnd;
+		}
+	}
+
+	[Fact]
+	public void TheRunIsWonWhenSheReachesTheFinishLine()
+	{
+		SelrorixGlobal kgo = RunScene.Build();
+		GameObject finish = EngineHost.NewObject("Finish");
+		finish.transform.position = new Vector3(kgo.selrorixSprite.transform.position.x + 1000, 0, 0);
+		finish.AddComponent<Finish>();
+		EngineHost.Activate(finish);
+		Assert.Equal((int)(finish.transform.position.x / 100), kgo.Objectif);
+		EngineHost.Wait(0.9f);
+		Assert.False(kgo.IsGameOver());
+		EngineHost.Wait(0.2f);
+		Assert.True(kgo.victory);
+		Assert.True(kgo.IsGameOver());
+		Assert.Equal(State.Victory, kgo.selrorixSprite.state);
+	}
+}
