@@ -388,4 +388,46 @@ public class RunTests : HostTest
 		Assert.True(kgo.IsGameOver());
 		Assert.Equal(State.Victory, kgo.selrorixSprite.state);
 	}
+
+	[Fact]
+	public void KillsDashKillsEvadesMountKillsAndLoveKillsMoveTheirMissionsAndAchievements()
+	{
+		AchievementsMgr.LoadAchievements();
+		MissionsMgr.GetActiveMissions();
+		Mission[] missions = EngineHost.Find("MissionsMgr").GetComponents<Mission>();
+		foreach (Mission m in missions) m.enabled = true;
+		SelrorixGlobal kgo = RunScene.Build();
+		AKSprite heroine = kgo.selrorixSprite;
+
+		RunScene.Place<ABBSprite>(500).Kill();
+		heroine.state = State.Dashing;
+		RunScene.Touch(heroine, RunScene.Place<ABBSprite>(500));
+		heroine.state = State.Running;
+		ABBSprite evaded = RunScene.Place<ABBSprite>(500);
+		EngineHost.Step();
+		evaded.sprite.onOutOfView(evaded.sprite);
+
+		BoostableObject pickup = RunScene.Pickup("BoostMount");
+		EngineHost.Step();
+		RunScene.Collect(kgo, pickup);
+		EngineHost.Wait(3.1f);
+		RunScene.Touch(Live("Mount(Clone)").transform, heroine);
+		RunScene.Touch(heroine, RunScene.Place<ABBSprite>(500));
+
+		pickup = RunScene.Pickup("BoostLove");
+		EngineHost.Step();
+		RunScene.Collect(kgo, pickup);
+		Assert.True(EngineHost.WaitUntil(() => heroine.state == State.Loving, 3));
+		RunScene.Touch(Live("BoostLoveSprite(Clone)").transform, RunScene.Place<CarnivorPlant>(500), true);
+
+		Dictionary<string, int> progress = missions.ToDictionary(m => m.id, m => m.Progress);
+		Assert.Equal(4, progress["m1"]);
+		Assert.Equal(1, progress["m2"]);
+		Assert.Equal(1, progress["m4"]);
+		Assert.Equal(1, progress["m5"]);
+		Assert.Equal(1, progress["m7"]);
+		Assert.Equal(1, progress["m11"]);
+		Assert.Equal(4, AchievementsMgr.GetAchievementByID("A_kill").GetConditions()[0].Progress);
+		Assert.Equal(1, AchievementsMgr.GetAchievementByID("A_vampire").GetConditions()[0].Progress);
+	}
 }
