@@ -387,6 +387,7 @@ public class RunTests : HostTest
 		Assert.True(kgo.victory);
 		Assert.True(kgo.IsGameOver());
 		Assert.Equal(State.Victory, kgo.selrorixSprite.state);
+		Assert.True(LevelsMgr.activeLevel.Completed);
 	}
 
 	[Fact]
