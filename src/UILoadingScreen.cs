@@ -200,9 +200,12 @@ public class UILoadingScreen : UIWindow
 
     public override void Close()
     {
-        // Sets the closing state and calls OnClosed at once, skipping any closing coroutine.
+        // Sets the closing state and calls OnClosed at once, skipping any closing coroutine, then
+        // hides the screen.
         state = EWindowState.closing;
         OnClosed();
+        state = EWindowState.closed;
+        gameObject.SetActive(false);
     }
     #endregion
 

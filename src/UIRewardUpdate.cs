@@ -36,6 +36,8 @@ public class UIRewardUpdate : UIWindow {
 	
 	protected override void Awake() {
 		base.Awake();
+		// The panel works with its object active; only the UIPanel is off between shows.
+		gameObject.SetActive(true);
 				
 		_instance = this;
 		

@@ -89,4 +89,84 @@ public class ResultPanelsTests : HostTest
 		Assert.True(completed);
 		Assert.Equal(EWindowState.closed, table.state);
 	}
+
+	static T Child<T>(GameObject parent, string name) where T : Component
+	{
+		return EngineHost.NewObject(name, parent).AddComponent<T>();
+	}
+
+	[Fact]
+	public void RewardWidgetShowsTheAmountByExactTypeAndFliesToTheChestAndMissionRowsReuseTheirWidgets()
+	{
+		UIChest.Chest.SetCurrencies(100, 0);
+		UIRewardWidget widget = ((GameObject)Object.Instantiate(Resources.Load("Prefabs/UI/Widget/RewardWidget"))).GetComponent<UIRewardWidget>();
+		widget.Reward = new ConsumableReward("pet_heart", 2);
+		Assert.Equal("2", widget.description.text);
+		widget.Reward = new LevelUnlockReward("1_2");
+		Assert.Equal("2", widget.description.text);
+		widget.Reward = new FlowerReward(1500);
+		Assert.Equal("1.500", widget.description.text);
+		Assert.Equal("icon_flower", widget.icon.spriteName);
+		EngineHost.Wait(0.5f);
+		Assert.Equal(EWindowState.opened, widget.state);
+		widget.Close();
+		EngineHost.Wait(0.4f);
+		Assert.InRange(Vector3.Distance(widget.transform.position, UIChest.Chest.source.position), 0f, 200f);
+		EngineHost.Wait(6f);
+		Assert.False(widget);
+		Assert.Equal("1.600", UIChest.Chest.flowers.text);
+
+		GameObject row = EngineHost.NewObject("MissionRow");
+		UIMissionWidget mission = row.AddComponent<UIMissionWidget>();
+		mission.descr = Child<UILabel>(row, "Descr");
+		mission.valid = Child<UISprite>(row, "Valid");
+		mission.missionWorldIcon = Child<UISprite>(row, "World");
+		mission.missionIcon = Child<UISprite>(row, "Icon");
+		mission.newMission = Child<UISprite>(row, "New");
+		mission.rewardParent = EngineHost.NewObject("Rewards", row).transform;
+		mission.offsetWidget = 40;
+		mission.displayProgress = true;
+		EngineHost.Activate(row);
+		Mission[] missions = MissionsMgr.GetActiveMissions().ToArray();
+		Mission twoRewards = EngineHost.Find("MissionsMgr").GetComponents<Mission>().Last();
+		mission.Mission = missions[0];
+		EngineHost.Step();
+		Assert.Equal("Defeat 10 enemies (0/10)", mission.descr.text);
+		Assert.Equal("mission_patch_w1", mission.missionWorldIcon.spriteName);
+		Assert.False(mission.valid.enabled);
+		UIRewardWidget first = Assert.Single(mission.rewardParent.GetComponentsInChildren<UIRewardWidget>());
+		missions[0].Progress = 10;
+		mission.Mission = missions[0];
+		EngineHost.Step();
+		Assert.True(mission.valid.enabled);
+
+		mission.Mission = twoRewards;
+		EngineHost.Step();
+		UIRewardWidget[] widgets = mission.rewardParent.GetComponentsInChildren<UIRewardWidget>();
+		Assert.Equal(2, widgets.Length);
+		Assert.Same(first, widgets[0]);
+		Assert.Equal(new Vector3(40, 0, 0), widgets[1].transform.localPosition);
+		Assert.Equal("icon_diamond", widgets[1].icon.spriteName);
+		mission.Mission = missions[2];
+		EngineHost.Step();
+		Assert.Same(first, Assert.Single(mission.rewardParent.GetComponentsInChildren<UIRewardWidget>()));
+		Assert.Equal("300", first.description.text);
+	}
+
+	[Fact]
+	public void RewardUpdatePanelShowsEachAnnouncedRewardInTurn()
+	{
+		UIRewardUpdate panel = UIRewardUpdate.RewardUpdate;
+		EngineHost.Step();
+		AchievementsMgr.DisplayReward(new FlowerReward(1000));
+		AchievementsMgr.DisplayReward(new DiamondReward(2));
+		EngineHost.Step();
+		Assert.True(panel.GetComponent<UIPanel>().enabled);
+		Assert.Equal("icon_flower", panel.icon.spriteName);
+		Assert.Equal("1.000 flowers", panel.descr.text);
+		EngineHost.Wait(2.5f);
+		Assert.Equal("2 diamonds", panel.descr.text);
+		EngineHost.Wait(2.5f);
+		Assert.False(panel.GetComponent<UIPanel>().enabled);
+	}
 }

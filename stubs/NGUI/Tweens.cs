@@ -42,6 +42,14 @@ public abstract class UITweener : MonoBehaviour
 	}
 
 	protected abstract void Sample(float factor);
+
+	/// <summary>Shows the tween at factor at once; a finished tween stops there.</summary>
+	public void Sample(float factor, bool isFinished)
+	{
+		mFactor = Mathf.Clamp01(factor);
+		Sample(mFactor);
+		if (isFinished) enabled = false;
+	}
 }
 
 public class TweenPosition : UITweener
