@@ -17,4 +17,16 @@ public class DisplayCustom : MonoBehaviour
 	{
 		customs.Remove(this);
 	}
+
+	/// <summary>
+	/// Shows the custom's frame that goes with the frame its wearer (the animating sprite it sits
+	/// on) shows.
+	/// </summary>
+	public void UpdateFrame()
+	{
+		OTSprite sprite = GetComponent<OTSprite>();
+		OTAnimatingSprite wearer = transform.parent != null ? transform.parent.GetComponent<OTAnimatingSprite>() : null;
+		if (sprite != null && wearer != null)
+			sprite.frameIndex = wearer.frameIndex;
+	}
 }

@@ -125,6 +125,9 @@ public class UIMenuAnimations : MonoBehaviour {
         UIMainMenu.EventPlayAppears += OnPlayAppears;
         UIMainMenu.MainMenu.EventClosed += OnMainMenuClosed;
         UIMainMenu.MainMenu.EventOpened += OnMainMenuOpened;
+        UIWorldMap.Map.EventSelecting += OnWorldSelecting;
+        UIWorldMap.Map.EventSelected += OnWorldSelectedStart;
+        UIWorldMap.Map.EventSelected += OnWorldChanged;
 
         // Unknown or missing world ids fall back to world1, matching MoveWorld.
         string worldID;
@@ -134,6 +137,7 @@ public class UIMenuAnimations : MonoBehaviour {
         else {
             worldID = "w1";
         }
+        LevelsMgr.activeWorld = LevelsMgr.GetWorldById(worldID);
 
         // All backdrops start hidden so only the saved world is visible.
         world1.gameObject.SetActive(false);
@@ -193,6 +197,9 @@ public class UIMenuAnimations : MonoBehaviour {
         UIMainMenu.MainMenu.EventCompleted -= OnMainMenuCompleted;
         UIMainMenu.EventLogoFall -= OnLogoFall;
         UIMainMenu.EventPlayAppears -= OnPlayAppears;
+        UIWorldMap.Map.EventSelecting -= OnWorldSelecting;
+        UIWorldMap.Map.EventSelected -= OnWorldSelectedStart;
+        UIWorldMap.Map.EventSelected -= OnWorldChanged;
     }
     
 	// Update is called once per frame

@@ -19,6 +19,7 @@ public class UIFont : MonoBehaviour
 	public string fontName;
 	public string mAtlasName;
 	public bool registerAtlas = true;
+	public Font dynamicFont;
 
 	void Awake()
 	{

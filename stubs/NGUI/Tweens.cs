@@ -12,6 +12,8 @@ public abstract class UITweener : MonoBehaviour
 
 	public float tweenFactor { get { return mFactor; } }
 
+	public void Play() { Play(true); }
+
 	public void Play(bool forward)
 	{
 		mDirection = forward ? 1f : -1f;

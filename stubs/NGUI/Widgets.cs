@@ -23,6 +23,7 @@ public class UILabel : UIWidget
 {
 	public string text = "";
 	public UIFont font;
+	public Color effectColor = Color.black;
 }
 
 public class UISprite : UIWidget

@@ -38,6 +38,9 @@ public class OTObject : MonoBehaviour
 		if (GetComponent<MeshRenderer>() == null) gameObject.AddComponent<MeshRenderer>();
 		_isReady = true;
 	}
+
+	/// <summary>A tap on the object (sent by the host, as the library's input pass would find it).</summary>
+	void OnClick() { if (onInput != null) onInput(this); }
 }
 
 public class OTSprite : OTObject
