@@ -477,7 +477,7 @@ public class UIResultScreenStory : UIWindow
 
             // When the "ultimate" purchase is owned, the count shown doubles. The same doubling is
             // applied to the granted currency at the end of the sequence.
-            if (ultimate != null && ultimate.Quantity > 0)
+            if (ultimate != null && ultimate.Bought)
             {
                 if (!immediate)
                 {
@@ -631,7 +631,7 @@ public class UIResultScreenStory : UIWindow
         // chest opens.
         collider.enabled = false;
 
-        if (ultimate != null && ultimate.Quantity > 0)
+        if (ultimate != null && ultimate.Bought)
         {
             collectedFlowers *= 2;
         }
