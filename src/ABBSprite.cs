@@ -14,6 +14,8 @@ public class ABBSprite : MonoBehaviour
 	public int _damages = 0;
 	public int _passionGainOnMountHit = 0;
 	public float runningSpeed = 0;
+	public float runningSpeedY = 0;
+	public ObstacleDirection dir = ObstacleDirection.Left;
 	public bool updateSpeed = false;
 
 	/// <summary>
@@ -56,7 +58,8 @@ public class ABBSprite : MonoBehaviour
 
 	protected virtual void Start()
 	{
-		sprite.onCollision = OnCollision;
+		// Added to what a cut-scene may already listen to on the sprite.
+		sprite.onCollision += OnCollision;
 		sprite.onOutOfView = OnExitView;
 	}
 
@@ -130,6 +133,14 @@ public class ABBSprite : MonoBehaviour
 	protected virtual void CheckSettings()
 	{
 		SetRowColFromPosition();
+	}
+
+	/// <summary>
+	/// Places the object on its grid cell, the inverse of SetRowColFromPosition.
+	/// </summary>
+	public void SetPositionFromRowCol()
+	{
+		sprite.position = new Vector2(_col * SelrorixGlobal.KGO.LineH, _row * SelrorixGlobal.KGO.LineH);
 	}
 
 	protected void SetRowColFromPosition()

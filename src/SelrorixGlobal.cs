@@ -36,7 +36,15 @@ public class SelrorixGlobal : MonoBehaviour
 	/// Height in pixels of a line of the level's grid.
 	/// </summary>
 	public float LineH = 64;
+	/// <summary>
+	/// Pixels along x that the level's lines shift by from one line to the next (they are slanted).
+	/// </summary>
+	public float angleOffset = 0;
 	public AKSprite selrorixSprite;
+	/// <summary>
+	/// The level's scenes played during the run, each once the run reaches its distance.
+	/// </summary>
+	public TimedCutscene[] timedCutscenes = new TimedCutscene[0];
 
 	[HideInInspector]
 	public bool victory;
@@ -94,6 +102,7 @@ public class SelrorixGlobal : MonoBehaviour
 		UIFlowers.Flowers.Open();
 		UIMedal.Medal.Open();
 		UIMiniMap.Minimap.Open();
+		UICutScene.Cutscene.Open();
 		if (EventLevelStart != null) EventLevelStart();
 		Flowers = 0;
 	}
@@ -117,6 +126,11 @@ public class SelrorixGlobal : MonoBehaviour
 			MusicMgr.Instance.PlayMusicOnce(worldid + "_intro", true);
 			MusicMgr.Instance.PlayMusicLoopNext(worldid + "_loop", false);
 		}
+	}
+
+	public float GetAngleOffset()
+	{
+		return angleOffset;
 	}
 
 	public bool isGamePause()

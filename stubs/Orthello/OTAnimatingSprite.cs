@@ -47,6 +47,8 @@ public class OTAnimatingSprite : OTSprite
 	public bool playOnStart = true;
 	public bool destroyWhenFinished;
 	public bool flipHorizontal;
+	/// <summary>How many times faster than its frameset's fps the animation plays.</summary>
+	public float speed = 1;
 
 	public ObjectDelegate onAnimationFrame;
 
@@ -94,7 +96,7 @@ public class OTAnimatingSprite : OTSprite
 	{
 		if (playing == null) return;
 		OTAnimationFrameset frameset = playing;
-		time += Time.deltaTime;
+		time += Time.deltaTime * speed;
 		int frame = (int)(time * frameset.fps);
 		if (frame >= frameset.frameCount)
 		{

@@ -142,8 +142,8 @@ namespace UnityEngine
 
 		public static Object Load(string path, Type type)
 		{
-			string file = Path.Combine(EngineHost.ResourcesFolder, path);
 			string leaf = Path.GetFileName(path);
+			string file = Path.Combine(Folder(Path.GetDirectoryName(path)), leaf);
 			if (typeof(Texture).IsAssignableFrom(type)) return new Texture2D(256, 256) { name = leaf };
 			if (type.IsAssignableFrom(typeof(TextAsset)))
 				foreach (string ext in new[] { ".xml", ".txt", ".bytes" })
@@ -156,6 +156,20 @@ namespace UnityEngine
 				return template.GetComponent(type);
 			}
 			return null;
+		}
+
+		/// <summary>The folder of a resource path; like the engine's, its names are matched without regard to case.</summary>
+		private static string Folder(string path)
+		{
+			string folder = EngineHost.ResourcesFolder;
+			foreach (string name in path.Split(new[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				string next = Path.Combine(folder, name);
+				if (!Directory.Exists(next) && Directory.Exists(folder))
+					next = Directory.GetDirectories(folder).FirstOrDefault(d => string.Equals(Path.GetFileName(d), name, StringComparison.OrdinalIgnoreCase)) ?? next;
+				folder = next;
+			}
+			return folder;
 		}
 
 		public static void UnloadUnusedAssets() { }
