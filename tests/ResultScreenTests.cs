@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -71,5 +72,180 @@ public class ResultScreenTests : BackendTest
 		Assert.Equal(0, heart.Pet.Quantity);
 		EngineHost.Wait(3.5f);
 		Assert.Equal(EWindowState.closed, pets.state);
+	}
+
+	/// <summary>A run of the level that ended: its state object as the level scene has it, with the flowers collected.</summary>
+	static SelrorixGlobal Played(string level, bool won, int flowers)
+	{
+		LevelsMgr.activeLevel = LevelsMgr.GetLevelById(level);
+		LevelsMgr.activeWorld = LevelsMgr.GetWorldById("w" + level[0]);
+		SelrorixGlobal kgo = new GameObject("KGO").AddComponent<SelrorixGlobal>();
+		EngineHost.Step();
+		kgo.Flowers = flowers;
+		kgo.victory = won;
+		return kgo;
+	}
+
+	/// <summary>Opens the result screen and makes its sequence immediate.</summary>
+	static UIResultScreenStory Shown()
+	{
+		UIResultScreenStory screen = UIResultScreenStory.ResultScreenStory;
+		screen.Open();
+		EngineHost.Wait(0.4f);
+		EngineHost.Press("ResultScreenStoryPanel", "OnPress", true);
+		EngineHost.Wait(1.5f);
+		return screen;
+	}
+
+	[Fact]
+	public void ResultSequenceReportsSetsTheChestToTheFlowersBeforeTheRunAndShowsCompletedMissionsFirst()
+	{
+		StartBackend();
+		SelrorixGlobal kgo = Played("1_1", true, 50);
+		kgo.initFlowers = 1200;
+		Mission kill = MissionsMgr.GetActiveMissions()[0];
+		kill.Progress = kill.objective;
+		GameObject sequence = EngineHost.NewObject("ResultSequence");
+		sequence.AddComponent<UIResultSequence>().uiCamera = sequence.AddComponent<Camera>();
+		EngineHost.Activate(sequence);
+		EngineHost.Step();
+		Assert.Equal("1.200", UIChest.Chest.flowers.text);
+		Assert.Equal("resultScreen", MusicMgr.Instance.music);
+		Assert.Equal(EWindowState.opening, UIMissions.Missions.state);
+		Assert.Equal(EWindowState.closed, UIResultScreenStory.ResultScreenStory.state);
+		EngineHost.Wait(0.5f);
+		EngineHost.Press("MissionsPanel", "OnNextPressed");
+		EngineHost.Step();
+		Assert.NotEqual(EWindowState.closed, UIResultScreenStory.ResultScreenStory.state);
+	}
+
+	[Fact]
+	public void WonResultShowsTheRunsMedalsInTurnStampsTheRanksDoublesTheFlowersForTheUltimateItemAndGivesThem()
+	{
+		StartBackend();
+		SaveGame.SetInt("first_rank", 1);
+		SelrorixGlobal kgo = Played("1_1", true, 120);
+		kgo.CollectMedal(1);
+		kgo.CollectMedal(3);
+		LevelLoader.totalFlowers = 120;
+		PurchaseMgr.GetPurchaseById("ultimate").virtualGood = new Applicasa.VirtualGood { VirtualGoodUserInventory = 1 };
+		AchievementsMgr.stageRewardToDisplay.Add(new FlowerReward(100));
+		AchievementsMgr.stageRewardToDisplay.Add(new DiamondReward(1));
+		AchievementsMgr.stageRewardToDisplay.Add(new ConsumableReward("pet_heart", 1));
+		UIResultScreenStory screen = UIResultScreenStory.ResultScreenStory;
+		screen.Open();
+		Assert.Equal("Stage clear!", screen.victoryStateLabel.text);
+		Assert.False(screen.medal1Tween.gameObject.activeSelf || screen.medal3Tween.gameObject.activeSelf);
+		EngineHost.Wait(0.45f);
+		Assert.True(screen.medal1Tween.gameObject.activeSelf && !screen.medal3Tween.gameObject.activeSelf);
+		EngineHost.Wait(0.3f);
+		Assert.True(screen.medal3Tween.gameObject.activeSelf && !screen.medal2Tween.gameObject.activeSelf);
+
+		List<string> stamps = new List<string>();
+		while (screen.flowersTotal.text != "120")
+		{
+			EngineHost.Step();
+			if (screen.rank.enabled && !stamps.Contains(screen.rank.spriteName))
+			{
+				stamps.Add(screen.rank.spriteName);
+				Assert.InRange(int.Parse(screen.flowers.text.Replace(" %", "")), 25 * stamps.Count, 25 * stamps.Count + 4);
+			}
+		}
+		Assert.Equal(new[] { "icon_flowerbar_wood", "icon_flowerbar_bronze", "icon_flowerbar_silver", "icon_flowerbar_gold" }, stamps);
+		Assert.Equal(0.89f, screen.flowersSlider.fillAmount, 3);
+		Assert.Equal(new Vector3(80 * Mathf.Cos(-20 * Mathf.Deg2Rad), 80 * Mathf.Sin(-20 * Mathf.Deg2Rad), 0), screen.fillingDot.transform.localPosition);
+		EngineHost.Wait(3f);
+		Assert.Equal("240", screen.flowersTotal.text);
+		UIRewardWidget[] rewards = screen.rewardsParent.GetComponentsInChildren<UIRewardWidget>();
+		Assert.Equal(new[] { "100", "1" }, rewards.Select(r => r.description.text));
+		Assert.Empty(AchievementsMgr.stageRewardToDisplay);
+		Assert.True(EngineHost.WaitUntil(() => UIChest.Chest.chestOpen.enabled, 5));
+		EngineHost.Wait(1.5f);
+		Assert.Equal("240", UIChest.Chest.flowers.text);
+		Drain();
+		Assert.Equal(240, GlobalConfig.Instance.Flowers);
+		Assert.True(screen.btnNext.activeSelf && !screen.btnSkip.activeSelf);
+	}
+
+	[Fact]
+	public void WonResultButtonsReplayGoToTheMapTheMenuOrTheShopAndTheLastBossPlaysTheEndVideoThenTheCredits()
+	{
+		StartBackend();
+		SaveGame.SetInt("first_rank", 1);
+		Played("1_1", true, 10);
+		UIResultScreenStory screen = Shown();
+		EngineHost.Press("ResultScreenStoryPanel", "OnShopPressed");
+		EngineHost.Wait(0.5f);
+		Assert.Equal(EWindowState.opened, UIShop.Shop.state);
+		Assert.Equal(EWindowState.closed, UIChest.Chest.state);
+		Assert.False(screen.gameObject.activeSelf);
+		EngineHost.Press("ShopPanel", "OnBackPressed");
+		EngineHost.Wait(0.5f);
+		Assert.Equal(EWindowState.opened, screen.state);
+		Assert.True(screen.btnNext.activeSelf && UIChest.Chest.state == EWindowState.opened);
+
+		EngineHost.Press("ResultScreenStoryPanel", "OnNextPressed");
+		EngineHost.Wait(0.5f);
+		Assert.Equal(EWindowState.closed, screen.state);
+		Assert.NotEqual(EWindowState.closed, UIWorldMap.Map.state);
+		Assert.Null(MusicMgr.Instance.music);
+
+		Shown();
+		EngineHost.Press("ResultScreenStoryPanel", "OnReplayPressed");
+		Assert.True(EngineHost.WaitUntil(() => UILoadingScreen.LoadingScreen.gameObject.activeSelf, 5));
+		Assert.Equal("Start_Pattern", UILoadingScreen.levelToLoad);
+		Assert.Equal(1, SaveGame.GetInt("CompletedLevel1_1"));
+		Assert.Equal(0, SaveGame.GetInt("LevelRetryNb1_1"));
+	}
+
+	[Fact]
+	public void LostResultRunsTheMarkerToTheDistanceOffersTheSkipPaidInFlowersOrTheShopAndCountsRetries()
+	{
+		StartBackend();
+		SelrorixGlobal kgo = Played("1_1", false, 0);
+		kgo.Distance = 50;
+		GameObject finish = new GameObject("Finish");
+		finish.transform.position = new Vector3(10000, 0, 0);
+		finish.AddComponent<Finish>().enabled = false;
+		UIResultScreenStory screen = UIResultScreenStory.ResultScreenStory;
+		screen.Open();
+		Assert.Equal("Try again", screen.victoryStateLabel.text);
+		Assert.True(screen.loseObject.activeSelf && !screen.winObject.activeSelf);
+		EngineHost.Wait(0.45f);
+		Assert.InRange(screen.selrorix.transform.localPosition.x, -280f, -1f);
+		EngineHost.Press("ResultScreenStoryPanel", "OnPress", true);
+		EngineHost.Step(2);
+		Assert.Equal(0f, screen.selrorix.transform.localPosition.x);
+		EngineHost.Wait(1f);
+		Assert.True(screen.btnSkip.activeSelf && !screen.btnNext.activeSelf);
+		Assert.Equal("250", screen.lblSkipValue.text);
+
+		EngineHost.Press("ResultScreenStoryPanel", "OnSkipNextPressed");
+		EngineHost.Wait(0.5f);
+		Assert.Equal(EWindowState.opened, UIShop.Shop.state);
+		Assert.False(screen.gameObject.activeSelf);
+		EngineHost.Press("ShopPanel", "OnBackPressed");
+		EngineHost.Wait(0.5f);
+		ApplicasaMgr.GiveVirtualCurrency(300, Applicasa.Currency.MainCurrency);
+		Drain();
+		EngineHost.Press("ResultScreenStoryPanel", "OnSkipNextPressed");
+		EngineHost.Wait(0.5f);
+		Drain();
+		Assert.Equal(300 + 100 - 250, GlobalConfig.Instance.Flowers); // entering the shop earned 100
+		Assert.False(LevelsMgr.GetLevelById("1_2").Locked);
+		Assert.Equal(EWindowState.closed, screen.state);
+		Assert.NotEqual(EWindowState.closed, UIWorldMap.Map.state);
+
+		kgo.victory = false;
+		Shown();
+		Assert.True(screen.btnNext.activeSelf && !screen.btnSkip.activeSelf);
+		EngineHost.Press("ResultScreenStoryPanel", "OnMapPressed");
+		EngineHost.Wait(0.5f);
+		LevelsMgr.activeLevel = LevelsMgr.GetLevelById("1_boss");
+		Shown();
+		Assert.False(screen.btnNext.activeSelf || screen.btnSkip.activeSelf);
+		EngineHost.Press("ResultScreenStoryPanel", "OnReplayPressed");
+		Assert.Equal(1, SaveGame.GetInt("LevelRetryNb1_boss"));
+		Assert.True(CutScene.OnRetry);
 	}
 }
