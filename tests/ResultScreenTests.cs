@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -11,12 +12,22 @@ public class ResultScreenTests : BackendTest
 		view.gameObject.SendMessage("OnPress", false);
 	}
 
+	/// <summary>The run's state object with the view's camera, as a level scene holds them; it starts on the next frame.</summary>
+	static SelrorixGlobal Kgo()
+	{
+		GameObject view = EngineHost.NewObject("Main Camera");
+		view.AddComponent<Camera>();
+		view.AddComponent<OTView>();
+		EngineHost.Activate(view);
+		return new GameObject("KGO").AddComponent<SelrorixGlobal>();
+	}
+
 	[Fact]
 	public void PetsAtARunStartAreTakenFromStockBoughtOrWaitForThePurchaseShopAndTheFreeOneIsTakenForFree()
 	{
 		StartBackend();
 		LevelsMgr.GetLevelById("1_5").Completed = true;
-		SelrorixGlobal.KGO = new GameObject("KGO").AddComponent<SelrorixGlobal>();
+		Kgo();
 		UIPets pets = UIPets.Pets;
 		pets.openDuration = 1;
 		pets.Open(null);
@@ -79,7 +90,7 @@ public class ResultScreenTests : BackendTest
 	{
 		LevelsMgr.activeLevel = LevelsMgr.GetLevelById(level);
 		LevelsMgr.activeWorld = LevelsMgr.GetWorldById("w" + level[0]);
-		SelrorixGlobal kgo = new GameObject("KGO").AddComponent<SelrorixGlobal>();
+		SelrorixGlobal kgo = Kgo();
 		EngineHost.Step();
 		kgo.Flowers = flowers;
 		kgo.victory = won;
@@ -247,5 +258,67 @@ public class ResultScreenTests : BackendTest
 		EngineHost.Press("ResultScreenStoryPanel", "OnReplayPressed");
 		Assert.Equal(1, SaveGame.GetInt("LevelRetryNb1_boss"));
 		Assert.True(CutScene.OnRetry);
+	}
+
+	[Fact]
+	public void LoadingScreenStartsTheBackendAndTheSaveLoadsTheSceneWaitsForItsSpritesThenClosesAndReleasesItsBackground()
+	{
+		typeof(SaveGame).GetField("loaded", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		LevelsMgr.activeWorld = null;
+		int completed = 0;
+		UILoadingScreen.voidDelegate onCompleted = () => completed++;
+		UILoadingScreen.EventLoadingComplete += onCompleted;
+		UILoadingScreen.levelToLoad = Scenes.Menu;
+		UILoadingScreen screen = UILoadingScreen.LoadingScreen;
+		screen.Open();
+		EngineHost.Step(2);
+		Assert.NotNull(screen.background.mainTexture);
+		Assert.Same(SpriteSheetMgr.GetTexture("w0"), screen.background.mainTexture);
+		Assert.True(EngineHost.WaitUntil(() => EngineHost.LoadedScenes.Contains(Scenes.Menu), 30));
+		Assert.True(ApplicasaMgr.Initialized && User.UserIsRegistered && SaveGame.Loaded);
+		Assert.True(Logged("TapJoy - Init") && Logged("Chartboost - Init"));
+		OTSprite sky = EngineHost.Find("Sky").GetComponent<OTSprite>();
+		sky._isReady = false;
+		EngineHost.Wait(1f);
+		Assert.True(screen.gameObject.activeSelf);
+		Assert.Equal(0, completed);
+		sky._isReady = true;
+		EngineHost.Wait(0.5f);
+		UILoadingScreen.EventLoadingComplete -= onCompleted;
+		Assert.Equal(1, completed);
+		Assert.False(screen.gameObject.activeSelf);
+		Assert.Null(SpriteSheetMgr.GetTexture("w0"));
+	}
+
+	[Fact]
+	public void LoadingARunOpensTheStartStageFirstWaitsForTheStartSceneAndLetsTheStartStageCloseIt()
+	{
+		GameObject run = null;
+		EngineHost.RegisterScene("Start_Pattern", () =>
+		{
+			Kgo().gameObject.SetActive(false);
+			run = SelrorixGlobal.KGO.gameObject;
+		});
+		LevelsMgr.activeWorld = LevelsMgr.GetWorldById("w2");
+		LevelsMgr.activeLevel = LevelsMgr.GetLevelById("2_3");
+		UILoadingScreen.levelToLoad = "Start_Pattern";
+		UILoadingScreen screen = UILoadingScreen.LoadingScreen;
+		screen.Open();
+		EngineHost.Step(2);
+		Assert.Same(SpriteSheetMgr.GetTexture("w2"), screen.background.mainTexture);
+		Assert.True(EngineHost.WaitUntil(() => UIStartStage.StartStage.state == EWindowState.opening, 30));
+		Assert.Equal("Level 3", UIStartStage.StartStage.title.text);
+		Assert.DoesNotContain("Start_Pattern", EngineHost.LoadedScenes);
+		EngineHost.Wait(0.5f);
+		Assert.Contains("Start_Pattern", EngineHost.LoadedScenes);
+		EngineHost.Wait(1f);
+		Assert.Equal(EWindowState.opened, UIStartStage.StartStage.state);
+		run.SetActive(true);
+		EngineHost.Wait(0.5f);
+		Assert.True(UICutScene.Cutscene.isCutsceneReady);
+		Assert.True(screen.gameObject.activeSelf);
+		EngineHost.Wait(1.5f);
+		Assert.Equal(EWindowState.closed, UIStartStage.StartStage.state);
+		Assert.False(screen.gameObject.activeSelf);
 	}
 }

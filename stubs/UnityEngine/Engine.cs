@@ -53,6 +53,12 @@ namespace UnityEngine
 		internal static void Call(Component c, string message)
 		{
 			if (c.destroyed || !(c is MonoBehaviour)) return;
+			// As in the engine, OnDisable only follows an OnEnable (not when Awake hides its own object).
+			if (message == "OnEnable" || message == "OnDisable")
+			{
+				if (c.enableSent == (message == "OnEnable")) return;
+				c.enableSent = message == "OnEnable";
+			}
 			MethodInfo m = FindMethod(c.GetType(), message, 0);
 			if (m == null) return;
 			object result;

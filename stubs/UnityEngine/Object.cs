@@ -120,6 +120,7 @@ namespace UnityEngine
 		public void SendMessage(string method, object value, SendMessageOptions options) { m_gameObject.SendMessage(method, value, options); }
 
 		internal bool awoken;
+		internal bool enableSent;
 
 		internal bool IsAwake() { return awoken; }
 
