@@ -268,21 +268,22 @@ public class ResultScreenTests : BackendTest
 		int completed = 0;
 		UILoadingScreen.voidDelegate onCompleted = () => completed++;
 		UILoadingScreen.EventLoadingComplete += onCompleted;
-		UILoadingScreen.levelToLoad = Scenes.Menu;
+		OTSprite sprite = null;
+		EngineHost.RegisterScene("Level", () => sprite = EngineHost.Activate(EngineHost.NewObject("Sprite")).AddComponent<OTSprite>());
+		UILoadingScreen.levelToLoad = "Level";
 		UILoadingScreen screen = UILoadingScreen.LoadingScreen;
 		screen.Open();
 		EngineHost.Step(2);
 		Assert.NotNull(screen.background.mainTexture);
 		Assert.Same(SpriteSheetMgr.GetTexture("w0"), screen.background.mainTexture);
-		Assert.True(EngineHost.WaitUntil(() => EngineHost.LoadedScenes.Contains(Scenes.Menu), 30));
+		Assert.True(EngineHost.WaitUntil(() => EngineHost.LoadedScenes.Contains("Level"), 30));
 		Assert.True(ApplicasaMgr.Initialized && User.UserIsRegistered && SaveGame.Loaded);
 		Assert.True(Logged("TapJoy - Init") && Logged("Chartboost - Init"));
-		OTSprite sky = EngineHost.Find("Sky").GetComponent<OTSprite>();
-		sky._isReady = false;
+		sprite._isReady = false;
 		EngineHost.Wait(1f);
 		Assert.True(screen.gameObject.activeSelf);
 		Assert.Equal(0, completed);
-		sky._isReady = true;
+		sprite._isReady = true;
 		EngineHost.Wait(0.5f);
 		UILoadingScreen.EventLoadingComplete -= onCompleted;
 		Assert.Equal(1, completed);
@@ -320,5 +321,31 @@ public class ResultScreenTests : BackendTest
 		EngineHost.Wait(1.5f);
 		Assert.Equal(EWindowState.closed, UIStartStage.StartStage.state);
 		Assert.False(screen.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void MenuLeavesForTheMainMenuAndAnyButtonAfterTheLastBossPlaysTheEndVideoThenTheCredits()
+	{
+		StartBackend();
+		SaveGame.SetInt("first_rank", 1);
+		Played("1_1", false, 0);
+		UIMenuAnimations.activeWindow = "credits";
+		Shown();
+		EngineHost.Press("ResultScreenStoryPanel", "OnMenuPressed");
+		Assert.True(EngineHost.WaitUntil(() => UILoadingScreen.LoadingScreen.gameObject.activeSelf, 5));
+		Assert.Equal("Menu", UILoadingScreen.levelToLoad);
+		Assert.Equal("mainmenu", UIMenuAnimations.activeWindow);
+		Assert.True(EngineHost.WaitUntil(() => UIMainMenu.MainMenu.state == EWindowState.opened, 30));
+		UIMainMenu.MainMenu.Close();
+		Assert.True(EngineHost.WaitUntil(() => UIMainMenu.MainMenu.state == EWindowState.closed, 30));
+
+		UILoadingScreen.levelToLoad = null;
+		Played("4_boss", true, 0);
+		Shown();
+		EngineHost.Press("ResultScreenStoryPanel", "OnReplayPressed");
+		Assert.Null(UILoadingScreen.levelToLoad);
+		Assert.True(EngineHost.WaitUntil(() => UICredits.Credits.state == EWindowState.opened, 30));
+		Assert.True(Logged("ELRENORVideo.Play End.mp4"));
+		Assert.Equal("Menu", UILoadingScreen.levelToLoad);
 	}
 }
