@@ -1,0 +1,419 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class CutSceneTests : HostTest
+{
+	static GameObject[] Live(string name)
+	{
+		return EngineHost.Objects.Where(g => g && g.activeInHierarchy && g.name == name + "(Clone)").ToArray();
+	}
+
+	[Fact]
+	public void IntroScrollsTheViewAndTheHeroineAlongTheirCurves()
+	{
+		CutSceneIntro intro = CutSceneLevel.Build<CutSceneIntro>(s =>
+		{
+			s.scrollingCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 0.9f), new Keyframe(1, 1));
+			s.selrorixStart = new Vector2(-100, 0);
+		});
+		Assert.True(CutSceneLevel.Kgo.isGamePause());
+		Assert.Equal("w1_intro", MusicMgr.Instance.music);
+		EngineHost.Wait(0.4f);
+		float t = (intro.selrorixSprite.position.x + 100) / 400;
+		Assert.InRange(t, 0.3f, 0.5f);
+		Assert.Equal(400 * intro.scrollingCurve.Evaluate(t), intro.view.position.x, 2);
+
+		Assert.True(CutSceneLevel.PlayToEnd());
+		Assert.True(CutSceneLevel.AtEnd(intro));
+		Assert.True(intro.selrorix.enabled);
+	}
+
+	[Fact]
+	public void SpiderBossHowlsWithTheCameraShakingAndThrowsThreeCocoons()
+	{
+		CutSceneBossSpider spider = CutSceneLevel.Build<CutSceneBossSpider>(s =>
+		{
+			s.selrorixStand = new Vector2(100, 0);
+			s.movingInDuration = 0.3f;
+			s.anxiousAnimationName = "parano1";
+			s.panickAnimationName = "panick";
+			s.shakecamHowlingDuration = 0.5f;
+			s.durationAfterAnxious = 0.2f;
+			s.durationBeforeCocoon1 = 0.1f;
+			s.durationBeforeCocoon2 = 0.2f;
+			s.durationBeforeCocoon3 = 0.3f;
+			s.shakecamFirstCocoonLaunchDuration = 0.6f;
+			s.durationBeforeRakooWhileFirstCocoonLaunch = 0.3f;
+			s.durationAfterCocoons = 0.3f;
+			s.cocoon1BeginRow = 1; s.cocoon1BeginCol = -4;
+			s.cocoon2BeginRow = 0; s.cocoon2BeginCol = -5;
+			s.cocoon3BeginRow = -1; s.cocoon3BeginCol = -6;
+		});
+		EngineHost.Wait(0.5f);
+		Assert.Equal(spider.selrorixStand, spider.selrorixSprite.position);
+		Assert.Equal("parano1", spider.selrorixSprite.animationFrameset);
+		Assert.NotEqual(Vector2.zero, spider.view.position);
+
+		EngineHost.Wait(0.5f);
+		Cocoon[] cocoons = Object.FindObjectsOfType<Cocoon>();
+		Assert.Equal(3, cocoons.Length);
+		Assert.Contains(cocoons, c => c.sprite.position == new Vector2(-256, 64));
+		float[] x = cocoons.Select(c => c.sprite.position.x).ToArray();
+		EngineHost.Wait(0.4f);
+		Assert.True(cocoons.Select(c => c.sprite.position.x).Zip(x, (now, before) => now > before).All(b => b));
+
+		Assert.True(CutSceneLevel.PlayToEnd());
+		Assert.Empty(Object.FindObjectsOfType<Cocoon>());
+		Assert.Equal("panick", AKSprite.runFrameset);
+		Assert.True(CutSceneLevel.AtEnd(spider));
+	}
+
+	[Fact]
+	public void CaterpillarsCrawlWithTheirBodiesUntilOneHitsARock()
+	{
+		CutSceneCaterpillar scene = CutSceneLevel.Build<CutSceneCaterpillar>(s =>
+		{
+			s.selrorixStand = new Vector2(100, 0);
+			s.movingInDuration = 0.2f;
+			s.rockRange1Row = 0; s.rockRange1Col = 4; s.rockRange1Count = 2;
+			s.rockRange2Row = 1; s.rockRange2Col = 4; s.rockRange2Count = 1;
+			s.caterpillar1BeginRow = 0; s.caterpillar1BeginCol = 12; s.caterpillar1PartCount = 3; s.caterpillar1Speed = -5;
+			s.caterpillar2BeginRow = 1; s.caterpillar2BeginCol = 0; s.caterpillar2PartCount = 2; s.caterpillar2Speed = 5;
+			s.rakooSurprisedAnimationName = "lookup";
+			s.durationAfterRakooSuprised = 0.2f;
+		});
+		EngineHost.Wait(1);
+		Caterpillar head = Object.FindObjectsOfType<Caterpillar>().Single(c => c.bodyPartOffset > 0);
+		Assert.InRange(head.sprite.position.x, 0, 767);
+		CaterpillarBody[] body = Object.FindObjectsOfType<CaterpillarBody>();
+		Assert.Equal(5, body.Length);
+		Assert.Contains(body, b => b.head == head && b.sprite.position == head.sprite.position + new Vector2(60, 0));
+		Assert.Equal("confiant_menu", scene.selrorixSprite.animationFrameset);
+
+		RunScene.Touch(head, Live("LD_RockValentine")[0].GetComponent<ABBSprite>());
+		EngineHost.Step(2);
+		Assert.Equal("lookup", scene.selrorixSprite.animationFrameset);
+		Assert.True(CutSceneLevel.PlayToEnd());
+		Assert.Empty(Object.FindObjectsOfType<Caterpillar>());
+		Assert.Empty(Object.FindObjectsOfType<CaterpillarBody>());
+		Assert.Equal(3, Live("LD_RockValentine").Length);
+		Assert.True(CutSceneLevel.AtEnd(scene));
+	}
+
+	[Fact]
+	public void CuttleFishDropsInkAsItDriftsAndTheHeroineJumpsAside()
+	{
+		CutSceneCuttleFish scene = CutSceneLevel.Build<CutSceneCuttleFish>(s =>
+		{
+			s.selrorixStand = new Vector2(100, 0);
+			s.selrorixStandAfterJump = new Vector2(100, 64);
+			s.movingInDuration = 0.2f;
+			s.jumpDuration = 0.3f;
+			s.cuttleFishBeginPosition = new Vector2(600, 0);
+			s.cuttleFishMiddlePosition = new Vector2(200, 0);
+			s.cuttleFishEndPosition = new Vector2(200, 400);
+			s.durationCuttleFishMove = 1;
+			s.durationCuttleFishLeave = 0.5f;
+			s.durationBetweenTwoInkDrop = 0.25f;
+			s.durationBeforeRakooSmell = 0.5f;
+			s.durationBeforeRakooJump = 0.2f;
+			s.durationAfterRakooJump = 0.5f;
+			s.rakooSmellAnimationName = "lookaround";
+			s.rakooJumpAnimationName = "jumpback";
+			s.cuttleFishOutAnimationName = "cuttlefish_out";
+		});
+		EngineHost.Wait(2.6f);
+		GameObject[] ink = Live("LD_InkSmall");
+		Assert.Equal(3, ink.Length);
+		Assert.All(ink, i => Assert.InRange(i.transform.position.x, 200, 600));
+		Assert.Equal(2, ink[0].transform.position.z);
+
+		Assert.True(CutSceneLevel.PlayToEnd());
+		Assert.Empty(Live("LD_CuttleFish_FromRight"));
+		Assert.Empty(Live("FX_CuttleFish_Ink"));
+		Assert.True(CutSceneLevel.AtEnd(scene));
+	}
+
+	[Fact]
+	public void DodosRunAtEachOtherAndAreKilledWhenTheyCollide()
+	{
+		CutSceneDodo scene = CutSceneLevel.Build<CutSceneDodo>(s =>
+		{
+			s.selrorixStand = new Vector2(100, 0);
+			s.movingInDuration = 0.3f;
+			s.dodoFromUpBeginRow = 4; s.dodoFromUpBeginCol = 6;
+			s.dodoFromDownBeginRow = -4; s.dodoFromDownBeginCol = 6;
+			s.durationBeforeRakooEntry = 0.2f;
+			s.durationAfterDodoHit = 0.2f;
+			s.rakooSurprisedAnimationName = "lookup";
+			s.durationAfterRakooSuprised = 0.2f;
+		});
+		List<ABBSprite> killed = new List<ABBSprite>();
+		SelrorixGlobal.ABBSpriteDelegate onKill = killed.Add;
+		SelrorixGlobal.EventEnnemyKilled += onKill;
+		try
+		{
+			EngineHost.Wait(1);
+			Dodo up = Object.FindObjectsOfType<Dodo>().Single(d => d.runningSpeedY < 0);
+			Dodo down = Object.FindObjectsOfType<Dodo>().Single(d => d.runningSpeedY > 0);
+			Assert.InRange(up.sprite.position.y, 1, 255);
+			Assert.InRange(down.sprite.position.y, -255, -1);
+			Assert.Equal(scene.selrorixStand, scene.selrorixSprite.position);
+
+			RunScene.Touch(down, up);
+			Assert.Equal(new ABBSprite[] { up, down }, killed);
+			EngineHost.Step();
+			Assert.False(up);
+			Assert.False(down);
+			Assert.True(CutSceneLevel.PlayToEnd());
+			Assert.True(CutSceneLevel.AtEnd(scene));
+		}
+		finally
+		{
+			SelrorixGlobal.EventEnnemyKilled -= onKill;
+		}
+	}
+
+	[Fact]
+	public void MountHowlsChargesThroughTheRockAndTheHeroineRidesOff()
+	{
+		CutSceneMount scene = CutSceneLevel.Build<CutSceneMount>(s =>
+		{
+			s.selrorixStand = new Vector2(100, 0);
+			s.movingInDuration = 0.3f;
+			s.durationBeforeMountHowl = 0;
+			s.durationAfterMountHowl = 0;
+			s.shakecamHowlingIntensity = 5;
+			s.shakecamHolwingDuration = 0.4f;
+			s.shakeIntensity = 5;
+			s.rockRow = 0; s.rockCol = 5;
+			s.mountBeginPosition = new Vector2(700, 0);
+			s.rakooWhileMountHowlingAnimationName = "parano1";
+			s.rakooWhileMountRuningAnimationName = "mount_cut";
+			s.durationBeforeRakooSuprised = 1;
+		});
+		EngineHost.Wait(0.5f);
+		Assert.Equal("boostCutsceneMount", MusicMgr.Instance.music);
+		Mount mount = Object.FindObjectOfType<Mount>();
+		ABBSprite rock = Live("LD_Rock")[0].GetComponent<ABBSprite>();
+		Assert.Equal(new Vector2(320, 0), rock.sprite.position);
+
+		EngineHost.Wait(1);
+		Assert.InRange(mount.sprite.position.x, 0, 699);
+		Assert.Equal("mount_cut", scene.selrorixSprite.animationFrameset);
+		RunScene.Touch(mount, rock);
+		EngineHost.Step();
+		Assert.False(rock);
+
+		Assert.True(CutSceneLevel.PlayToEnd());
+		Assert.Null(mount.GetComponent<OTAnimatingSprite>());
+		Assert.Equal("w1_loop", MusicMgr.Instance.music);
+		Assert.True(CutSceneLevel.AtEnd(scene));
+	}
+
+	[Fact]
+	public void ParrotCarriesItsBombToTheDropPointAndDropsIt()
+	{
+		CutSceneParrot scene = CutSceneLevel.Build<CutSceneParrot>(s =>
+		{
+			s.selrorixStand = new Vector2(100, 0);
+			s.movingInDuration = 0.3f;
+			s.parrot1BeginPosition = new Vector2(700, 200);
+			s.parrot1BombPosition = new Vector2(300, 100);
+			s.parrotMovingInDuration = 0.6f;
+			s.parrotWaitBeforeBombDropDuration = 0.3f;
+		});
+		EngineHost.Wait(0.6f);
+		OTAnimatingSprite bomb = Live("LD_FallingBomb_1")[0].GetComponent<OTAnimatingSprite>();
+		Assert.Equal(Live("FX_Parrot")[0].GetComponent<OTSprite>().position, bomb.position);
+		Assert.Equal(bomb.position, Live("FX_ParrotTarget")[0].GetComponent<OTSprite>().position);
+		Assert.Equal("bomb_fly", bomb.animationFrameset);
+
+		EngineHost.Wait(0.7f);
+		Assert.Empty(Live("FX_ParrotTarget"));
+		Assert.Equal("bomb_drop", bomb.animationFrameset);
+		Assert.True((bomb.position - scene.parrot1BombPosition).magnitude < 25);
+		Assert.True(CutSceneLevel.PlayToEnd());
+		Assert.Equal("bomb_hit", bomb.animationFrameset);
+		Assert.Empty(Live("FX_Parrot"));
+		Assert.True(CutSceneLevel.AtEnd(scene));
+	}
+
+	[Fact]
+	public void SelrorixketteSeducesTheHeroineThenTheViewScrollsOn()
+	{
+		CutSceneSelrorixkette scene = CutSceneLevel.Build<CutSceneSelrorixkette>(s =>
+		{
+			s.selrorixStand = new Vector2(100, 0);
+			s.movingInDuration = 0.3f;
+		});
+		Assert.True(SpriteSheetMgr.IsSpriteSheetLoaded("cutscene_kirookette"));
+		OTAnimatingSprite tail = Live("tail")[0].GetComponent<OTAnimatingSprite>();
+		Assert.False(tail.visible);
+		Assert.Equal(320 * Camera.main.aspect, tail.position.x);
+		EngineHost.Wait(0.5f);
+		Assert.True(tail.visible);
+		Assert.Equal("seduced", scene.selrorixSprite.animationFrameset);
+		Assert.Equal("seduced_tail", tail.animationFrameset);
+
+		Assert.True(CutSceneLevel.PlayToEnd());
+		Assert.False(tail);
+		Assert.True(CutSceneLevel.AtEnd(scene));
+		Assert.True(scene.selrorix.GetShadow().gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void TeasingBossShadowSweepsPastWhileTheCameraShakes()
+	{
+		CutSceneTeasingBoss scene = CutSceneLevel.Build<CutSceneTeasingBoss>(TeasingBoss);
+		EngineHost.Wait(1.5f);
+		OTSprite shadow = Live("Dragon_Shadow")[0].GetComponent<OTSprite>();
+		Assert.Equal(0.5f, shadow.alpha);
+		Assert.InRange(shadow.position.x, -799, 799);
+		Assert.NotEqual(Vector2.zero, scene.view.position);
+		Assert.Equal("parano1", scene.selrorixSprite.animationFrameset);
+
+		Assert.True(CutSceneLevel.PlayToEnd());
+		Assert.False(shadow);
+		Assert.True(CutSceneLevel.AtEnd(scene));
+	}
+
+	static void TeasingBoss(CutSceneTeasingBoss s)
+	{
+		s.selrorixStand = new Vector2(100, 0);
+		s.movingInDuration = 0.3f;
+		s.dragonShadowBegin = new Vector2(-800, 300);
+		s.dragonShadowEnd = new Vector2(800, 300);
+		s.dragonShadowDuration = 2;
+		s.dragonShadowOpacity = 0.5f;
+		s.shakeIntensityDragonFlying = 8;
+		s.durationAfterAnxious = 1;
+		s.anxiousAnimationName = "parano1";
+		s.paranoAnimationName = "parano3";
+	}
+
+	[Fact]
+	public void CutSceneScreenPlaysTheLevelsStartSceneAndAPressSkipsIt()
+	{
+		CutSceneTeasingBoss scene = CutSceneLevel.Build<CutSceneTeasingBoss>(TeasingBoss);
+		UICutScene screen = UICutScene.Cutscene;
+		EngineHost.Step();
+		Assert.Equal(EWindowState.opened, screen.state);
+		Assert.True(screen.isCutsceneReady);
+		Assert.True(screen.skip.activeSelf);
+		Assert.True(CutSceneLevel.Kgo.isGamePause());
+		Assert.False(scene.selrorix.enabled);
+
+		EngineHost.Press("CutScenePanel", "OnSkipPressed");
+		EngineHost.Step();
+		Assert.True(scene.immediate);
+		Assert.False(screen.skip.activeSelf);
+		Assert.Equal(scene.selrorixStand, scene.selrorixSprite.position);
+		Assert.True(CutSceneLevel.PlayToEnd(1.5f));
+		Assert.True(CutSceneLevel.AtEnd(scene));
+		Assert.True(scene.selrorix.enabled);
+
+		// The run goes on from there.
+		EngineHost.Step();
+		Assert.Equal(EWindowState.closed, screen.state);
+		Assert.True(scene.view.position.x > scene.viewEnd.x);
+	}
+
+	static BirdBehaviour Bird()
+	{
+		GameObject go = EngineHost.NewObject("Bird");
+		go.AddComponent<OTAnimatingSprite>()._animationName = "Bird_ani";
+		go.AddComponent<BoxCollider>();
+		BirdBehaviour bird = go.AddComponent<BirdBehaviour>();
+		EngineHost.Activate(go);
+		return bird;
+	}
+
+	static void Pet(CutsceneBossBirdDynamic s, string animation, float factor)
+	{
+		s.gameObject.AddComponent<OTAnimatingSprite>()._animationName = animation;
+		s.BirdBehaviour = Bird();
+		s.birdHitAnimationSpeedFactor = factor;
+	}
+
+	[Fact]
+	public void ScreamPetComesAtItsDistanceAndItsScreamHitsTheBirdOnce()
+	{
+		CutSceneBossPetScream scene = CutSceneLevel.Build<CutSceneBossPetScream>(s =>
+		{
+			Pet(s, "PetOwl_ani", 2);
+			s.numberOfAnimationOnHit = 2;
+			s.petPosition = new Vector2(-500, 0);
+			s.petDestination = new Vector2(-300, 0);
+			s.petMovingCurve = new AnimationCurve();
+			s.movingInDuration = 0.3f;
+			s.movingOutDuration = 0.3f;
+			s.delayBeforeAttack = 0.1f;
+			s.delayBeforeMovingOut = 0.2f;
+			s.screamDuration = 1;
+			s.screamSpeed = 2;
+		}, false, 3);
+		OTAnimatingSprite pet = scene.GetComponent<OTAnimatingSprite>();
+		OTAnimatingSprite bird = scene.BirdBehaviour.GetComponent<OTAnimatingSprite>();
+		Assert.False(pet.visible);
+		Assert.True(EngineHost.WaitUntil(() => pet.visible, 2));
+		Assert.Equal(3, CutSceneLevel.Kgo.Distance);
+		Assert.Same(OT.view.transform, scene.transform.parent);
+
+		Assert.True(EngineHost.WaitUntil(() => Live("FXScream").Length > 0, 2));
+		OTSprite scream = Live("FXScream")[0].GetComponent<OTSprite>();
+		EngineHost.Wait(0.2f);
+		Assert.True(scream.transform.localScale.x > 1 && scream.alpha < 1);
+		RunScene.Touch(scream, scene.BirdBehaviour);
+		Assert.Equal("hit", bird.animationFrameset);
+		Assert.Equal(2, bird.speed);
+		EngineHost.Wait(0.3f);
+		RunScene.Touch(scream, scene.BirdBehaviour);
+		EngineHost.Wait(0.3f);
+		Assert.Equal("fly", bird.animationFrameset);
+		Assert.Equal(1, bird.speed);
+
+		Assert.True(EngineHost.WaitUntil(() => !scene.gameObject.activeSelf, 5));
+		Assert.Null(scene.transform.parent);
+		Assert.Empty(Live("FXScream"));
+	}
+
+	[Fact]
+	public void TurretPetFiresItsShotsAndTheBirdIsHit()
+	{
+		CutSceneBossPetTurret scene = CutSceneLevel.Build<CutSceneBossPetTurret>(s =>
+		{
+			Pet(s, "PetPlant_ani", 3);
+			s.petPosition = new Vector2(-500, 0);
+			s.petDestination = new Vector2(-300, 0);
+			s.petMovingCurve = new AnimationCurve();
+			s.movingInDuration = 0.3f;
+			s.movingOutDuration = 0.3f;
+			s.delayBeforeAttack = 0.1f;
+			s.delayBeforeMovingOut = 0.2f;
+			s.fireTime = 3;
+			s.fireInterval = 0.2f;
+			s.projectileLifeDuration = 0.3f;
+			s.delayBetweenFireAndHit = 0.3f;
+			s.projectileOffset = new Vector3(50, 0, 0);
+		}, false);
+		OTAnimatingSprite bird = scene.BirdBehaviour.GetComponent<OTAnimatingSprite>();
+		HashSet<GameObject> shots = new HashSet<GameObject>();
+		float hitSpeed = 0;
+		Assert.True(EngineHost.WaitUntil(() =>
+		{
+			foreach (GameObject shot in Live("FX_Projectile"))
+				if (shots.Add(shot))
+					Assert.Equal(scene.transform.position + scene.projectileOffset, shot.transform.position);
+			if (bird.animationFrameset == "hit")
+				hitSpeed = bird.speed;
+			return !scene.gameObject.activeSelf;
+		}, 5));
+		Assert.Equal(3, shots.Count);
+		Assert.All(shots, shot => Assert.False(shot));
+		Assert.Equal(3, hitSpeed);
+		Assert.Equal("fly", bird.animationFrameset);
+	}
+}
