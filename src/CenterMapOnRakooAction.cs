@@ -8,7 +8,7 @@ using System.Collections.Generic;
 /// </summary>
 public class CenterMapOnRakooAction : SimpleAction {
 	[SerializeField] private Transform rakoo, levels;
-	[SerializeField] private SimpleUIScrollable scrollable;
+	[SerializeField] private ScrollableArea scrollable;
 	[SerializeField] private float scrollSpeed = 500;
 
 	// METHODS

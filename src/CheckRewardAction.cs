@@ -9,7 +9,7 @@ public class CheckRewardAction : SimpleAction {
 
 	protected override IEnumerator Action() {
 		// Display reward panel?
-		SimpleUIWindow rewardWindow = SimpleUIManager.GetWindow("Reward");
+		UIWindow rewardWindow = SimpleUIManager.GetWindow("Reward");
 		// Reset each run; CheckOpenPreScreen reads it to skip the booster panel after a reward.
 		rewardOpened = false;
 		// Rewards are shown one at a time, each waiting until its window is closed.
@@ -20,14 +20,14 @@ public class CheckRewardAction : SimpleAction {
 				quantity.Text = "x" + (reward as DiamondReward).iValue.ToString();
 				rewardOpened = true;
 				rewardWindow.Open();
-				while(rewardWindow.State != SimpleUIWindow.WindowState.Closed)
+				while(rewardWindow.state != EWindowState.closed)
 					yield return new WaitForEndOfFrame();
 			} else if(reward is BoosterReward) {
 				// Display
 				rewardSelector.State = (reward as BoosterReward).boosterId;
 				rewardOpened = true;
 				rewardWindow.Open();
-				while(rewardWindow.State != SimpleUIWindow.WindowState.Closed)
+				while(rewardWindow.state != EWindowState.closed)
 					yield return new WaitForEndOfFrame();
 			}
 		}

@@ -1,0 +1,46 @@
+using UnityEngine;
+using System.Collections;
+
+/// <summary>
+/// A step of a chain of actions set up in a scene: Action is the step itself; Do runs it alone,
+/// DoRecursive runs it and then the actions chained after it, then calls back. A chain marked
+/// doOnStart runs when its scene starts.
+/// </summary>
+public class SimpleAction : MonoBehaviour {
+	public delegate void actionCallback();
+
+	[SerializeField] protected SimpleAction nextAction;
+	[SerializeField] protected bool doOnStart;
+
+	void Start() {
+		if(doOnStart) {
+			DoRecursive(null);
+		}
+	}
+
+	protected virtual IEnumerator Action() {
+		yield break;
+	}
+
+	public void Do() {
+		StartCoroutine(Action());
+	}
+
+	public void DoRecursive(actionCallback callback) {
+		StartCoroutine(Recursive(callback));
+	}
+
+	private IEnumerator Recursive(actionCallback callback) {
+		yield return StartCoroutine(Action());
+		if(nextAction != null) {
+			bool done = false;
+			nextAction.DoRecursive(() => done = true);
+			while(!done) {
+				yield return null;
+			}
+		}
+		if(callback != null) {
+			callback();
+		}
+	}
+}
