@@ -10,6 +10,7 @@ public static class Scenes
 	{
 		EngineHost.RegisterScene(Start, BuildStart);
 		EngineHost.RegisterScene(Menu, BuildMenu);
+		EngineHost.RegisterScene(WorldMapScene.Name, WorldMapScene.Build);
 	}
 
 	static void Camera()

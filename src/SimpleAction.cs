@@ -3,20 +3,12 @@ using System.Collections;
 
 /// <summary>
 /// A step of a chain of actions set up in a scene: Action is the step itself; Do runs it alone,
-/// DoRecursive runs it and then the actions chained after it, then calls back. A chain marked
-/// doOnStart runs when its scene starts.
+/// DoRecursive runs it and then the actions chained after it, then calls back.
 /// </summary>
 public class SimpleAction : MonoBehaviour {
 	public delegate void actionCallback();
 
 	[SerializeField] protected SimpleAction nextAction;
-	[SerializeField] protected bool doOnStart;
-
-	void Start() {
-		if(doOnStart) {
-			DoRecursive(null);
-		}
-	}
 
 	protected virtual IEnumerator Action() {
 		yield break;

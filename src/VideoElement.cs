@@ -48,6 +48,15 @@ public class VideoElement : MonoBehaviour
         }
     }
 
+    private void OnEnable() {
+        this.Init();
+        ELRENORInputControl.EventControlMove += new ELRENORInputControl.elrenorTouchDelegate(this.OnDrag);
+    }
+
+    private void OnDisable() {
+        ELRENORInputControl.EventControlMove -= new ELRENORInputControl.elrenorTouchDelegate(this.OnDrag);
+    }
+
     private void OnPress() {
         this.controlled = true;
     }

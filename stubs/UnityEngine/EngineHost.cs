@@ -86,6 +86,12 @@ namespace UnityEngine
 			return root;
 		}
 
+		/// <summary>Sets a serialised field, public or not, as a scene file does.</summary>
+		public static void Set(object target, string field, object value)
+		{
+			Prefab.FindField(target.GetType(), field).SetValue(target, value);
+		}
+
 		public static void Step(int frames = 1)
 		{
 			for (int i = 0; i < frames; i++) Engine.Frame(FrameTime);
