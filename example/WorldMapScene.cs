@@ -75,8 +75,8 @@ public static class WorldMapScene
 		EngineHost.Set(Action<CheckMetagoalsAction>(actions, ref last), "metagaolGo", metagoals);
 		Action<CheckRakooAction>(actions, ref last).rakoo = rakoo;
 		CheckRewardAction rewards = Action<CheckRewardAction>(actions, ref last);
-		EngineHost.Set(rewards, "rewardSelector", reward.GetComponentInChildren<SimpleUIStateSelector>());
-		EngineHost.Set(rewards, "quantity", reward.GetComponentInChildren<SimpleUIText>());
+		EngineHost.Set(rewards, "rewardSelector", reward.GetComponentsInChildren<SimpleUIStateSelector>(true)[0]);
+		EngineHost.Set(rewards, "quantity", reward.GetComponentsInChildren<SimpleUIText>(true)[0]);
 		CheckTutorialWorldMapAction tutorials = Action<CheckTutorialWorldMapAction>(actions, ref last);
 		Action<CheckRatingWorldMap>(actions, ref last);
 		Action<CheckTutorialBoosterAction>(actions, ref last);

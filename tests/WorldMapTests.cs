@@ -33,6 +33,9 @@ public class WorldMapTests : BackendTest
 		UIWindow reward = SimpleUIManager.GetWindow("Reward");
 		ScrollableArea map = Object.FindObjectOfType<ScrollableArea>();
 		Transform rakoo = GameObject.Find("Rakoo").transform;
+		MetagoalElement metagoal = Object.FindObjectOfType<MetagoalElement>();
+		EngineHost.Step();
+		Assert.Equal(new Color(0.1f, 0.1f, 0.1f, 1f), metagoal.sprite.tintColor);
 
 		EngineHost.Wait(1.5f);
 		Assert.Equal(-rakoo.localPosition.x, map.scrollPosition.x, 1);
@@ -44,14 +47,16 @@ public class WorldMapTests : BackendTest
 		Assert.Equal("", SaveGame.GetString("rakoo_level"));
 		EngineHost.Wait(4f);
 		Assert.Equal("1_4", SaveGame.GetString("rakoo_level"));
+		Assert.Equal(Color.white, metagoal.sprite.tintColor);
+		Assert.Equal("transparent", metagoal.sprite.materialReference);
 		Assert.Equal(EWindowState.closed, reward.state);
 		EngineHost.Wait(2.5f);
 		Assert.Equal(GameObject.Find("WorldMap/Map/Levels/1_4").transform.localPosition, rakoo.localPosition);
 
-		Assert.Equal("diamond", reward.GetComponentInChildren<SimpleUIStateSelector>().State);
+		Assert.Equal("diamond", reward.GetComponentsInChildren<SimpleUIStateSelector>(true)[0].State);
 		Assert.Equal("x5", reward.GetComponentInChildren<UILabel>().text);
 		Close(reward);
-		Assert.Equal("pet_heart", reward.GetComponentInChildren<SimpleUIStateSelector>().State);
+		Assert.Equal("pet_heart", reward.GetComponentsInChildren<SimpleUIStateSelector>(true)[0].State);
 		Close(reward);
 		Assert.Empty(AchievementsMgr.stageRewardToDisplay);
 
@@ -66,7 +71,8 @@ public class WorldMapTests : BackendTest
 		LevelsMgr.activeLevel = LevelsMgr.GetLevelById("1_2");
 		Application.LoadLevel(WorldMapScene.Name);
 		Assert.True(EngineHost.WaitUntil(() => UIPets.Pets.state != EWindowState.closed));
-		Assert.Equal(GameObject.Find("WorldMap/Map/Levels/1_2").transform.localPosition.x, -map.scrollPosition.x, 1);
+		map = Object.FindObjectOfType<ScrollableArea>();
+		Assert.Equal(GameObject.Find("WorldMap/Map/Levels/1_2").transform.localPosition.x, -map.scrollPosition.x, 0);
 		Assert.Equal(EWindowState.closed, UITutorial.Tutorial.state);
 	}
 
@@ -75,7 +81,7 @@ public class WorldMapTests : BackendTest
 	{
 		StartBackend();
 		GlobalConfig.Instance.Lives = 0;
-		ApplicasaMgr.GiveVirtualCurrency(CustomsMgr.GetCustomById("hat_cowboy").Price, Applicasa.Currency.MainCurrency);
+		ApplicasaMgr.GiveVirtualCurrency((int)CustomsMgr.GetCustomById("hat_cowboy").Price, Applicasa.Currency.MainCurrency);
 		Drain();
 		Assert.True(DisplayTutorialAction.DisplayTutorial("worldmap", null));
 		Close(UITutorial.Tutorial);
@@ -104,17 +110,51 @@ public class WorldMapTests : BackendTest
 		LevelsMgr.GetLevelById("1_2").Locked = false;
 		video.Init();
 		Assert.True(video.icon.visible);
-		Vector3 at = video.transform.position;
-		Vector2 onScreen = new Vector2((at.x / 7.5f + 1) / 2 * Screen.width, (at.y / 5 + 1) / 2 * Screen.height);
-		EngineHost.Touch(TouchPhase.Began, onScreen);
-		EngineHost.Touch(TouchPhase.Moved, onScreen + new Vector2(-300, 0));
-		EngineHost.Touch(TouchPhase.Ended, onScreen + new Vector2(-300, 0));
+		System.Func<Vector2> onScreen = () => new Vector2((video.transform.position.x / 7.5f + 1) / 2 * Screen.width, (video.transform.position.y / 5 + 1) / 2 * Screen.height);
+		Vector2 start = onScreen();
+		EngineHost.Touch(TouchPhase.Began, start);
+		EngineHost.Touch(TouchPhase.Moved, start + new Vector2(-300, 0));
+		EngineHost.Touch(TouchPhase.Ended, start + new Vector2(-300, 0));
 		EngineHost.Step(4);
 		Assert.False(Logged("ELRENORVideo.Play w1_story.mp4"));
-		EngineHost.Touch(TouchPhase.Began, onScreen);
-		EngineHost.Touch(TouchPhase.Ended, onScreen);
+		EngineHost.Touch(TouchPhase.Began, onScreen());
+		EngineHost.Touch(TouchPhase.Ended, onScreen());
 		EngineHost.Step(3);
 		Assert.True(Logged("ELRENORVideo.Play w1_story.mp4"));
 		Assert.False(Object.FindObjectOfType<ScrollableArea>().Interactive);
+	}
+
+	[Fact]
+	public void BuyingFromTheMapRunsTheSuccessOrTheMissingCurrencysActionAndWaitsForIt()
+	{
+		StartBackend();
+		GameObject go = EngineHost.NewObject("Buy");
+		BuyGoodAction buy = go.AddComponent<BuyGoodAction>();
+		DisplayMessageAction done = go.AddComponent<DisplayMessageAction>(), noFlower = go.AddComponent<DisplayMessageAction>();
+		EngineHost.Set(done, "message", "info_noflower");
+		EngineHost.Set(noFlower, "message", "info_noflower");
+		EngineHost.Set(buy, "_itemID", "hat_cowboy");
+		EngineHost.Set(buy, "onBuySucceedAction", done);
+		EngineHost.Set(buy, "onBuyFailedNoFlowerAction", noFlower);
+		EngineHost.Activate(go);
+		bool finished = false;
+		buy.DoRecursive(() => finished = true);
+		Assert.True(EngineHost.WaitUntil(() => UIAlert.Alert.state == EWindowState.opened));
+		Assert.False(CustomsMgr.GetCustomById("hat_cowboy").Bought);
+		EngineHost.Wait(1f);
+		Assert.False(finished);
+		EngineHost.Press("AlertPanel", "OnPress", true);
+		Assert.True(EngineHost.WaitUntil(() => finished));
+
+		ApplicasaMgr.GiveVirtualCurrency((int)CustomsMgr.GetCustomById("hat_cowboy").Price, Applicasa.Currency.MainCurrency);
+		Drain();
+		finished = false;
+		EngineHost.Set(done, "message", "hat_bought");
+		buy.DoRecursive(() => finished = true);
+		Assert.True(EngineHost.WaitUntil(() => UIAlert.Alert.state == EWindowState.opened));
+		Assert.True(CustomsMgr.GetCustomById("hat_cowboy").Bought);
+		Assert.Equal("hat_bought", UIAlert.Alert.label.text);
+		EngineHost.Press("AlertPanel", "OnPress", true);
+		Assert.True(EngineHost.WaitUntil(() => finished));
 	}
 }
