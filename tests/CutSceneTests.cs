@@ -5,6 +5,11 @@ using Xunit;
 
 public class CutSceneTests : HostTest
 {
+	public CutSceneTests()
+	{
+		SaveGame.DeleteAll();
+	}
+
 	static GameObject[] Live(string name)
 	{
 		return EngineHost.Objects.Where(g => g && g.activeInHierarchy && g.name == name + "(Clone)").ToArray();
@@ -415,5 +420,110 @@ public class CutSceneTests : HostTest
 		Assert.All(shots, shot => Assert.False(shot));
 		Assert.Equal(3, hitSpeed);
 		Assert.Equal("fly", bird.animationFrameset);
+	}
+
+	[Fact]
+	public void HeartPetHealsTheHeroineAndOpensThePetTutorialsWhileThePetIsNotAvailable()
+	{
+		CutScenePetHeart scene = CutSceneLevel.Build<CutScenePetHeart>(s =>
+		{
+			s.selrorixStand = new Vector2(100, 0);
+			s.movingInDuration = 0.3f;
+			s.petId = "pet_heart";
+			s.petPosition = new Vector2(-200, 100);
+			s.petActivePosition = new Vector2(50, 60);
+			s.petEndPosition = new Vector2(-300, 200);
+			s.petMovingAtActivePositionDuration = 0.3f;
+			s.petLeavingDuration = 0.3f;
+			s.petMovingCurve = new AnimationCurve();
+			s.durationBeforeRakooMovingIn = s.durationWaitBeforeAttacking = s.durationWaitBeforeSurprised = 0.1f;
+			s.durationPetSleeping = s.durationBeforePetMoving = s.durationBeforePetLeaving = 0.1f;
+			s.hedgehogBeginRow = 0;
+			s.hedgehogBeginCol = 10;
+		});
+		OTAnimatingSprite pet = Live("pet_heart")[0].GetComponent<OTAnimatingSprite>();
+		Assert.False(pet.GetComponent<PetSprite>().enabled);
+		Assert.True(EngineHost.WaitUntil(() => Live("LD_HegdehogWalk_FromRight").Length > 0, 2));
+		Assert.True((scene.petActivePosition - pet.position).magnitude < 40);
+		ABBSprite hedgehog = Live("LD_HegdehogWalk_FromRight")[0].GetComponent<ABBSprite>();
+		EngineHost.Wait(0.5f);
+		Assert.InRange(hedgehog.sprite.position.x, 400, 639);
+		Assert.Equal("attack", pet.animationFrameset);
+
+		RunScene.Touch(hedgehog, scene.selrorix);
+		EngineHost.Step();
+		Assert.Equal("hit2", scene.selrorixSprite.animationFrameset);
+		Assert.Equal("regen", pet.animationFrameset);
+		Assert.False(scene.selrorix.isDead());
+
+		UITutorial tutorial = UITutorial.Tutorial;
+		UIPets pets = UIPets.Pets;
+		Assert.True(EngineHost.WaitUntil(() => pets.state == EWindowState.opened, 5));
+		Assert.False(pet);
+		Assert.False(hedgehog);
+		Assert.Equal(TipsMgr.GetTutorial("intro_pet_heart").desc, tutorial.title.text);
+		EngineHost.Press("TutorialPanel", "OnNextPressed");
+		UIPetView heart = pets.viewsParent.GetComponentsInChildren<UIPetView>().Single(v => v.IsPromo);
+		Assert.Equal("pet_heart", heart.Pet.id);
+		heart.gameObject.SendMessage("OnPress", false);
+
+		Assert.True(EngineHost.WaitUntil(() => tutorial.state == EWindowState.opened, 10));
+		Assert.Equal(TipsMgr.GetTutorial("use_pet_heart").desc, tutorial.title.text);
+		Assert.InRange(scene.selrorixSprite.position.x, 250, 300);
+		Assert.True(CutSceneLevel.Kgo.isGamePause());
+		EngineHost.Press("TutorialPanel", "OnNextPressed");
+		Assert.True(CutSceneLevel.PlayToEnd());
+		Assert.True(CutSceneLevel.AtEnd(scene));
+	}
+
+	[Fact]
+	public void ProtectorPetCirclesTheHeroineAndKillsTheCrabAndTheHippo()
+	{
+		LevelsMgr.GetLevelById("2_5").Completed = true;
+		CutScenePetProtector scene = CutSceneLevel.Build<CutScenePetProtector>(s =>
+		{
+			s.selrorixStand = new Vector2(100, 0);
+			s.movingInDuration = 0.3f;
+			s.petId = "pet_protector";
+			s.petPosition = new Vector2(-200, 100);
+			s.petActivePosition = new Vector2(200, 0);
+			s.petEndPosition = new Vector2(-300, 200);
+			s.petMovingAtActivePositionDuration = 0.3f;
+			s.petLeavingDuration = 0.3f;
+			s.petMovingCurve = new AnimationCurve();
+			s.durationBeforeRakooMovingIn = s.durationWaitBeforeAttacking = s.durationWaitBeforeSurprised = 0.1f;
+			s.durationPetSleeping = s.durationBeforePetMoving = s.durationBeforePetLeaving = 0.1f;
+			s.attackDuration = 1.5f;
+			s.crabBeginRow = 0; s.crabBeginCol = 8;
+			s.hypoBeginRow = 4; s.hypoBeginCol = 3;
+		});
+		OTAnimatingSprite pet = Live("pet_protector")[0].GetComponent<OTAnimatingSprite>();
+		Assert.Equal("sleep", pet.animationFrameset);
+		Assert.True(EngineHost.WaitUntil(() => pet.animationFrameset == "attack", 3));
+		EngineHost.Step(3);
+		Assert.Equal(100, (pet.position - scene.selrorixStand).magnitude, 2);
+
+		List<ABBSprite> killed = new List<ABBSprite>();
+		SelrorixGlobal.ABBSpriteDelegate onKill = killed.Add;
+		SelrorixGlobal.EventEnnemyKilled += onKill;
+		try
+		{
+			ABBSprite crab = Live("LD_CrabWalk_FromRight")[0].GetComponent<ABBSprite>();
+			ABBSprite hippo = Live("LD_Hyppo_FromUp")[0].GetComponent<ABBSprite>();
+			Assert.InRange(crab.sprite.position.x, 0, 511);
+			Assert.InRange(hippo.sprite.position.y, 0, 255);
+			RunScene.Touch(pet, crab);
+			RunScene.Touch(pet, hippo);
+			Assert.Equal(new[] { crab, hippo }, killed);
+		}
+		finally
+		{
+			SelrorixGlobal.EventEnnemyKilled -= onKill;
+		}
+
+		Assert.True(CutSceneLevel.PlayToEnd());
+		Assert.False(pet);
+		Assert.Equal(EWindowState.closed, UIPets.Pets.state);
+		Assert.True(CutSceneLevel.AtEnd(scene));
 	}
 }
