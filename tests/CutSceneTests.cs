@@ -326,6 +326,19 @@ public class CutSceneTests : HostTest
 		Assert.True(scene.view.position.x > scene.viewEnd.x);
 	}
 
+	[Fact]
+	public void RetriedLevelSkipsItsStartSceneOnce()
+	{
+		CutScene.OnRetry = true;
+		CutSceneTeasingBoss scene = CutSceneLevel.Build<CutSceneTeasingBoss>(TeasingBoss);
+		EngineHost.Step();
+		Assert.True(scene.immediate);
+		Assert.False(CutScene.OnRetry);
+		Assert.False(UICutScene.Cutscene.skip.activeSelf);
+		Assert.True(CutSceneLevel.PlayToEnd(1.5f));
+		Assert.True(CutSceneLevel.AtEnd(scene));
+	}
+
 	static BirdBehaviour Bird()
 	{
 		GameObject go = EngineHost.NewObject("Bird");
