@@ -4,10 +4,10 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// The shop: a carousel of UIItemView tiles, one per good of the types it is opened on, the
-/// selected type's goods first. goodToOpen, when set, is the tile centred on the next opening. The
-/// back button completes the shop; the caller then closes it. Closing remembers which hats and pets
-/// were seen available, which is what a tile's "new" stamp compares with.
+/// The shop: a carousel of UIItemView tiles, named after their goods, one per good of the types it
+/// is opened on, the selected type's goods first. goodToOpen, when set, is the tile centred on the
+/// next opening. The back button completes the shop; the caller then closes it. Closing remembers
+/// which hats and pets were seen available, which is what a tile's "new" stamp compares with.
 /// </summary>
 public class UIShop : UICaroussel
 {
@@ -88,6 +88,7 @@ public class UIShop : UICaroussel
 				elements.Add(view);
 			}
 			elements[i].gameObject.SetActive(true);
+			elements[i].name = goods[i].id;
 			(elements[i] as UIItemView).Item = goods[i];
 		}
 		for (int i = goods.Count; i < elements.Count; i++)

@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// One world of the world choice: its name, and the lock while it is locked.
+/// One world of the world choice, named after the world's id: its name, and the lock while it is
+/// locked.
 /// </summary>
 public class UIWorldWidget : UICarousselElement
 {
@@ -15,7 +16,9 @@ public class UIWorldWidget : UICarousselElement
 		set
 		{
 			_world = value;
+			name = _world.id;
 			label.text = _world.name;
+			lock_.enabled = _world.Locked;
 		}
 	}
 }

@@ -1,0 +1,248 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The menu scene as the example builds it: the backdrop, the main menu and the screens its buttons open.</summary>
+public class MenuTests : BackendTest
+{
+	UIMenuAnimations menu;
+	UIMainMenu main;
+
+	public MenuTests()
+	{
+		LevelsMgr.activeWorld = null;
+		GameCenterMgr.isAuthenticated = GameCenterMgr.authenticating = false;
+		EngineHost.DebugBuild = false;
+	}
+
+	public override void Dispose()
+	{
+		UIMenuAnimations.activeWindow = "mainmenu";
+		base.Dispose();
+	}
+
+	/// <summary>Loads the menu scene; with opened, runs until the main menu has opened.</summary>
+	void Menu(bool opened = true)
+	{
+		Application.LoadLevel(Scenes.Menu);
+		menu = Object.FindObjectOfType<UIMenuAnimations>();
+		main = UIMainMenu.MainMenu;
+		if (opened) Assert.True(EngineHost.WaitUntil(() => main.state == EWindowState.opened));
+	}
+
+	static int Sounds(string name)
+	{
+		lock (EngineHost.Log) return EngineHost.Log.Count(l => l == "OTSound " + name);
+	}
+
+	static void Click(string button)
+	{
+		Assert.True(EngineHost.Press(button, "OnClick"));
+		EngineHost.Step();
+	}
+
+	static bool Until(UIWindow window, EWindowState state)
+	{
+		return EngineHost.WaitUntil(() => window.state == state);
+	}
+
+	[Fact]
+	public void MenuOpensOnTheSheetsLogoFirstThenEachButtonWithItsSoundOnTheSavedWorldAndSignsIn()
+	{
+		SaveGame.SetString("activeWorld", "w3");
+		Menu(false);
+		Assert.Equal(EWindowState.closed, main.state);
+		EngineHost.Step();
+		Assert.Equal(EWindowState.opening, main.state);
+		Assert.Equal("logoStart", menu.logoAnimation.clip.name);
+		Assert.True(menu.logoAnimation.isPlaying);
+		Assert.True(main.collider.enabled);
+
+		UITweener[] buttons = { main.playBtnTweener, main.socialBtnTweener, main.shopBtnTweener, main.missionsBtnTweener, main.optionsBtnTweener };
+		List<string> order = new List<string>();
+		while (main.state == EWindowState.opening)
+		{
+			EngineHost.Step();
+			foreach (UITweener button in buttons)
+				if (button.transform.localScale.x > 0 && !order.Contains(button.name)) order.Add(button.name);
+			Assert.True(order.Count == 5 || main.collider.enabled);
+		}
+		Assert.Equal(new[] { "BtnOptions", "BtnMissions", "BtnShop", "BtnSocial", "BtnPlay" }, order);
+		Assert.Equal(5, Sounds("menu_button_pop"));
+		Assert.False(main.collider.enabled);
+
+		Assert.Equal("w3", LevelsMgr.activeWorld.id);
+		Assert.Equal(new[] { false, false, true, false }, new[] { menu.world1, menu.world2, menu.world3, menu.world4 }.Select(w => w.gameObject.activeSelf));
+		Assert.Equal("menu_w3_loop", MusicMgr.Instance.music);
+		Assert.True(GameCenterMgr.isAuthenticated);
+	}
+
+	[Fact]
+	public void CreditsComeFirstWhenAskedThenTheMenuWithoutSignInOnAmazon()
+	{
+		UIMenuAnimations.activeWindow = "credits";
+		DeviceInfo.IsAmazon = true;
+		Menu(false);
+		Assert.True(Until(UICredits.Credits, EWindowState.opened));
+		Assert.Equal(EWindowState.closed, main.state);
+		Click("BtnBack");
+		Assert.True(Until(main, EWindowState.opened));
+		Assert.Equal("mainmenu", UIMenuAnimations.activeWindow);
+		Assert.False(GameCenterMgr.isAuthenticated);
+	}
+
+	[Fact]
+	public void BackdropReplaysIdlesFiresTheFirstEventAfterTheTimerAndAnswersTaps()
+	{
+		AchievementsMgr.LoadAchievements();
+		Menu();
+		OTAnimatingSprite selrorix = menu.selrorix;
+		EngineHost.WaitUntil(() => !selrorix.isPlaying);
+		EngineHost.Step();
+		Assert.True(selrorix.isPlaying);
+		Assert.Contains(selrorix.animationFrameset, new[] { "confiant_menu", "parano1", "parano2", "parano3" });
+
+		int pressed = 0;
+		UIMenuAnimations.voidDelegate count = () => pressed++;
+		UIMenuAnimations.EventSelrorixPressed += count;
+		selrorix.PlayOnce("confiant_menu");
+		Click("Selrorix");
+		UIMenuAnimations.EventSelrorixPressed -= count;
+		Assert.Equal(1, pressed);
+		Assert.Equal("parano2", selrorix.animationFrameset);
+		Assert.Equal(1, AchievementsMgr.GetAchievementByID("A_selrorix").GetConditions()[0].Progress);
+
+		Assert.False(menu.kirookette.visible);
+		EngineHost.Wait(5);
+		Assert.True(menu.kirookette.visible);
+		Assert.Equal("seduced_tail", menu.kirookette.animationFrameset);
+		Assert.Equal("seduced", selrorix.animationFrameset);
+
+		Click("Pig");
+		Assert.True(menu.pig.visible);
+		Assert.Equal("run", menu.pig.animationFrameset);
+		EngineHost.Wait(4);
+		Assert.False(menu.pig.visible);
+
+		Assert.True(EngineHost.WaitUntil(() => !menu.logoAnimation.isPlaying));
+		Click("Logo");
+		Assert.Equal("logoClick", menu.logoAnimation.clip.name);
+		Assert.True(menu.logoAnimation.isPlaying);
+		Assert.Equal(1, Sounds("home_logo_touch"));
+	}
+
+	[Fact]
+	public void PlayOpensTheWorldChoiceOrMissionsFirstAndAnotherWorldTakesOverTheBackdropAndMusic()
+	{
+		Menu();
+		Click("BtnPlay");
+		Assert.Equal(1, Sounds("home_play"));
+		Assert.True(Until(UIWorldMap.Map, EWindowState.opened));
+		Assert.Equal(EWindowState.closed, main.state);
+		Assert.Equal("w1", LevelsMgr.activeWorld.id);
+
+		Assert.True(EngineHost.Press("w2", "OnPress", false));
+		Assert.True(EngineHost.WaitUntil(() => LevelsMgr.activeWorld.id == "w2"));
+		Assert.Equal("w2", SaveGame.GetString("activeWorld"));
+		EngineHost.Wait(1);
+		Assert.True(menu.world2.gameObject.activeSelf);
+		Assert.False(menu.world1.gameObject.activeSelf);
+		Assert.Equal("menu_w2_loop", MusicMgr.Instance.music);
+
+		Click("BtnBack");
+		Assert.True(Until(main, EWindowState.opened));
+		MissionsMgr.GetActiveMissions()[0].Completed = true;
+		Click("BtnPlay");
+		Assert.True(Until(UIMissions.Missions, EWindowState.opened));
+		Assert.Equal(EWindowState.closed, UIWorldMap.Map.state);
+		Click("BtnClose");
+		Assert.True(Until(UIWorldMap.Map, EWindowState.opened));
+		Assert.Equal(EWindowState.closed, UIMissions.Missions.state);
+	}
+
+	/// <summary>Presses a menu button, checks the screen it opens while the menu hides, closes that screen with its button and waits for the menu.</summary>
+	void Visit(string button, UIWindow screen, string back, System.Action check = null)
+	{
+		Click(button);
+		Assert.True(Until(screen, EWindowState.opened));
+		Assert.True(Until(main, EWindowState.closed));
+		if (check != null) check();
+		Click(back);
+		Assert.True(Until(main, EWindowState.opened));
+		Assert.Equal(EWindowState.closed, screen.state);
+	}
+
+	[Fact]
+	public void OptionsCreditsMissionsAndShopOpenOverTheMenuAndBringItBack()
+	{
+		StartBackend();
+		GlobalConfig.Instance.GiveCurrency(1234, ECurrency.flower);
+		Drain();
+		Menu();
+		Visit("BtnOptions", UIOption.Options, "BtnBack");
+		Visit("BtnCredits", UICredits.Credits, "BtnBack", () => Assert.Equal("logoClose", menu.logoAnimation.clip.name));
+		Visit("BtnMissions", UIMissions.Missions, "BtnClose", () =>
+		{
+			Assert.Equal(EWindowState.opened, UIChest.Chest.state);
+			Assert.Equal("1.234", UIChest.Chest.flowers.text);
+			Assert.False(UIMissions.Missions.nextButton.activeSelf);
+			Assert.Equal(MissionsMgr.GetActiveMissions()[0].FormatProgressDescription(), UIMissions.Missions.rows[0].text);
+		});
+		Assert.Equal(EWindowState.closed, UIChest.Chest.state);
+		Visit("BtnShop", UIShop.Shop, "BtnBack", () => Assert.IsType<Hat>(EngineHost.Find("hat_cowboy").GetComponent<UIItemView>().Item));
+	}
+
+	[Fact]
+	public void SocialSoftPatchAchievementsPublisherFastForwardAndEscape()
+	{
+		StartBackend();
+		Menu(false);
+		EngineHost.Step();
+		EngineHost.Press("MainMenuPanel", "OnPress", true);
+		EngineHost.Wait(1.2f);
+		Assert.Equal(EWindowState.opened, main.state);
+
+		Click("BtnSocial");
+		Assert.Equal(0, main.subMenuIcon.transform.eulerAngles.z, 3);
+		Assert.Equal(1, Sounds("menu_button_menuopen"));
+		EngineHost.Wait(0.5f);
+		Assert.Equal(1, main.subMenuTween.tweenFactor);
+		Click("BtnSocial");
+		EngineHost.Wait(0.5f);
+		Assert.Equal(0, main.subMenuTween.tweenFactor);
+		Assert.Equal(180, main.subMenuIcon.transform.eulerAngles.z, 3);
+
+		Click("BtnAchievements");
+		Assert.True(Logged("Social: achievements UI"));
+		GameCenterMgr.isAuthenticated = false;
+		EngineHost.Log.Clear();
+		Click("BtnAchievements");
+		Assert.True(GameCenterMgr.isAuthenticated);
+		Assert.False(Logged("Social: achievements UI"));
+
+		Click("BtnPublisher");
+		Click("BtnPublisher");
+		Assert.Single(EngineHost.OpenedUrls);
+		EngineHost.SendToAll("OnApplicationFocus", true);
+		Click("BtnPublisher");
+		Assert.Equal(2, EngineHost.OpenedUrls.Count);
+
+		Assert.NotEqual(0, Applicasa.Core.GetServerTime());
+		EngineHost.Key("Escape");
+		EngineHost.Step(2);
+		Assert.Equal(0, Applicasa.Core.GetServerTime());
+
+		Click("BtnHD");
+		Assert.True(Until(UIAlert.Alert, EWindowState.opened));
+		EngineHost.Press("AlertPanel", "OnConfirm");
+		Assert.True(Until(UISoftpatch.Softpatch, EWindowState.opened));
+		Assert.True(Until(main, EWindowState.closed));
+		Assert.True(EngineHost.WaitUntil(() => SoftPatcher.Instance.IsError));
+		EngineHost.Step();
+		Assert.Equal(SoftPatcher.Instance.PatchingError, UISoftpatch.Softpatch.error.text);
+		Assert.NotEmpty(UISoftpatch.Softpatch.error.text);
+		Click("BtnBack");
+		Assert.True(Until(main, EWindowState.opened));
+	}
+}
