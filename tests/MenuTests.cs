@@ -245,4 +245,109 @@ public class MenuTests : BackendTest
 		Click("BtnBack");
 		Assert.True(Until(main, EWindowState.opened));
 	}
+
+	static UIItemView Tile(string id)
+	{
+		return EngineHost.Find(id).GetComponent<UIItemView>();
+	}
+
+	[Fact]
+	public void ShopShowsATilePerGoodSelectedTypeFirstWithItsStatesBuysAndSnapsToTheNearestTile()
+	{
+		StartBackend();
+		GlobalConfig.Instance.GiveCurrency(600, ECurrency.flower);
+		Drain();
+		GlobalConfig.Instance.PlayerLevel = 3;
+		UIShop shop = UIShop.Shop;
+		shop.OpenSpecialShop(UIShop.defaultAvailableTypes, typeof(PetItem));
+		Assert.True(Until(shop, EWindowState.opened));
+		List<UIItemView> tiles = shop.GetComponentsInChildren<UIItemView>().ToList();
+		IEnumerable<string> expected = ItemsMgr.ItemsList.OfType<PetItem>().Select(g => g.id)
+			.Concat(CustomsMgr.Customs.Select(g => g.id))
+			.Concat(PurchaseMgr.Purchases.Concat(ItemsMgr.Purchases).Select(g => g.id));
+		Assert.Equal(expected, tiles.Select(t => t.name));
+
+		UIItemView cowboy = Tile("hat_cowboy"), pirate = Tile("hat_pirate"), crown = Tile("hat_crown");
+		Assert.Equal(cowboy.priceColor, cowboy.price.color);
+		Assert.Equal("500", cowboy.price.text);
+		Assert.Equal("icon_flower", cowboy.currency.spriteName);
+		Assert.True(cowboy.new_.enabled);
+		Assert.False(cowboy.lock_.enabled || cowboy.equipped.enabled || cowboy.stockObj.activeSelf);
+		Assert.Equal(cowboy.priceColorWrong, pirate.price.color);
+		Assert.True(crown.lock_.enabled);
+		Assert.Equal("5", crown.price.text);
+		Assert.Equal("icon_level", crown.currency.spriteName);
+
+		cowboy.upgradeTween.gameObject.SendMessage("OnClick");
+		EngineHost.Step();
+		Assert.True(CustomsMgr.GetCustomById("hat_cowboy").Bought);
+		Assert.True(cowboy.equipped.enabled && cowboy.full.enabled);
+		Assert.False(cowboy.price.enabled);
+
+		UICarousselElement selected = null;
+		shop.EventSelected += e => selected = e;
+		cowboy.SendMessage("OnDrag", new Vector2(-4000, 0));
+		float dragged = shop.State;
+		cowboy.SendMessage("OnPress", false);
+		EngineHost.Wait(1);
+		float step = 1f / (tiles.Count - 1);
+		int nearest = Mathf.RoundToInt(dragged / step);
+		Assert.True(nearest > 0 && nearest * step != dragged);
+		Assert.Same(tiles[nearest], selected);
+		Assert.Equal(nearest * step, shop.State, 3);
+
+		shop.Close();
+		Assert.True(Until(shop, EWindowState.closed));
+		shop.OpenSpecialShop(UIShop.defaultAvailableTypes, typeof(Hat));
+		EngineHost.Step();
+		Assert.False(Tile("hat_cowboy").new_.enabled);
+		Assert.Equal("hat_cowboy", shop.GetComponentsInChildren<UIItemView>()[0].name);
+	}
+
+	static void Gui(string button)
+	{
+		EngineHost.ClickGui(button);
+		EngineHost.Step(2);
+	}
+
+	[Fact]
+	public void DebugMenuGivesFlowersCompletesMissionsAndStagesShowsTutorialsResetsAndTogglesGodMode()
+	{
+		EngineHost.DebugBuild = true;
+		StartBackend();
+		Menu();
+		Gui("Debug 1.0");
+		Assert.Contains("[+ Flowers]", EngineHost.GuiDrawn);
+
+		Gui("+ Flowers");
+		Drain();
+		Assert.Equal(1000, GlobalConfig.Instance.Flowers);
+
+		Gui("Complete Missions");
+		Assert.True(MissionsMgr.GetActiveMissions().All(m => m.Completed));
+
+		Gui("Unlocks all stages");
+		Assert.True(LevelsMgr.WorldList.All(w => !w.Locked && w.levels.All(l => !l.Locked && l.UnlockDisplayed)));
+		Assert.All(LevelsMgr.WorldList.SelectMany(w => w.levels).OfType<BonusLevel>(), b => Assert.True(b.MedalUnlock && b.MedalUnlockDisplayed));
+		Gui("Complete all stages");
+		Assert.True(LevelsMgr.WorldList.All(w => w.levels.All(l => l.Completed && l.CompletionDisplayed)));
+
+		Gui("Display All Tutorials");
+		List<string> shown = new List<string>();
+		while (UITutorial.Tutorial.state != EWindowState.closed || shown.Count < TipsMgr.tutorials.Count)
+		{
+			Assert.True(Until(UITutorial.Tutorial, EWindowState.opened));
+			shown.Add(UITutorial.Tutorial.title.text);
+			Click("BtnNext");
+			Assert.True(Until(UITutorial.Tutorial, EWindowState.closed));
+			EngineHost.Step();
+		}
+		Assert.Equal(TipsMgr.tutorials.Select(t => t.desc), shown);
+
+		Gui("God Mode");
+		Assert.True(GlobalConfig.Instance.InfiniteLifeNumber);
+		Gui("ResetGame");
+		Assert.False(GlobalConfig.Instance.InfiniteLifeNumber);
+		Assert.False(MissionsMgr.GetActiveMissions().Any(m => m.Completed));
+	}
 }
