@@ -10,6 +10,7 @@ public static class Program
 	{
 		EngineHost.PersistentFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "game-example");
 		Scenes.Register();
+		EngineHost.DebugBuild = args.Length > 1 && args[1] == "debug";
 		Application.LoadLevel(args.Length > 0 ? args[0] : Scenes.Start);
 		string line;
 		while ((line = Console.ReadLine()) != null)

@@ -332,6 +332,8 @@ public class MenuTests : BackendTest
 		Gui("Complete all stages");
 		Assert.True(LevelsMgr.WorldList.All(w => w.levels.All(l => l.Completed && l.CompletionDisplayed)));
 
+		TipsMgr.tutorials.Clear();
+		TipsMgr.LoadTips();
 		Gui("Display All Tutorials");
 		List<string> shown = new List<string>();
 		while (UITutorial.Tutorial.state != EWindowState.closed || shown.Count < TipsMgr.tutorials.Count)
@@ -343,11 +345,21 @@ public class MenuTests : BackendTest
 			EngineHost.Step();
 		}
 		Assert.Equal(TipsMgr.tutorials.Select(t => t.desc), shown);
+		Assert.Contains("Worldmap", shown);
 
 		Gui("God Mode");
 		Assert.True(GlobalConfig.Instance.InfiniteLifeNumber);
 		Gui("ResetGame");
 		Assert.False(GlobalConfig.Instance.InfiniteLifeNumber);
 		Assert.False(MissionsMgr.GetActiveMissions().Any(m => m.Completed));
+	}
+
+	[Fact]
+	public void AnOpenMainMenuDestroyedNoLongerHearsWorldChanges()
+	{
+		Menu();
+		Object.DestroyImmediate(main.gameObject);
+		LevelsMgr.activeWorld = LevelsMgr.GetWorldById("w2");
+		LevelsMgr.activeWorld = null;
 	}
 }

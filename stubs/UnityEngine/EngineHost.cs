@@ -141,7 +141,7 @@ namespace UnityEngine
 
 		public static IList<GameObject> Objects { get { return Engine.Objects.ToList(); } }
 
-		/// <summary>The active objects, each with its scripts' texts and window states, then the GUI buttons drawn.</summary>
+		/// <summary>The active objects, each with its scripts' texts, window states, colours, sprites' visibility and frameset and the music, then the GUI buttons drawn.</summary>
 		public static string Look()
 		{
 			StringBuilder sb = new StringBuilder();
@@ -158,7 +158,7 @@ namespace UnityEngine
 				if (c is Transform) continue;
 				sb.Append(" [").Append(c.GetType().Name);
 				if (c is Behaviour && !((Behaviour)c).enabled) sb.Append(" disabled");
-				foreach (string member in new[] { "text", "state", "alpha", "color" })
+				foreach (string member in new[] { "text", "state", "alpha", "color", "visible", "animationFrameset", "music" })
 				{
 					object v = Member(c, member);
 					if (v != null) sb.Append(" ").Append(member).Append("=").Append(v is string ? "\"" + v + "\"" : v);
