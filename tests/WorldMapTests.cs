@@ -1,0 +1,160 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class WorldMapTests : BackendTest
+{
+	static void Close(UIWindow window)
+	{
+		Assert.True(EngineHost.WaitUntil(() => window.state == EWindowState.opened));
+		window.Close();
+		EngineHost.Wait(0.5f);
+	}
+
+	static void NextTutorial(string text)
+	{
+		Assert.True(EngineHost.WaitUntil(() => UITutorial.Tutorial.state == EWindowState.opened));
+		Assert.Equal(text, UITutorial.Tutorial.text.text);
+		EngineHost.Press("TutorialPanel", "OnNextPressed");
+		EngineHost.Wait(0.5f);
+	}
+
+	[Fact]
+	public void OpeningTheMapRunsItsChainOfActionsInOrder()
+	{
+		StartBackend();
+		LevelsMgr.GetLevelById("1_1").Completed = true;
+		LevelsMgr.GetLevelById("1_2").Locked = false;
+		LevelsMgr.GetLevelById("1_4").Locked = false;
+		LevelsMgr.GetLevelById("1_4").Completed = true;
+		AchievementsMgr.stageRewardToDisplay.Add(new DiamondReward(5));
+		AchievementsMgr.stageRewardToDisplay.Add(new BoosterReward("pet_heart"));
+		Application.LoadLevel(WorldMapScene.Name);
+		UIWindow reward = SimpleUIManager.GetWindow("Reward");
+		ScrollableArea map = Object.FindObjectOfType<ScrollableArea>();
+		Transform rakoo = GameObject.Find("Rakoo").transform;
+		MetagoalElement metagoal = Object.FindObjectOfType<MetagoalElement>();
+		EngineHost.Step();
+		Assert.Equal(new Color(0.1f, 0.1f, 0.1f, 1f), metagoal.sprite.tintColor);
+
+		EngineHost.Wait(1.5f);
+		Assert.Equal(-rakoo.localPosition.x, map.scrollPosition.x, 1);
+		Assert.True(LevelsMgr.GetLevelById("1_2").UnlockDisplayed);
+		Assert.Equal("unlock", GameObject.Find("WorldMap/Map/Levels/1_2/State").GetComponent<SimpleUIStateSelector>().State);
+		Assert.False(LevelsMgr.GetLevelById("1_4").CompletionDisplayed);
+		EngineHost.Wait(1f);
+		Assert.True(LevelsMgr.GetLevelById("1_4").CompletionDisplayed);
+		Assert.Equal("", SaveGame.GetString("rakoo_level"));
+		EngineHost.Wait(4f);
+		Assert.Equal("1_4", SaveGame.GetString("rakoo_level"));
+		Assert.Equal(Color.white, metagoal.sprite.tintColor);
+		Assert.Equal("transparent", metagoal.sprite.materialReference);
+		Assert.Equal(EWindowState.closed, reward.state);
+		EngineHost.Wait(2.5f);
+		Assert.Equal(GameObject.Find("WorldMap/Map/Levels/1_4").transform.localPosition, rakoo.localPosition);
+
+		Assert.Equal("diamond", reward.GetComponentsInChildren<SimpleUIStateSelector>(true)[0].State);
+		Assert.Equal("x5", reward.GetComponentInChildren<UILabel>().text);
+		Close(reward);
+		Assert.Equal("pet_heart", reward.GetComponentsInChildren<SimpleUIStateSelector>(true)[0].State);
+		Close(reward);
+		Assert.Empty(AchievementsMgr.stageRewardToDisplay);
+
+		NextTutorial("Choose a level on the map to start a run.");
+		NextTutorial("Each run costs a life. Lives come back over time.");
+		Assert.True(EngineHost.WaitUntil(() => UIRating.Rating.state == EWindowState.opened));
+		EngineHost.Wait(1f);
+		Assert.Equal(EWindowState.closed, UITutorial.Tutorial.state);
+		Assert.Equal(EWindowState.closed, UIPets.Pets.state);
+
+		LevelsMgr.isRetrying = true;
+		LevelsMgr.activeLevel = LevelsMgr.GetLevelById("1_2");
+		Application.LoadLevel(WorldMapScene.Name);
+		Assert.True(EngineHost.WaitUntil(() => UIPets.Pets.state != EWindowState.closed));
+		map = Object.FindObjectOfType<ScrollableArea>();
+		Assert.Equal(GameObject.Find("WorldMap/Map/Levels/1_2").transform.localPosition.x, -map.scrollPosition.x, 0);
+		Assert.Equal(EWindowState.closed, UITutorial.Tutorial.state);
+	}
+
+	[Fact]
+	public void TutorialsShowOnceAndTheLivesAndHatOnesLeadOnToTheirActions()
+	{
+		StartBackend();
+		GlobalConfig.Instance.Lives = 0;
+		ApplicasaMgr.GiveVirtualCurrency((int)CustomsMgr.GetCustomById("hat_cowboy").Price, Applicasa.Currency.MainCurrency);
+		Drain();
+		Assert.True(DisplayTutorialAction.DisplayTutorial("worldmap", null));
+		Close(UITutorial.Tutorial);
+		Assert.False(DisplayTutorialAction.DisplayTutorial("worldmap", null));
+		Application.LoadLevel(WorldMapScene.Name);
+		NextTutorial("Each run costs a life. Lives come back over time.");
+		NextTutorial("Out of lives? Press the heart to get more.");
+		Assert.True(EngineHost.WaitUntil(() => UIAlert.Alert.state == EWindowState.opened));
+		Assert.Equal("You do not have enough diamonds.", UIAlert.Alert.label.text);
+		EngineHost.Press("AlertPanel", "OnPress", true);
+		NextTutorial("You can now afford a hat in the shop.");
+		Assert.True(EngineHost.WaitUntil(() => CustomsMgr.GetCustomById("hat_cowboy").Bought));
+	}
+
+	[Fact]
+	public void VideoButtonsPlayWhenTheirLevelIsOpenUnlessThePressBecomesADrag()
+	{
+		StartBackend();
+		Application.LoadLevel(WorldMapScene.Name);
+		EngineHost.Wait(0.5f);
+		VideoElement video = Object.FindObjectOfType<VideoElement>();
+		video.SendMessage("OnPress");
+		video.SendMessage("OnRelease");
+		Assert.False(Logged("ELRENORVideo.Play w1_story.mp4"));
+
+		LevelsMgr.GetLevelById("1_2").Locked = false;
+		video.Init();
+		Assert.True(video.icon.visible);
+		System.Func<Vector2> onScreen = () => new Vector2((video.transform.position.x / 7.5f + 1) / 2 * Screen.width, (video.transform.position.y / 5 + 1) / 2 * Screen.height);
+		Vector2 start = onScreen();
+		EngineHost.Touch(TouchPhase.Began, start);
+		EngineHost.Touch(TouchPhase.Moved, start + new Vector2(-300, 0));
+		EngineHost.Touch(TouchPhase.Ended, start + new Vector2(-300, 0));
+		EngineHost.Step(4);
+		Assert.False(Logged("ELRENORVideo.Play w1_story.mp4"));
+		EngineHost.Touch(TouchPhase.Began, onScreen());
+		EngineHost.Touch(TouchPhase.Ended, onScreen());
+		EngineHost.Step(3);
+		Assert.True(Logged("ELRENORVideo.Play w1_story.mp4"));
+		Assert.False(Object.FindObjectOfType<ScrollableArea>().Interactive);
+	}
+
+	[Fact]
+	public void BuyingFromTheMapRunsTheSuccessOrTheMissingCurrencysActionAndWaitsForIt()
+	{
+		StartBackend();
+		GameObject go = EngineHost.NewObject("Buy");
+		BuyGoodAction buy = go.AddComponent<BuyGoodAction>();
+		DisplayMessageAction done = go.AddComponent<DisplayMessageAction>(), noFlower = go.AddComponent<DisplayMessageAction>();
+		EngineHost.Set(done, "message", "info_noflower");
+		EngineHost.Set(noFlower, "message", "info_noflower");
+		EngineHost.Set(buy, "_itemID", "hat_cowboy");
+		EngineHost.Set(buy, "onBuySucceedAction", done);
+		EngineHost.Set(buy, "onBuyFailedNoFlowerAction", noFlower);
+		EngineHost.Activate(go);
+		bool finished = false;
+		buy.DoRecursive(() => finished = true);
+		Assert.True(EngineHost.WaitUntil(() => UIAlert.Alert.state == EWindowState.opened));
+		Assert.False(CustomsMgr.GetCustomById("hat_cowboy").Bought);
+		EngineHost.Wait(1f);
+		Assert.False(finished);
+		EngineHost.Press("AlertPanel", "OnPress", true);
+		Assert.True(EngineHost.WaitUntil(() => finished));
+
+		ApplicasaMgr.GiveVirtualCurrency((int)CustomsMgr.GetCustomById("hat_cowboy").Price, Applicasa.Currency.MainCurrency);
+		Drain();
+		finished = false;
+		EngineHost.Set(done, "message", "hat_bought");
+		buy.DoRecursive(() => finished = true);
+		Assert.True(EngineHost.WaitUntil(() => UIAlert.Alert.state == EWindowState.opened));
+		Assert.True(CustomsMgr.GetCustomById("hat_cowboy").Bought);
+		Assert.Equal("hat_bought", UIAlert.Alert.label.text);
+		EngineHost.Press("AlertPanel", "OnPress", true);
+		Assert.True(EngineHost.WaitUntil(() => finished));
+	}
+}
