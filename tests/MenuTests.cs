@@ -152,10 +152,18 @@ public class MenuTests : BackendTest
 
 		Click("BtnBack");
 		Assert.True(Until(main, EWindowState.opened));
-		MissionsMgr.GetActiveMissions()[0].Completed = true;
+		StartBackend();
+		Mission done = MissionsMgr.GetActiveMissions()[0];
+		done.Completed = true;
 		Click("BtnPlay");
 		Assert.True(Until(UIMissions.Missions, EWindowState.opened));
 		Assert.Equal(EWindowState.closed, UIWorldMap.Map.state);
+		Assert.True(EngineHost.WaitUntil(() => UIMissions.Missions.rows[0].Mission == MissionsMgr.GetActiveMissions()[2]));
+		Assert.True(done.Rewarded);
+		Assert.False(MissionsMgr.HasMissionCompleted);
+		EngineHost.Wait(3);
+		Assert.Equal("Defeat 5 enemies with a dash (0/5)", UIMissions.Missions.rows[0].descr.text);
+		Assert.Equal("200", UIChest.Chest.flowers.text);
 		Click("BtnClose");
 		Assert.True(Until(UIWorldMap.Map, EWindowState.opened));
 		Assert.Equal(EWindowState.closed, UIMissions.Missions.state);
@@ -187,7 +195,7 @@ public class MenuTests : BackendTest
 			Assert.Equal(EWindowState.opened, UIChest.Chest.state);
 			Assert.Equal("1.234", UIChest.Chest.flowers.text);
 			Assert.False(UIMissions.Missions.nextButton.activeSelf);
-			Assert.Equal(MissionsMgr.GetActiveMissions()[0].FormatProgressDescription(), UIMissions.Missions.rows[0].text);
+			Assert.Equal(MissionsMgr.GetActiveMissions()[0].FormatProgressDescription(), UIMissions.Missions.rows[0].descr.text);
 		});
 		Assert.Equal(EWindowState.closed, UIChest.Chest.state);
 		Visit("BtnShop", UIShop.Shop, "BtnBack", () => Assert.IsType<Hat>(EngineHost.Find("hat_cowboy").GetComponent<UIItemView>().Item));
