@@ -1,7 +1,7 @@
 /*
  * Base of every screen, parented under the UI camera. Open shows the window and runs OnOpening, the Opening coroutine, then
  * OnOpened and EventOpened; Close runs OnClosing and EventClosing, the Closing coroutine, then
- * OnClosed and EventClosed, and hides the window. The default coroutines play openingTween forwards
+ * OnClosed and EventClosed, which hides the window. The default coroutines play openingTween forwards
  * or backwards and wait for it. SpecialClose and SpecialOpen hide and show the window again while
  * another screen covers it, keeping its atlases and fonts. EventCompleted is raised by OnCompleted,
  * which each screen calls when it is done with.
@@ -27,6 +27,7 @@ public class UIWindow : MonoBehaviour {
 	[HideInInspector]
 	public EWindowState state = EWindowState.closed;
 	private bool registered;
+	private bool special;
 	private Coroutine routine;
 
 	/// <summary>
@@ -65,9 +66,10 @@ public class UIWindow : MonoBehaviour {
 			return;
 		}
 		Run(null);
+		special = false;
 		state = EWindowState.closing;
 		OnClosing();
-		Run(DoClose(true));
+		Run(DoClose());
 	}
 
 	public virtual void SpecialOpen() {
@@ -78,8 +80,9 @@ public class UIWindow : MonoBehaviour {
 
 	public virtual void SpecialClose() {
 		if(state == EWindowState.opened || state == EWindowState.opening) {
+			special = true;
 			state = EWindowState.closing;
-			Run(DoClose(false));
+			Run(DoClose());
 		}
 	}
 
@@ -100,22 +103,21 @@ public class UIWindow : MonoBehaviour {
 		routine = next == null ? null : StartCoroutine(next);
 	}
 
+	/// <summary>
+	/// A screen's own Opening or Closing may end with OnOpened or OnClosed itself, as it decides when
+	/// it is done; otherwise they follow the coroutine.
+	/// </summary>
 	private IEnumerator DoOpen() {
 		yield return Opening();
-		state = EWindowState.opened;
-		OnOpened();
+		if(state == EWindowState.opening) {
+			OnOpened();
+		}
 	}
 
-	private IEnumerator DoClose(bool release) {
+	private IEnumerator DoClose() {
 		yield return Closing();
-		state = EWindowState.closed;
-		if(release) {
-			Unregister();
+		if(state == EWindowState.closing) {
 			OnClosed();
-		}
-		// A handler may have opened the window again.
-		if(state == EWindowState.closed) {
-			gameObject.SetActive(false);
 		}
 	}
 
@@ -157,6 +159,7 @@ public class UIWindow : MonoBehaviour {
 	}
 
 	protected virtual void OnOpened() {
+		state = EWindowState.opened;
 		if(EventOpened != null) {
 			EventOpened();
 		}
@@ -168,9 +171,22 @@ public class UIWindow : MonoBehaviour {
 		}
 	}
 
+	/// <summary>
+	/// The window is closed and hidden; a full close also releases its atlases and fonts. A handler
+	/// may open it again at once.
+	/// </summary>
 	protected virtual void OnClosed() {
+		if(state == EWindowState.closing) {
+			state = EWindowState.closed;
+		}
+		if(!special) {
+			Unregister();
+		}
 		if(EventClosed != null) {
 			EventClosed();
+		}
+		if(state == EWindowState.closed) {
+			gameObject.SetActive(false);
 		}
 	}
 
