@@ -200,12 +200,9 @@ public class UILoadingScreen : UIWindow
 
     public override void Close()
     {
-        // Sets the closing state and calls OnClosed at once, skipping any closing coroutine, then
-        // hides the screen.
+        // Sets the closing state and calls OnClosed at once, skipping any closing coroutine.
         state = EWindowState.closing;
         OnClosed();
-        state = EWindowState.closed;
-        gameObject.SetActive(false);
     }
     #endregion
 

@@ -258,6 +258,7 @@ public class ResultScreenTests : BackendTest
 		EngineHost.Press("ResultScreenStoryPanel", "OnReplayPressed");
 		Assert.Equal(1, SaveGame.GetInt("LevelRetryNb1_boss"));
 		Assert.True(CutScene.OnRetry);
+		CutScene.OnRetry = false;
 	}
 
 	[Fact]
