@@ -179,7 +179,7 @@ public class ResultScreenTests : BackendTest
 	}
 
 	[Fact]
-	public void WonResultButtonsReplayGoToTheMapTheMenuOrTheShopAndTheLastBossPlaysTheEndVideoThenTheCredits()
+	public void WonResultShopComesBackToTheScreenNextGoesToTheMapAndReplayLoadsTheRunMarkedWon()
 	{
 		StartBackend();
 		SaveGame.SetInt("first_rank", 1);
