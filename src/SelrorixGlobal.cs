@@ -45,6 +45,11 @@ public class SelrorixGlobal : MonoBehaviour
 	/// The level's scenes played during the run, each once the run reaches its distance.
 	/// </summary>
 	public TimedCutscene[] timedCutscenes = new TimedCutscene[0];
+	/// <summary>
+	/// The level scene's result sequence, shown resultDelay seconds after the run ends.
+	/// </summary>
+	public GameObject resultSequence;
+	public float resultDelay = 2;
 
 	[HideInInspector]
 	public bool victory;
@@ -215,5 +220,13 @@ public class SelrorixGlobal : MonoBehaviour
 			return;
 		gameOver = true;
 		if (EventGameEnd != null) EventGameEnd();
+		if (resultSequence != null)
+			StartCoroutine(ShowResult());
+	}
+
+	private System.Collections.IEnumerator ShowResult()
+	{
+		yield return new WaitForSeconds(resultDelay);
+		resultSequence.SetActive(true);
 	}
 }

@@ -380,6 +380,10 @@ public class RunTests : HostTest
 		finish.transform.position = new Vector3(kgo.selrorixSprite.transform.position.x + 1000, 0, 0);
 		finish.AddComponent<Finish>();
 		EngineHost.Activate(finish);
+		kgo.resultSequence = EngineHost.NewObject("ResultSequence", kgo.gameObject);
+		kgo.resultSequence.SetActive(false);
+		kgo.resultSequence.AddComponent<UIResultSequence>().uiCamera = Camera.main;
+		EngineHost.Activate(kgo.resultSequence);
 		Assert.Equal((int)(finish.transform.position.x / 100), kgo.Objectif);
 		EngineHost.Wait(0.9f);
 		Assert.False(kgo.IsGameOver());
@@ -388,6 +392,12 @@ public class RunTests : HostTest
 		Assert.True(kgo.IsGameOver());
 		Assert.Equal(State.Victory, kgo.selrorixSprite.state);
 		Assert.True(LevelsMgr.activeLevel.Completed);
+		Assert.False(kgo.resultSequence.activeSelf);
+		EngineHost.Wait(kgo.resultDelay);
+		Assert.True(kgo.resultSequence.activeSelf);
+		Assert.Same(kgo.resultSequence.GetComponent<UIResultSequence>(), UIResultSequence.resultSequence);
+		EngineHost.Wait(0.5f);
+		Assert.NotEqual(EWindowState.closed, UIResultScreenStory.ResultScreenStory.state);
 	}
 
 	[Fact]
