@@ -11,6 +11,7 @@ public static class Scenes
 		EngineHost.RegisterScene(Start, BuildStart);
 		EngineHost.RegisterScene(Menu, BuildMenu);
 		EngineHost.RegisterScene(WorldMapScene.Name, WorldMapScene.Build);
+		LevelScene.Register();
 	}
 
 	static void Camera()
@@ -22,7 +23,7 @@ public static class Scenes
 	}
 
 	/// <summary>The persistent managers: ApplicasaMgr, with the action queue, the Amazon store's listener, the local notifications and the music as children.</summary>
-	static void Managers()
+	public static void Managers()
 	{
 		GameObject applicasa = EngineHost.NewObject("ApplicasaMgr");
 		applicasa.AddComponent<ApplicasaMgr>();
@@ -48,6 +49,7 @@ public static class Scenes
 		GameObject logo = EngineHost.NewObject("Logo", intro);
 		GameObject video = EngineHost.NewObject("Video", intro);
 		video.SetActive(false);
+		video.AddComponent<IntroVideo>().subtitles = Resources.Load<TextAsset>("Subtitles/Intro");
 		Intro script = intro.AddComponent<Intro>();
 		script.logos = new Texture[] { new Texture2D(512, 256) { name = "logo1" }, new Texture2D(512, 256) { name = "logo2" } };
 		script._logo = logo.AddComponent<GUITexture>();

@@ -2,13 +2,15 @@ using UnityEngine;
 
 /// <summary>
 /// Opens and closes the screens of the world map by name: a name is the window's prefab, the panel
-/// Prefabs/UI/Panels/NAMEPanel, as the windows' own getters load them; "Boosters" is the pets panel.
+/// Prefabs/UI/Panels/NAMEPanel, as the windows' own getters load them; "Boosters", the screen before a run,
+/// is the loading screen on the run of the active level.
 /// </summary>
 public static class SimpleUIManager {
 
 	public static UIWindow GetWindow(string name) {
 		if(name == "Boosters") {
-			return UIPets.Pets;
+			UILoadingScreen.levelToLoad = "Start_Pattern";
+			return UILoadingScreen.LoadingScreen;
 		}
 		if(name == "WorldMap") {
 			return UIWorldMap.Map;

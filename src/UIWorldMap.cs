@@ -3,8 +3,8 @@ using System.Collections;
 
 /// <summary>
 /// The world choice: a carousel of UIWorldWidget elements, one per world, opening on the active
-/// world. The world the carousel settles on becomes the active world, kept in the save for the next menu. Back closes it and brings the
-/// main menu back.
+/// world. The world the carousel settles on becomes the active world, kept in the save for the next menu. Play starts
+/// the run of an unlocked world's next level through the loading screen. Back closes it and brings the main menu back.
 /// </summary>
 public class UIWorldMap : UICaroussel
 {
@@ -66,6 +66,32 @@ public class UIWorldMap : UICaroussel
 	{
 		LevelsMgr.activeWorld = (element as UIWorldWidget).World;
 		SaveGame.SetString("activeWorld", LevelsMgr.activeWorld.id);
+	}
+
+	/// <summary>
+	/// The world's next level to play: its first unlocked level not yet completed, else its last unlocked one.
+	/// </summary>
+	private void OnPlayPressed()
+	{
+		if (state != EWindowState.opened || LevelsMgr.activeWorld.Locked)
+			return;
+		foreach (Level level in LevelsMgr.activeWorld.levels)
+		{
+			if (level.Locked)
+				continue;
+			LevelsMgr.activeLevel = level;
+			if (!level.Completed)
+				break;
+		}
+		UILoadingScreen.levelToLoad = "Start_Pattern";
+		EventClosed += OnPlayClosed;
+		Close();
+	}
+
+	private void OnPlayClosed()
+	{
+		EventClosed -= OnPlayClosed;
+		UILoadingScreen.LoadingScreen.Open();
 	}
 
 	private void OnBackPressed()

@@ -105,12 +105,13 @@ public class FoundationTests : HostTest
 	[Fact]
 	public void TestLevelMenuLoadsTheClickedLevel()
 	{
-		EngineHost.Activate(EngineHost.NewObject("Menu")).AddComponent<UIMenu>();
+		Application.LoadLevel("TestLevels");
 		EngineHost.Step();
 		Assert.Contains("[ITW_Level_Test]", EngineHost.GuiDrawn);
 		EngineHost.ClickGui("ITW_Level_Test");
 		EngineHost.Step();
-		Assert.Equal(new[] { "ITW_Level_Test" }, EngineHost.LoadedScenes);
-		Assert.True(Logged("LoadLevel ITW_Level_Test: no such scene is built"));
+		Assert.Equal(new[] { "TestLevels", "ITW_Level_Test" }, EngineHost.LoadedScenes);
+		EngineHost.Wait(0.5f);
+		Assert.True(SelrorixGlobal.KGO.selrorixSprite.transform.position.x > 0);
 	}
 }

@@ -169,6 +169,46 @@ public class MenuTests : BackendTest
 		Assert.Equal(EWindowState.closed, UIMissions.Missions.state);
 	}
 
+	[Fact]
+	public void StartReachesTheMainMenuThroughTheLoadingScreenWithTheBackendLoggedIn()
+	{
+		EngineHost.DebugBuild = true;
+		Assert.True(EngineHost.WaitUntil(() => EngineHost.LoadedScenes.Contains(Scenes.Menu), 60));
+		Assert.True(ApplicasaMgr.Initialized && User.UserIsRegistered);
+		Assert.True(Until(UIMainMenu.MainMenu, EWindowState.opened));
+		Gui("Debug 1.0");
+		Gui("+ Flowers");
+		Drain();
+		Assert.Equal(1000, GlobalConfig.Instance.Flowers);
+	}
+
+	[Fact]
+	public void PlayOnAnUnlockedWorldRunsItsNextLevelWhoseResultLeadsToTheFollowingOne()
+	{
+		StartBackend();
+		Menu();
+		Click("BtnPlay");
+		Assert.True(Until(UIWorldMap.Map, EWindowState.opened));
+		Assert.True(EngineHost.Press("w2", "OnPress", false));
+		Assert.True(EngineHost.WaitUntil(() => LevelsMgr.activeWorld.id == "w2"));
+		Click("BtnPlay");
+		EngineHost.Wait(1);
+		Assert.Equal(EWindowState.opened, UIWorldMap.Map.state);
+		Assert.True(EngineHost.Press("w1", "OnPress", false));
+		Assert.True(EngineHost.WaitUntil(() => LevelsMgr.activeWorld.id == "w1"));
+		Click("BtnPlay");
+		Assert.True(EngineHost.WaitUntil(() => EngineHost.LoadedScenes.Contains(LevelScene.Name), 30));
+		Assert.Equal("1_1", LevelsMgr.activeLevel.id);
+		UIResultScreenStory result = UIResultScreenStory.ResultScreenStory;
+		Assert.True(EngineHost.WaitUntil(() => result.btnNext.activeInHierarchy, 60));
+		Assert.True(LevelsMgr.activeLevel.Completed);
+		Click("BtnNext");
+		Assert.True(Until(UIWorldMap.Map, EWindowState.opened));
+		Click("BtnPlay");
+		Assert.True(EngineHost.WaitUntil(() => EngineHost.LoadedScenes.Count(s => s == LevelScene.Name) == 2, 30));
+		Assert.Equal("1_2", LevelsMgr.activeLevel.id);
+	}
+
 	/// <summary>Presses a menu button, checks the screen it opens while the menu hides, closes that screen with its button and waits for the menu.</summary>
 	void Visit(string button, UIWindow screen, string back, System.Action check = null)
 	{

@@ -12,14 +12,12 @@ public class ResultScreenTests : BackendTest
 		view.gameObject.SendMessage("OnPress", false);
 	}
 
-	/// <summary>The run's state object with the view's camera, as a level scene holds them; it starts on the next frame.</summary>
+	/// <summary>The run of the active level in the registered run scene, its finish line off; it starts on the next frame.</summary>
 	static SelrorixGlobal Kgo()
 	{
-		GameObject view = EngineHost.NewObject("Main Camera");
-		view.AddComponent<Camera>();
-		view.AddComponent<OTView>();
-		EngineHost.Activate(view);
-		return new GameObject("KGO").AddComponent<SelrorixGlobal>();
+		Application.LoadLevel(LevelScene.Name);
+		Finish.finishLine.enabled = false;
+		return SelrorixGlobal.KGO;
 	}
 
 	[Fact]
@@ -85,13 +83,14 @@ public class ResultScreenTests : BackendTest
 		Assert.Equal(EWindowState.closed, pets.state);
 	}
 
-	/// <summary>A run of the level that ended: its state object as the level scene has it, with the flowers collected.</summary>
+	/// <summary>A run of the level that ended, stopped where it is, with the flowers collected.</summary>
 	static SelrorixGlobal Played(string level, bool won, int flowers)
 	{
 		LevelsMgr.activeLevel = LevelsMgr.GetLevelById(level);
 		LevelsMgr.activeWorld = LevelsMgr.GetWorldById("w" + level[0]);
 		SelrorixGlobal kgo = Kgo();
 		EngineHost.Step();
+		kgo.enabled = false;
 		kgo.Flowers = flowers;
 		kgo.victory = won;
 		return kgo;
@@ -116,9 +115,7 @@ public class ResultScreenTests : BackendTest
 		kgo.initFlowers = 1200;
 		Mission kill = MissionsMgr.GetActiveMissions()[0];
 		kill.Progress = kill.objective;
-		GameObject sequence = EngineHost.NewObject("ResultSequence");
-		sequence.AddComponent<UIResultSequence>().uiCamera = sequence.AddComponent<Camera>();
-		EngineHost.Activate(sequence);
+		kgo.resultSequence.SetActive(true);
 		EngineHost.Step();
 		Assert.Equal("1.200", UIChest.Chest.flowers.text);
 		Assert.Equal("resultScreen", MusicMgr.Instance.music);
@@ -215,9 +212,6 @@ public class ResultScreenTests : BackendTest
 		StartBackend();
 		SelrorixGlobal kgo = Played("1_1", false, 0);
 		kgo.Distance = 50;
-		GameObject finish = new GameObject("Finish");
-		finish.transform.position = new Vector3(10000, 0, 0);
-		finish.AddComponent<Finish>().enabled = false;
 		UIResultScreenStory screen = UIResultScreenStory.ResultScreenStory;
 		screen.Open();
 		Assert.Equal("Try again", screen.victoryStateLabel.text);
@@ -269,17 +263,16 @@ public class ResultScreenTests : BackendTest
 		int completed = 0;
 		UILoadingScreen.voidDelegate onCompleted = () => completed++;
 		UILoadingScreen.EventLoadingComplete += onCompleted;
-		OTSprite sprite = null;
-		EngineHost.RegisterScene("Level", () => sprite = EngineHost.Activate(EngineHost.NewObject("Sprite")).AddComponent<OTSprite>());
-		UILoadingScreen.levelToLoad = "Level";
+		UILoadingScreen.levelToLoad = Scenes.Menu;
 		UILoadingScreen screen = UILoadingScreen.LoadingScreen;
 		screen.Open();
 		EngineHost.Step(2);
 		Assert.NotNull(screen.background.mainTexture);
 		Assert.Same(SpriteSheetMgr.GetTexture("w0"), screen.background.mainTexture);
-		Assert.True(EngineHost.WaitUntil(() => EngineHost.LoadedScenes.Contains("Level"), 30));
+		Assert.True(EngineHost.WaitUntil(() => EngineHost.LoadedScenes.Contains(Scenes.Menu), 30));
 		Assert.True(ApplicasaMgr.Initialized && User.UserIsRegistered && SaveGame.Loaded);
 		Assert.True(Logged("TapJoy - Init") && Logged("Chartboost - Init"));
+		OTSprite sprite = Object.FindObjectOfType<OTSprite>();
 		sprite._isReady = false;
 		EngineHost.Wait(1f);
 		Assert.True(screen.gameObject.activeSelf);
@@ -295,12 +288,6 @@ public class ResultScreenTests : BackendTest
 	[Fact]
 	public void LoadingARunOpensTheStartStageFirstWaitsForTheStartSceneAndLetsTheStartStageCloseIt()
 	{
-		GameObject run = null;
-		EngineHost.RegisterScene("Start_Pattern", () =>
-		{
-			Kgo().gameObject.SetActive(false);
-			run = SelrorixGlobal.KGO.gameObject;
-		});
 		LevelsMgr.activeWorld = LevelsMgr.GetWorldById("w2");
 		LevelsMgr.activeLevel = LevelsMgr.GetLevelById("2_3");
 		UILoadingScreen.levelToLoad = "Start_Pattern";
@@ -315,8 +302,6 @@ public class ResultScreenTests : BackendTest
 		Assert.Contains("Start_Pattern", EngineHost.LoadedScenes);
 		EngineHost.Wait(1f);
 		Assert.Equal(EWindowState.opened, UIStartStage.StartStage.state);
-		run.SetActive(true);
-		EngineHost.Wait(0.5f);
 		Assert.True(UICutScene.Cutscene.isCutsceneReady);
 		Assert.True(screen.gameObject.activeSelf);
 		EngineHost.Wait(1.5f);

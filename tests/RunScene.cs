@@ -1,6 +1,6 @@
 using UnityEngine;
 
-/// <summary>Builds a run as a level scene would: the view's camera, the music, the heroine with her collect trigger, the run (KGO) and the sprite objects placed in the level.</summary>
+/// <summary>A run of a level in the registered run scene, and what stands in for the level's content and the missing physics: the sprite objects placed in it, a touch, a collect.</summary>
 static class RunScene
 {
 	public static SelrorixGlobal Build(string world = "w1")
@@ -8,31 +8,10 @@ static class RunScene
 		UpgradesMgr.LoadUpgrades();
 		LevelsMgr.activeWorld = LevelsMgr.GetWorldById(world);
 		LevelsMgr.activeLevel = LevelsMgr.activeWorld.levels[0];
-
-		GameObject cam = EngineHost.NewObject("Main Camera");
-		cam.tag = "MainCamera";
-		cam.AddComponent<Camera>();
-		cam.AddComponent<OTView>();
-		EngineHost.Activate(cam);
-		EngineHost.Activate(EngineHost.NewObject("MusicMgr")).AddComponent<MusicMgr>();
-
-		GameObject hero = EngineHost.NewObject("Selrorix");
-		OTAnimatingSprite sprite = hero.AddComponent<OTAnimatingSprite>();
-		sprite._animationName = "Selrorix_ani";
-		sprite.collidable = true;
-		hero.AddComponent<BoxCollider>();
-		AKSprite heroine = hero.AddComponent<AKSprite>();
-		GameObject trigger = EngineHost.NewObject("CollectTrigger", hero);
-		trigger.AddComponent<OTSprite>();
-		trigger.AddComponent<CollectTrigger>();
-		EngineHost.Activate(hero);
-
-		GameObject run = EngineHost.NewObject("KGO");
-		SelrorixGlobal kgo = run.AddComponent<SelrorixGlobal>();
-		kgo.selrorixSprite = heroine;
-		EngineHost.Activate(run);
+		Application.LoadLevel(LevelScene.Name);
+		Finish.finishLine.enabled = false;
 		EngineHost.Step(2);
-		return kgo;
+		return SelrorixGlobal.KGO;
 	}
 
 	/// <summary>A sprite object of the level at x, y: collidable, damaging when damages is above 0.</summary>

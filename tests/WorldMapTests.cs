@@ -65,15 +65,30 @@ public class WorldMapTests : BackendTest
 		Assert.True(EngineHost.WaitUntil(() => UIRating.Rating.state == EWindowState.opened));
 		EngineHost.Wait(1f);
 		Assert.Equal(EWindowState.closed, UITutorial.Tutorial.state);
-		Assert.Equal(EWindowState.closed, UIPets.Pets.state);
+		Assert.Equal(EWindowState.closed, UILoadingScreen.LoadingScreen.state);
 
 		LevelsMgr.isRetrying = true;
 		LevelsMgr.activeLevel = LevelsMgr.GetLevelById("1_2");
 		Application.LoadLevel(WorldMapScene.Name);
-		Assert.True(EngineHost.WaitUntil(() => UIPets.Pets.state != EWindowState.closed));
+		Assert.True(EngineHost.WaitUntil(() => UILoadingScreen.LoadingScreen.state != EWindowState.closed));
 		map = Object.FindObjectOfType<ScrollableArea>();
 		Assert.Equal(GameObject.Find("WorldMap/Map/Levels/1_2").transform.localPosition.x, -map.scrollPosition.x, 0);
 		Assert.Equal(EWindowState.closed, UITutorial.Tutorial.state);
+	}
+
+	[Fact]
+	public void ThePreScreenStartsTheRunOfTheFirstNewlyUnlockedLevel()
+	{
+		StartBackend();
+		foreach (string tutorial in new[] { "worldmap", "lifebar", "booster" }) SaveGame.SetInt("tutorial_" + tutorial, 1);
+		LevelsMgr.GetLevelById("1_1").Completed = true;
+		LevelsMgr.GetLevelById("1_2").Locked = false;
+		Application.LoadLevel(WorldMapScene.Name);
+		Assert.True(EngineHost.WaitUntil(() => EngineHost.LoadedScenes.Contains(LevelScene.Name), 30));
+		Assert.Equal("1_2", LevelsMgr.activeLevel.id);
+		EngineHost.Wait(3f);
+		Assert.True(SelrorixGlobal.KGO.selrorixSprite.transform.position.x > 0);
+		Assert.False(Logged("Exception"));
 	}
 
 	[Fact]
