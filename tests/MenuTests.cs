@@ -243,7 +243,7 @@ public class MenuTests : BackendTest
 
 		Click("BtnHD");
 		Assert.True(Until(UIAlert.Alert, EWindowState.opened));
-		EngineHost.Press("AlertPanel", "OnConfirm");
+		Click("BtnYes");
 		Assert.True(Until(UISoftpatch.Softpatch, EWindowState.opened));
 		Assert.True(Until(main, EWindowState.closed));
 		Assert.True(EngineHost.WaitUntil(() => SoftPatcher.Instance.IsError));

@@ -15,7 +15,7 @@ public class UIFoundationTests : HostTest
 		Assert.Equal(EWindowState.opened, alert.state);
 		Assert.Equal("Hello", alert.label.text);
 		Assert.Equal(new[] { true, false, false, false }, new[] { alert.btnOK, alert.btnYes, alert.btnNo, alert.loading }.Select(g => g.activeSelf));
-		EngineHost.Press("AlertPanel", "OnPress", true);
+		EngineHost.Press("BtnOK", "OnClick");
 		Assert.False(closed);
 		EngineHost.Wait(0.5f);
 		Assert.True(closed);
@@ -27,11 +27,16 @@ public class UIFoundationTests : HostTest
 		Assert.Equal(new[] { false, true, true }, new[] { alert.btnOK, alert.btnYes, alert.btnNo }.Select(g => g.activeSelf));
 		EngineHost.Press("AlertPanel", "OnPress", true);
 		Assert.Equal(EWindowState.opened, alert.state);
-		EngineHost.Press("AlertPanel", "OnCancel");
-		EngineHost.Press("AlertPanel", "OnConfirm");
+		EngineHost.Press("BtnNo", "OnClick");
+		EngineHost.Press("BtnYes", "OnClick");
 		EngineHost.Wait(0.5f);
 		Assert.Equal(new[] { false }, answers);
 		Assert.Equal(EWindowState.closed, alert.state);
+		alert.OpenConfirmation("Sure?", answers.Add);
+		EngineHost.Wait(0.5f);
+		EngineHost.Press("BtnYes", "OnClick");
+		EngineHost.Wait(0.5f);
+		Assert.Equal(new[] { false, true }, answers);
 
 		alert.OpenLoadind("Wait");
 		EngineHost.Wait(0.5f);
