@@ -73,6 +73,9 @@ public class UIWindow : MonoBehaviour {
 	}
 
 	public virtual void SpecialOpen() {
+		if(special && state == EWindowState.closing) {
+			OnClosed();
+		}
 		if(state == EWindowState.closed) {
 			Show();
 		}

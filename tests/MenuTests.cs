@@ -202,6 +202,16 @@ public class MenuTests : BackendTest
 	}
 
 	[Fact]
+	public void AScreenClosedWhileTheMenuIsStillClosingBringsTheMenuBack()
+	{
+		Menu();
+		Click("BtnMissions");
+		EngineHost.Wait(0.5f);
+		Click("BtnClose");
+		Assert.True(Until(main, EWindowState.opened));
+	}
+
+	[Fact]
 	public void SocialSoftPatchAchievementsPublisherFastForwardAndEscape()
 	{
 		StartBackend();
