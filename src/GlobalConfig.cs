@@ -54,7 +54,7 @@ public class GlobalConfig
 	#region Init
 
 	/// <summary>
-	/// Builds the configuration from the save, restores the upgrade levels and reads the balance.
+	/// Builds the configuration from the save, restores the upgrade levels, reads the tips and tutorials once and reads the balance.
 	/// </summary>
 	public static void Init()
 	{
@@ -74,6 +74,8 @@ public class GlobalConfig
 
 		UpgradesMgr.LoadUpgrades();
 		AchievementsMgr.LoadAchievements();
+		if (TipsMgr.tutorials.Count == 0)
+			TipsMgr.LoadTips();
 		_instance.UpdateBalance();
 	}
 

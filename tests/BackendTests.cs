@@ -62,6 +62,7 @@ public abstract class BackendTest : HostTest
 		Static(typeof(CustomsMgr), "customs", null);
 		Static(typeof(LevelsMgr), "worlds", null);
 		LevelsMgr.worldsBoughtToDisplay.Clear();
+		TipsMgr.tutorials.Clear();
 		DeviceInfo.IsAmazon = false;
 		SaveGame.LoadFromLocal();
 		GlobalConfig.Unload();

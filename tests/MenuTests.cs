@@ -350,8 +350,6 @@ public class MenuTests : BackendTest
 		Gui("Complete all stages");
 		Assert.True(LevelsMgr.WorldList.All(w => w.levels.All(l => l.Completed && l.CompletionDisplayed)));
 
-		TipsMgr.tutorials.Clear();
-		TipsMgr.LoadTips();
 		Gui("Display All Tutorials");
 		List<string> shown = new List<string>();
 		while (UITutorial.Tutorial.state != EWindowState.closed || shown.Count < TipsMgr.tutorials.Count)
