@@ -116,12 +116,12 @@ public class Purchase : ShopGood
     {
         get
         {
-            // Available once any store has supplied a product, and always in the editor so the
-            // shop can be tested.
+            // Available once any store has supplied a product, always in the editor so the shop
+            // can be tested, and for a good with no product id, which is bought locally.
             return ((virtualCurrency != null && !string.IsNullOrEmpty(virtualCurrency.Product.ProductIdentifier)) ||
                 (virtualGood != null && !string.IsNullOrEmpty(virtualGood.Product.ProductIdentifier)) ||
                 (AmazonItem != null) ||
-                Application.isEditor);
+                Application.isEditor || string.IsNullOrEmpty(productId));
         }
     }
     
@@ -156,6 +156,8 @@ public class Purchase : ShopGood
                 Debug.Log("Buying locally");
                 if (GlobalConfig.Instance.Spend(Price, Currency))
                     OnBuy();
+                else
+                    return false;
             }
             else
             {

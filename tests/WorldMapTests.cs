@@ -97,6 +97,31 @@ public class WorldMapTests : BackendTest
 	}
 
 	[Fact]
+	public void TheMapsLivesRechargeRefillsTheLivesForFiveDiamondsAndWithFewerRunsTheNoDiamondAction()
+	{
+		StartBackend();
+		ApplicasaMgr.GiveVirtualCurrency(3, Applicasa.Currency.SecondaryCurrency);
+		Drain();
+		GlobalConfig.Instance.Lives = 2;
+		Application.LoadLevel(WorldMapScene.Name);
+		SimpleAction recharge = GameObject.Find("WorldMap/SideActions/BuyGoodAction").GetComponent<BuyGoodAction>();
+		recharge.Do();
+		Assert.True(EngineHost.WaitUntil(() => UIAlert.Alert.state == EWindowState.opened));
+		Assert.Equal("You do not have enough diamonds.", UIAlert.Alert.label.text);
+		Drain();
+		Assert.Equal(2, GlobalConfig.Instance.Lives);
+		Assert.Equal(3, GlobalConfig.Instance.Diamonds);
+
+		EngineHost.Press("BtnOK", "OnClick");
+		ApplicasaMgr.GiveVirtualCurrency(57, Applicasa.Currency.SecondaryCurrency);
+		Drain();
+		recharge.Do();
+		Drain();
+		Assert.Equal(5, GlobalConfig.Instance.Lives);
+		Assert.Equal(55, GlobalConfig.Instance.Diamonds);
+	}
+
+	[Fact]
 	public void VideoButtonsPlayWhenTheirLevelIsOpenUnlessThePressBecomesADrag()
 	{
 		StartBackend();
