@@ -22,6 +22,7 @@ public static class Program
 				case "wait": EngineHost.Wait(float.Parse(w[1], CultureInfo.InvariantCulture)); break;
 				case "tap": EngineHost.Tap(); EngineHost.Step(2); break;
 				case "key": EngineHost.Key(w[1]); EngineHost.Step(2); break;
+				case "touch": EngineHost.Touch((TouchPhase)Enum.Parse(typeof(TouchPhase), w[1], true), new Vector2(float.Parse(w[2], CultureInfo.InvariantCulture), float.Parse(w[3], CultureInfo.InvariantCulture))); EngineHost.Step(); break;
 				case "press": EngineHost.Press(w[1], w[2], w.Length > 3 ? Arg(w[3]) : null); EngineHost.Step(); break;
 				case "gui": EngineHost.ClickGui(line.Trim().Substring(4)); EngineHost.Step(); break;
 				case "scene": Application.LoadLevel(w[1]); EngineHost.Step(); break;

@@ -11,6 +11,8 @@ public static class Scenes
 		EngineHost.RegisterScene(Start, BuildStart);
 		EngineHost.RegisterScene(Menu, BuildMenu);
 		EngineHost.RegisterScene(WorldMapScene.Name, WorldMapScene.Build);
+		EngineHost.RegisterScene(TestScenes.Touch, TestScenes.BuildTouch);
+		EngineHost.RegisterScene(TestScenes.Video, TestScenes.BuildVideo);
 	}
 
 	static void Camera()

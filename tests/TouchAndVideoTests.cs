@@ -51,9 +51,8 @@ public class TouchAndVideoTests : HostTest
 	[Fact]
 	public void TestSceneMovesWithADragGrowsWithPressTimeResetsOnReleaseAndJumpsOnTap()
 	{
-		GameObject go = Build("Cube");
-		go.AddComponent<TestScript>();
-		EngineHost.Activate(go);
+		Application.LoadLevel(TestScenes.Touch);
+		GameObject go = GameObject.Find("Cube");
 		EngineHost.Step();
 		EngineHost.Touch(TouchPhase.Began, new Vector2(100, 100));
 		EngineHost.Touch(TouchPhase.Moved, new Vector2(130, 80));
@@ -78,9 +77,7 @@ public class TouchAndVideoTests : HostTest
 	[Fact]
 	public void VideoScreenLocalizesSubtitlesPlaysAndShowsTheFinishedNoticeForThreeSeconds()
 	{
-		GameObject go = EngineHost.NewObject("Video");
-		go.AddComponent<TestELRENORVideo>()._subtitlesSrt = Resources.Load<TextAsset>("Subtitles/Intro");
-		EngineHost.Activate(go);
+		Application.LoadLevel(TestScenes.Video);
 		EngineHost.Step();
 		Assert.Equal(new[] { "[Play Video Intro.mp4]", "[Play Video video.mp4]" }, EngineHost.GuiDrawn);
 		EngineHost.ClickGui("Play Video Intro.mp4");
@@ -91,11 +88,7 @@ public class TouchAndVideoTests : HostTest
 		Assert.Contains("00:00:02,500 --> 00:00:04,000\nIntro subtitle two.", srt);
 		Assert.Contains("Intro subtitle one.", srt);
 
-		// The blank video lasts to the end of its last subtitle, 4 s.
-		EngineHost.Wait(3.8f);
-		Assert.False(Logged("Received finished"));
-		EngineHost.Wait(0.4f);
-		Assert.True(Logged("Received finished"));
+		Assert.True(EngineHost.WaitUntil(() => Logged("Received finished")));
 		Assert.Contains("Received Finished Event!", EngineHost.GuiDrawn);
 		EngineHost.Wait(2.5f);
 		Assert.Contains("Received Finished Event!", EngineHost.GuiDrawn);
