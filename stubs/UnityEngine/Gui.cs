@@ -49,10 +49,7 @@ namespace UnityEngine
 		public static void EndArea() { }
 		public static void BeginHorizontal(params GUILayoutOption[] options) { }
 		public static void EndHorizontal() { }
-		public static void BeginVertical(params GUILayoutOption[] options) { }
-		public static void EndVertical() { }
 		public static GUILayoutOption Height(float h) { return new GUILayoutOption(); }
-		public static GUILayoutOption Width(float w) { return new GUILayoutOption(); }
 		public static GUILayoutOption MinHeight(float h) { return new GUILayoutOption(); }
 		public static GUILayoutOption MinWidth(float w) { return new GUILayoutOption(); }
 	}

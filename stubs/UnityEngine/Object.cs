@@ -176,7 +176,6 @@ namespace UnityEngine
 		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 
 		public void Invoke(string methodName, float time) { StartCoroutine(Engine.InvokeLater(this, methodName, time)); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }

@@ -13,10 +13,8 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float time { get; private set; }
 		public static float realtimeSinceStartup { get { return time; } }
-		public static float timeSinceLevelLoad { get { return time - levelStart; } }
 		public static int frameCount { get; private set; }
 		public static float timeScale = 1f;
-		internal static float levelStart;
 
 		internal static void Advance(float dt)
 		{
@@ -26,38 +24,32 @@ namespace UnityEngine
 			Input.BeginFrame();
 		}
 
-		internal static void Reset() { deltaTime = 0; time = 0; frameCount = 0; timeScale = 1; levelStart = 0; }
+		internal static void Reset() { deltaTime = 0; time = 0; frameCount = 0; timeScale = 1; }
 	}
 
-	public enum KeyCode { None, Escape, Return, Space, Backspace, Menu, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, UpArrow, DownArrow, LeftArrow, RightArrow }
+	public enum KeyCode { Escape }
 
 	public static partial class Input
 	{
-		internal static bool pendingTap, releaseNext, mouseDown, mouseUp, mouseHeld;
-		internal static readonly HashSet<KeyCode> pendingKeys = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>(), keysHeld = new HashSet<KeyCode>();
+		internal static bool pendingTap, releaseNext, mouseDown, mouseHeld;
+		internal static readonly HashSet<KeyCode> pendingKeys = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>(), keysHeld = new HashSet<KeyCode>();
 
-		public static Vector3 mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
 		public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDown; }
-		public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUp; }
-		public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
-		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
-		public static bool GetKey(KeyCode key) { return keysHeld.Contains(key); }
 		public static bool anyKey { get { return keysHeld.Count > 0 || mouseHeld; } }
-		public static bool anyKeyDown { get { return keysDown.Count > 0 || mouseDown; } }
 
 		internal static void BeginFrame()
 		{
 			if (pendingTap) { mouseDown = mouseHeld = true; pendingTap = false; releaseNext = true; }
-			else if (releaseNext) { mouseUp = true; mouseHeld = false; releaseNext = false; }
+			else if (releaseNext) { mouseHeld = false; releaseNext = false; }
 			foreach (KeyCode k in keysHeld) keysUp.Add(k);
 			keysHeld.Clear();
-			foreach (KeyCode k in pendingKeys) { keysDown.Add(k); keysHeld.Add(k); }
+			foreach (KeyCode k in pendingKeys) keysHeld.Add(k);
 			pendingKeys.Clear();
 			NextTouches();
 		}
 
-		internal static void EndFrame() { mouseDown = mouseUp = false; keysDown.Clear(); keysUp.Clear(); }
+		internal static void EndFrame() { mouseDown = false; keysUp.Clear(); }
 	}
 
 	public static class Screen
@@ -88,7 +80,6 @@ namespace UnityEngine
 		{
 			Engine.Clear(false);
 			loadedLevelName = name;
-			Time.levelStart = Time.time;
 			EngineHost.BuildScene(name);
 		}
 
@@ -99,7 +90,6 @@ namespace UnityEngine
 		}
 
 		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); EngineHost.OpenedUrls.Add(url); }
-		public static void Quit() { Debug.Log("Application.Quit"); }
 	}
 
 	public static class Debug
@@ -130,7 +120,6 @@ namespace UnityEngine
 	public class Texture2D : Texture
 	{
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-		public bool LoadImage(byte[] data) { return data != null; }
 	}
 
 	public static class Resources
@@ -172,8 +161,6 @@ namespace UnityEngine
 			return folder;
 		}
 
-		public static void UnloadUnusedAssets() { }
-		public static void UnloadAsset(Object o) { }
 		internal static void Clear() { prefabs.Clear(); }
 	}
 
@@ -208,13 +195,9 @@ namespace UnityEngine
 		public static string GetString(string key, string def) { string v; return Values.TryGetValue(key, out v) ? v : def; }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int def) { int i; return int.TryParse(GetString(key, null), out i) ? i : def; }
-		public static float GetFloat(string key) { return GetFloat(key, 0); }
-		public static float GetFloat(string key, float def) { float f; return float.TryParse(GetString(key, null), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out f) ? f : def; }
 		public static void SetString(string key, string value) { Values[key] = value; Save(); }
 		public static void SetInt(string key, int value) { SetString(key, value.ToString()); }
-		public static void SetFloat(string key, float value) { SetString(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
 		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 
 		public static void Save()
 		{
@@ -250,7 +233,6 @@ namespace UnityEngine
 	{
 		private static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
 		public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] : ""; }
-		public static int NameToLayer(string name) { return Array.IndexOf(names, name); }
 	}
 
 	public class Collider : Behaviour { }

@@ -30,8 +30,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void SetParent(Transform p) { parent = p; }
-
 		internal void SetParentRaw(Transform value)
 		{
 			if (m_parent != null) m_parent.children.Remove(this);
@@ -42,8 +40,6 @@ namespace UnityEngine
 		private static float Div(float a, float b) { return b == 0 ? a : a / b; }
 
 		public Transform root { get { return m_parent == null ? this : m_parent.root; } }
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
 
 		public Vector3 lossyScale
 		{
@@ -57,7 +53,6 @@ namespace UnityEngine
 		}
 
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
 		public Vector3 position
 		{
@@ -77,8 +72,6 @@ namespace UnityEngine
 			Vector3 local = Quaternion.Inverse(rotation) * (p - position);
 			return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
 		}
-
-		public void Translate(Vector3 delta) { localPosition += delta; }
 
 		public void RotateAround(Vector3 point, Vector3 axis, float angle)
 		{
