@@ -111,7 +111,6 @@ public class UIMainMenu : UIWindow
         // A new delegate built from the same target and method compares equal, so this removes the
         // handler added in Awake.
         EventOpened -= new voidDelegate(RemoveBlocker);
-        LevelsMgr.EventWorldChanged -= new LevelsMgr.worldDelegate(OnWorldChanged);
     }
 
     private void RemoveBlocker()

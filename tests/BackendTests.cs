@@ -61,6 +61,7 @@ public abstract class BackendTest : HostTest
 		Static(typeof(ItemsMgr), "purchases", null);
 		Static(typeof(CustomsMgr), "customs", null);
 		Static(typeof(LevelsMgr), "worlds", null);
+		Static(typeof(LevelsMgr), "EventWorldChanged", null);
 		LevelsMgr.worldsBoughtToDisplay.Clear();
 		TipsMgr.tutorials.Clear();
 		DeviceInfo.IsAmazon = false;

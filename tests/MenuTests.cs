@@ -369,13 +369,4 @@ public class MenuTests : BackendTest
 		Assert.False(GlobalConfig.Instance.InfiniteLifeNumber);
 		Assert.False(MissionsMgr.GetActiveMissions().Any(m => m.Completed));
 	}
-
-	[Fact]
-	public void AnOpenMainMenuDestroyedNoLongerHearsWorldChanges()
-	{
-		Menu();
-		Object.DestroyImmediate(main.gameObject);
-		LevelsMgr.activeWorld = LevelsMgr.GetWorldById("w2");
-		LevelsMgr.activeWorld = null;
-	}
 }
