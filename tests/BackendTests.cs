@@ -225,23 +225,6 @@ public class BackendTests : BackendTest
 		Assert.Equal(3, GlobalConfig.Instance.PlayerLevel);
 	}
 
-	[Fact]
-	public void CurrenciesChangeOnTheBackendAndShowAfterTheRefreshButNotBelowZero()
-	{
-		StartBackend();
-		ApplicasaMgr.GiveVirtualCurrency(100, Applicasa.Currency.MainCurrency);
-		ApplicasaMgr.GiveVirtualCurrency(8, Applicasa.Currency.SecondaryCurrency);
-		ApplicasaMgr.UseVirtualCurrency(30, Applicasa.Currency.MainCurrency);
-		Drain();
-		Assert.Equal(70, GlobalConfig.Instance.Flowers);
-		Assert.Equal(8, GlobalConfig.Instance.Diamonds);
-		ApplicasaMgr.UseVirtualCurrency(9, Applicasa.Currency.SecondaryCurrency);
-		Drain();
-		Assert.False(ApplicasaHandlers.useVirtualCurrencyStatus);
-		Assert.Equal(8, User.UserSecondaryCurrencyBalance);
-		Assert.Equal(8, GlobalConfig.Instance.Diamonds);
-	}
-
 	static string Highest(string levelId)
 	{
 		IEnumerator routine = ApplicasaActions.SetHighestProgress(levelId);

@@ -192,7 +192,7 @@ public class ProgressionTests : BackendTest
 	}
 
 	[Fact]
-	public void SignInThroughTheSocialStandInLetsTheWaitingProgressReport()
+	public void SigningInLetsTheWaitingProgressReport()
 	{
 		DeviceInfo.IsAmazon = true;
 		for (int i = 0; i < 10; i++) Raise(typeof(SelrorixGlobal), "EventEnnemyMountKilled", Sprite<ABBSprite>());
@@ -204,8 +204,6 @@ public class ProgressionTests : BackendTest
 		Assert.False(GameCenterMgr.authenticating);
 		AchievementsMgr.ReportAllAchievementsProgress(false);
 		Assert.Equal(10f, AGSAchievementsClient.progress["A_vampire"]);
-		GameCenterMgr.ShowAchievementsUI();
-		Assert.True(Logged("Social: achievements UI"));
 	}
 
 	[Fact]

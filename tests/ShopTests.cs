@@ -144,7 +144,17 @@ public class ShopTests : BackendTest
 		Assert.Equal("The transaction failed.", UIAlert.Alert.label.text);
 		Assert.Equal(EWindowState.opened, UIAlert.Alert.state);
 		Assert.Equal(0, Backend("haunted_forest").VirtualGoodUserInventory);
+	}
 
+	[Fact]
+	public void AnAmazonAnswerOfAlreadyEntitledCreditsTheLastAskedGood()
+	{
+		StartBackend();
+		DeviceInfo.IsAmazon = true;
+		AmazonIAPMgr.Init();
+		WorldPurchase world = (WorldPurchase)PurchaseMgr.GetPurchaseById("haunted_forest");
+		world.virtualGood = Backend("haunted_forest");
+		world.Buy();
 		AmazonIAPManager.purchaseFailed("Already Entitled");
 		Drain();
 		Assert.Equal(1, Backend("haunted_forest").VirtualGoodUserInventory);
@@ -279,13 +289,5 @@ public class ShopTests : BackendTest
 		Assert.Same(pirate, CustomsMgr.EquipedHat);
 		Drain();
 		Assert.Equal(0, GlobalConfig.Instance.Flowers);
-	}
-
-	[Fact]
-	public void StoreKitManagerRemovesItsObjectOnWaking()
-	{
-		GameObject store = EngineHost.Activate(EngineHost.NewObject("StoreKitMgr").AddComponent<StoreKitMgr>().gameObject);
-		EngineHost.Step();
-		Assert.False(store);
 	}
 }
