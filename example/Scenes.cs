@@ -12,6 +12,8 @@ public static class Scenes
 		EngineHost.RegisterScene(Menu, BuildMenu);
 		EngineHost.RegisterScene(WorldMapScene.Name, WorldMapScene.Build);
 		LevelScene.Register();
+		EngineHost.RegisterScene(TestScenes.Touch, TestScenes.BuildTouch);
+		EngineHost.RegisterScene(TestScenes.Video, TestScenes.BuildVideo);
 	}
 
 	static void Camera()

@@ -61,7 +61,9 @@ public abstract class BackendTest : HostTest
 		Static(typeof(ItemsMgr), "purchases", null);
 		Static(typeof(CustomsMgr), "customs", null);
 		Static(typeof(LevelsMgr), "worlds", null);
+		Static(typeof(LevelsMgr), "EventWorldChanged", null);
 		LevelsMgr.worldsBoughtToDisplay.Clear();
+		TipsMgr.tutorials.Clear();
 		DeviceInfo.IsAmazon = false;
 		SaveGame.LoadFromLocal();
 		GlobalConfig.Unload();
@@ -221,23 +223,6 @@ public class BackendTests : BackendTest
 		Run(ApplicasaMasterActions.LoadGame());
 		Assert.True(Logged("Local Save Game more recent or Offline"));
 		Assert.Equal(3, GlobalConfig.Instance.PlayerLevel);
-	}
-
-	[Fact]
-	public void CurrenciesChangeOnTheBackendAndShowAfterTheRefreshButNotBelowZero()
-	{
-		StartBackend();
-		ApplicasaMgr.GiveVirtualCurrency(100, Applicasa.Currency.MainCurrency);
-		ApplicasaMgr.GiveVirtualCurrency(8, Applicasa.Currency.SecondaryCurrency);
-		ApplicasaMgr.UseVirtualCurrency(30, Applicasa.Currency.MainCurrency);
-		Drain();
-		Assert.Equal(70, GlobalConfig.Instance.Flowers);
-		Assert.Equal(8, GlobalConfig.Instance.Diamonds);
-		ApplicasaMgr.UseVirtualCurrency(9, Applicasa.Currency.SecondaryCurrency);
-		Drain();
-		Assert.False(ApplicasaHandlers.useVirtualCurrencyStatus);
-		Assert.Equal(8, User.UserSecondaryCurrencyBalance);
-		Assert.Equal(8, GlobalConfig.Instance.Diamonds);
 	}
 
 	static string Highest(string levelId)

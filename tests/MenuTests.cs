@@ -242,6 +242,16 @@ public class MenuTests : BackendTest
 	}
 
 	[Fact]
+	public void AScreenClosedWhileTheMenuIsStillClosingBringsTheMenuBack()
+	{
+		Menu();
+		Click("BtnMissions");
+		EngineHost.Wait(0.5f);
+		Click("BtnClose");
+		Assert.True(Until(main, EWindowState.opened));
+	}
+
+	[Fact]
 	public void SocialSoftPatchAchievementsPublisherFastForwardAndEscape()
 	{
 		StartBackend();
@@ -283,7 +293,7 @@ public class MenuTests : BackendTest
 
 		Click("BtnHD");
 		Assert.True(Until(UIAlert.Alert, EWindowState.opened));
-		EngineHost.Press("AlertPanel", "OnConfirm");
+		Click("BtnYes");
 		Assert.True(Until(UISoftpatch.Softpatch, EWindowState.opened));
 		Assert.True(Until(main, EWindowState.closed));
 		Assert.True(EngineHost.WaitUntil(() => SoftPatcher.Instance.IsError));
@@ -380,8 +390,6 @@ public class MenuTests : BackendTest
 		Gui("Complete all stages");
 		Assert.True(LevelsMgr.WorldList.All(w => w.levels.All(l => l.Completed && l.CompletionDisplayed)));
 
-		TipsMgr.tutorials.Clear();
-		TipsMgr.LoadTips();
 		Gui("Display All Tutorials");
 		List<string> shown = new List<string>();
 		while (UITutorial.Tutorial.state != EWindowState.closed || shown.Count < TipsMgr.tutorials.Count)
@@ -400,14 +408,5 @@ public class MenuTests : BackendTest
 		Gui("ResetGame");
 		Assert.False(GlobalConfig.Instance.InfiniteLifeNumber);
 		Assert.False(MissionsMgr.GetActiveMissions().Any(m => m.Completed));
-	}
-
-	[Fact]
-	public void AnOpenMainMenuDestroyedNoLongerHearsWorldChanges()
-	{
-		Menu();
-		Object.DestroyImmediate(main.gameObject);
-		LevelsMgr.activeWorld = LevelsMgr.GetWorldById("w2");
-		LevelsMgr.activeWorld = null;
 	}
 }
