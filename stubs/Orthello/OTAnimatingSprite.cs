@@ -46,7 +46,6 @@ public class OTAnimatingSprite : OTSprite
 	public string animationFrameset = "";
 	public bool playOnStart = true;
 	public bool destroyWhenFinished;
-	public bool flipHorizontal;
 	/// <summary>How many times faster than its frameset's fps the animation plays.</summary>
 	public float speed = 1;
 

@@ -51,6 +51,8 @@ public class OTSprite : OTObject
 	public Color tintColor = Color.white;
 	public float alpha = 1;
 	public string materialReference = "transparent";
+	public bool flipHorizontal;
+	public bool flipVertical;
 
 	public ObjectDelegate onSpriteReady;
 

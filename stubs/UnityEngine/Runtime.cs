@@ -82,6 +82,7 @@ namespace UnityEngine
 		public static bool isWebPlayer { get { return false; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static string persistentDataPath { get { return EngineHost.PersistentFolder; } }
+		public static string dataPath { get { return Path.GetDirectoryName(EngineHost.ResourcesFolder); } }
 		public static string loadedLevelName { get; internal set; }
 
 		public static void LoadLevel(string name)
