@@ -61,7 +61,7 @@ public abstract class BackendTest : HostTest
 		Static(typeof(ItemsMgr), "purchases", null);
 		Static(typeof(CustomsMgr), "customs", null);
 		Static(typeof(LevelsMgr), "worlds", null);
-		LevelsMgr.worldsBoughtToDisplay.Clear();
+		LevelsMgr.ClearLists();
 		DeviceInfo.IsAmazon = false;
 		SaveGame.LoadFromLocal();
 		GlobalConfig.Unload();
