@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 /// <summary>
 /// A level of a world, with an id like "1_1", "1_boss" or "1_b1"; its state is kept in the save.
 /// Unlocking and a first completion list the level for the world map to display.
@@ -17,6 +19,14 @@ public class Level
 	/// Unlocked from the start (the first level), without a save entry.
 	/// </summary>
 	public bool unlockedByDefault;
+	/// <summary>
+	/// The cut-scene prefab (Prefabs/CutScenes) played at the run's start; null without one.
+	/// </summary>
+	public string cutscene;
+	/// <summary>
+	/// The cut-scene prefabs played once the run reaches their distance.
+	/// </summary>
+	public List<TimedCutsceneName> timedCutscenes = new List<TimedCutsceneName>();
 
 	private LevelRecord _records;
 

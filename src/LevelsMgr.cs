@@ -4,8 +4,9 @@ using System.Xml;
 using UnityEngine;
 
 /// <summary>
-/// The worlds and their levels, read from xml/levels; the levels' state is kept in the save. Holds
-/// the level and world being played and the lists of what the world map has still to display.
+/// The worlds and their levels (their cut-scenes), read from xml/levels; the levels'
+/// state is kept in the save. Holds the level and world being played and the lists of what the world
+/// map has still to display.
 /// </summary>
 public static class LevelsMgr
 {
@@ -164,6 +165,10 @@ public static class LevelsMgr
 				level.unlockedByDefault = levelNode.GetAttribute("unlocked") == "true";
 				if (levelNode.HasAttribute("skip"))
 					level.skipValue = int.Parse(levelNode.GetAttribute("skip"));
+				if (levelNode.HasAttribute("cutscene"))
+					level.cutscene = levelNode.GetAttribute("cutscene");
+				foreach (XmlElement timed in levelNode.ChildNodes.OfType<XmlElement>())
+					level.timedCutscenes.Add(new TimedCutsceneName { cutsceneName = timed.GetAttribute("cutscene"), distance = int.Parse(timed.GetAttribute("distance")) });
 				world.levels.Add(level);
 			}
 			worlds.Add(world);

@@ -1,37 +1,19 @@
-using System;
 using UnityEngine;
 
-/// <summary>The registered run scene with a cut-scene of the level: the scene T (its inspector values set by setup, the heroine walking from 0,0 to 300,0 while the view scrolls from 0,0 to 400,0 in a second); the run (KGO) opens the cut-scene screen on its first frame.</summary>
+/// <summary>The run of a level with a cut-scene in the registered run scene, as the level's data makes it; the run (KGO) opens the cut-scene screen on its first frame, as the level is built.</summary>
 static class CutSceneLevel
 {
 	public static SelrorixGlobal Kgo { get { return SelrorixGlobal.KGO; } }
 
-	public static T Build<T>(Action<T> setup, bool playOnStart = true, int distance = 0) where T : CutScene
+	/// <summary>The level's run after its first frame, and its cut-scene T.</summary>
+	public static T Build<T>(string level) where T : CutScene
 	{
 		UpgradesMgr.LoadUpgrades();
-		LevelsMgr.activeWorld = LevelsMgr.GetWorldById("w1");
-		LevelsMgr.activeLevel = LevelsMgr.activeWorld.levels[0];
-
+		LevelsMgr.activeWorld = LevelsMgr.GetWorldById("w" + level[0]);
+		LevelsMgr.activeLevel = LevelsMgr.GetLevelById(level);
 		Application.LoadLevel(LevelScene.Name);
-		AKSprite heroine = Kgo.selrorixSprite;
-		OTView view = OT.view;
-
-		GameObject go = EngineHost.NewObject(typeof(T).Name);
-		T scene = go.AddComponent<T>();
-		scene.selrorix = heroine;
-		scene.selrorixSprite = heroine.sprite;
-		scene.view = view;
-		scene.selrorixEnd = new Vector2(300, 0);
-		scene.viewEnd = new Vector2(400, 0);
-		scene.duration = 1;
-		scene.playOnStart = playOnStart;
-		setup(scene);
-
-		if (!playOnStart)
-			Kgo.timedCutscenes = new[] { new TimedCutscene { distance = distance, cutscene = scene } };
-		EngineHost.Activate(go);
 		EngineHost.Step();
-		return scene;
+		return Object.FindObjectOfType<T>();
 	}
 
 	/// <summary>Runs the start scene until the screen hands the run back; true when it did within the seconds given.</summary>

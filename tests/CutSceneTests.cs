@@ -18,11 +18,7 @@ public class CutSceneTests : HostTest
 	[Fact]
 	public void IntroScrollsTheViewAndTheHeroineAlongTheirCurves()
 	{
-		CutSceneIntro intro = CutSceneLevel.Build<CutSceneIntro>(s =>
-		{
-			s.scrollingCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 0.9f), new Keyframe(1, 1));
-			s.selrorixStart = new Vector2(-100, 0);
-		});
+		CutSceneIntro intro = CutSceneLevel.Build<CutSceneIntro>("1_1");
 		Assert.True(CutSceneLevel.Kgo.isGamePause());
 		Assert.Equal("w1_intro", MusicMgr.Instance.music);
 		EngineHost.Wait(0.4f);
@@ -38,24 +34,7 @@ public class CutSceneTests : HostTest
 	[Fact]
 	public void SpiderBossHowlsWithTheCameraShakingAndThrowsThreeCocoons()
 	{
-		CutSceneBossSpider spider = CutSceneLevel.Build<CutSceneBossSpider>(s =>
-		{
-			s.selrorixStand = new Vector2(100, 0);
-			s.movingInDuration = 0.3f;
-			s.anxiousAnimationName = "parano1";
-			s.panickAnimationName = "panick";
-			s.shakecamHowlingDuration = 0.5f;
-			s.durationAfterAnxious = 0.2f;
-			s.durationBeforeCocoon1 = 0.1f;
-			s.durationBeforeCocoon2 = 0.2f;
-			s.durationBeforeCocoon3 = 0.3f;
-			s.shakecamFirstCocoonLaunchDuration = 0.6f;
-			s.durationBeforeRakooWhileFirstCocoonLaunch = 0.3f;
-			s.durationAfterCocoons = 0.3f;
-			s.cocoon1BeginRow = 1; s.cocoon1BeginCol = -4;
-			s.cocoon2BeginRow = 0; s.cocoon2BeginCol = -5;
-			s.cocoon3BeginRow = -1; s.cocoon3BeginCol = -6;
-		});
+		CutSceneBossSpider spider = CutSceneLevel.Build<CutSceneBossSpider>("3_boss");
 		EngineHost.Wait(0.5f);
 		Assert.Equal(spider.selrorixStand, spider.selrorixSprite.position);
 		Assert.Equal("parano1", spider.selrorixSprite.animationFrameset);
@@ -78,17 +57,7 @@ public class CutSceneTests : HostTest
 	[Fact]
 	public void CaterpillarsCrawlWithTheirBodiesUntilOneHitsARock()
 	{
-		CutSceneCaterpillar scene = CutSceneLevel.Build<CutSceneCaterpillar>(s =>
-		{
-			s.selrorixStand = new Vector2(100, 0);
-			s.movingInDuration = 0.2f;
-			s.rockRange1Row = 0; s.rockRange1Col = 4; s.rockRange1Count = 2;
-			s.rockRange2Row = 1; s.rockRange2Col = 4; s.rockRange2Count = 1;
-			s.caterpillar1BeginRow = 0; s.caterpillar1BeginCol = 12; s.caterpillar1PartCount = 3; s.caterpillar1Speed = -5;
-			s.caterpillar2BeginRow = 1; s.caterpillar2BeginCol = 0; s.caterpillar2PartCount = 2; s.caterpillar2Speed = 5;
-			s.rakooSurprisedAnimationName = "lookup";
-			s.durationAfterRakooSuprised = 0.2f;
-		});
+		CutSceneCaterpillar scene = CutSceneLevel.Build<CutSceneCaterpillar>("2_1");
 		EngineHost.Wait(1);
 		Caterpillar head = Object.FindObjectsOfType<Caterpillar>().Single(c => c.bodyPartOffset > 0);
 		Assert.InRange(head.sprite.position.x, 0, 767);
@@ -110,25 +79,7 @@ public class CutSceneTests : HostTest
 	[Fact]
 	public void CuttleFishDropsInkAsItDriftsAndTheHeroineJumpsAside()
 	{
-		CutSceneCuttleFish scene = CutSceneLevel.Build<CutSceneCuttleFish>(s =>
-		{
-			s.selrorixStand = new Vector2(100, 0);
-			s.selrorixStandAfterJump = new Vector2(100, 64);
-			s.movingInDuration = 0.2f;
-			s.jumpDuration = 0.3f;
-			s.cuttleFishBeginPosition = new Vector2(600, 0);
-			s.cuttleFishMiddlePosition = new Vector2(200, 0);
-			s.cuttleFishEndPosition = new Vector2(200, 400);
-			s.durationCuttleFishMove = 1;
-			s.durationCuttleFishLeave = 0.5f;
-			s.durationBetweenTwoInkDrop = 0.25f;
-			s.durationBeforeRakooSmell = 0.5f;
-			s.durationBeforeRakooJump = 0.2f;
-			s.durationAfterRakooJump = 0.5f;
-			s.rakooSmellAnimationName = "lookaround";
-			s.rakooJumpAnimationName = "jumpback";
-			s.cuttleFishOutAnimationName = "cuttlefish_out";
-		});
+		CutSceneCuttleFish scene = CutSceneLevel.Build<CutSceneCuttleFish>("3_1");
 		EngineHost.Wait(2.6f);
 		GameObject[] ink = Live("LD_InkSmall");
 		Assert.Equal(3, ink.Length);
@@ -144,17 +95,7 @@ public class CutSceneTests : HostTest
 	[Fact]
 	public void DodosRunAtEachOtherAndAreKilledWhenTheyCollide()
 	{
-		CutSceneDodo scene = CutSceneLevel.Build<CutSceneDodo>(s =>
-		{
-			s.selrorixStand = new Vector2(100, 0);
-			s.movingInDuration = 0.3f;
-			s.dodoFromUpBeginRow = 4; s.dodoFromUpBeginCol = 6;
-			s.dodoFromDownBeginRow = -4; s.dodoFromDownBeginCol = 6;
-			s.durationBeforeRakooEntry = 0.2f;
-			s.durationAfterDodoHit = 0.2f;
-			s.rakooSurprisedAnimationName = "lookup";
-			s.durationAfterRakooSuprised = 0.2f;
-		});
+		CutSceneDodo scene = CutSceneLevel.Build<CutSceneDodo>("1_3");
 		List<ABBSprite> killed = new List<ABBSprite>();
 		SelrorixGlobal.ABBSpriteDelegate onKill = killed.Add;
 		SelrorixGlobal.EventEnnemyKilled += onKill;
@@ -184,21 +125,7 @@ public class CutSceneTests : HostTest
 	[Fact]
 	public void MountHowlsChargesThroughTheRockAndTheHeroineRidesOff()
 	{
-		CutSceneMount scene = CutSceneLevel.Build<CutSceneMount>(s =>
-		{
-			s.selrorixStand = new Vector2(100, 0);
-			s.movingInDuration = 0.3f;
-			s.durationBeforeMountHowl = 0;
-			s.durationAfterMountHowl = 0;
-			s.shakecamHowlingIntensity = 5;
-			s.shakecamHolwingDuration = 0.4f;
-			s.shakeIntensity = 5;
-			s.rockRow = 0; s.rockCol = 5;
-			s.mountBeginPosition = new Vector2(700, 0);
-			s.rakooWhileMountHowlingAnimationName = "parano1";
-			s.rakooWhileMountRuningAnimationName = "mount_cut";
-			s.durationBeforeRakooSuprised = 1;
-		});
+		CutSceneMount scene = CutSceneLevel.Build<CutSceneMount>("1_7");
 		EngineHost.Wait(0.5f);
 		Assert.Equal("boostCutsceneMount", MusicMgr.Instance.music);
 		Mount mount = Object.FindObjectOfType<Mount>();
@@ -221,15 +148,7 @@ public class CutSceneTests : HostTest
 	[Fact]
 	public void ParrotCarriesItsBombToTheDropPointAndDropsIt()
 	{
-		CutSceneParrot scene = CutSceneLevel.Build<CutSceneParrot>(s =>
-		{
-			s.selrorixStand = new Vector2(100, 0);
-			s.movingInDuration = 0.3f;
-			s.parrot1BeginPosition = new Vector2(700, 200);
-			s.parrot1BombPosition = new Vector2(300, 100);
-			s.parrotMovingInDuration = 0.6f;
-			s.parrotWaitBeforeBombDropDuration = 0.3f;
-		});
+		CutSceneParrot scene = CutSceneLevel.Build<CutSceneParrot>("1_9");
 		EngineHost.Wait(0.6f);
 		OTAnimatingSprite bomb = Live("LD_FallingBomb_1")[0].GetComponent<OTAnimatingSprite>();
 		Assert.Equal(Live("FX_Parrot")[0].GetComponent<OTSprite>().position, bomb.position);
@@ -249,11 +168,7 @@ public class CutSceneTests : HostTest
 	[Fact]
 	public void SelrorixketteSeducesTheHeroineThenTheViewScrollsOn()
 	{
-		CutSceneSelrorixkette scene = CutSceneLevel.Build<CutSceneSelrorixkette>(s =>
-		{
-			s.selrorixStand = new Vector2(100, 0);
-			s.movingInDuration = 0.3f;
-		});
+		CutSceneSelrorixkette scene = CutSceneLevel.Build<CutSceneSelrorixkette>("2_9");
 		Assert.True(SpriteSheetMgr.IsSpriteSheetLoaded("cutscene_kirookette"));
 		OTAnimatingSprite tail = Live("tail")[0].GetComponent<OTAnimatingSprite>();
 		Assert.False(tail.visible);
@@ -272,7 +187,7 @@ public class CutSceneTests : HostTest
 	[Fact]
 	public void TeasingBossShadowSweepsPastWhileTheCameraShakes()
 	{
-		CutSceneTeasingBoss scene = CutSceneLevel.Build<CutSceneTeasingBoss>(TeasingBoss);
+		CutSceneTeasingBoss scene = CutSceneLevel.Build<CutSceneTeasingBoss>("1_12");
 		EngineHost.Wait(1.5f);
 		OTSprite shadow = Live("Dragon_Shadow")[0].GetComponent<OTSprite>();
 		Assert.Equal(0.5f, shadow.alpha);
@@ -285,24 +200,10 @@ public class CutSceneTests : HostTest
 		Assert.True(CutSceneLevel.AtEnd(scene));
 	}
 
-	static void TeasingBoss(CutSceneTeasingBoss s)
-	{
-		s.selrorixStand = new Vector2(100, 0);
-		s.movingInDuration = 0.3f;
-		s.dragonShadowBegin = new Vector2(-800, 300);
-		s.dragonShadowEnd = new Vector2(800, 300);
-		s.dragonShadowDuration = 2;
-		s.dragonShadowOpacity = 0.5f;
-		s.shakeIntensityDragonFlying = 8;
-		s.durationAfterAnxious = 1;
-		s.anxiousAnimationName = "parano1";
-		s.paranoAnimationName = "parano3";
-	}
-
 	[Fact]
 	public void CutSceneScreenPlaysTheLevelsStartSceneAndAPressSkipsIt()
 	{
-		CutSceneTeasingBoss scene = CutSceneLevel.Build<CutSceneTeasingBoss>(TeasingBoss);
+		CutSceneTeasingBoss scene = CutSceneLevel.Build<CutSceneTeasingBoss>("1_12");
 		UICutScene screen = UICutScene.Cutscene;
 		EngineHost.Step();
 		Assert.Equal(EWindowState.opened, screen.state);
@@ -330,7 +231,7 @@ public class CutSceneTests : HostTest
 	public void RetriedLevelSkipsItsStartSceneOnce()
 	{
 		CutScene.OnRetry = true;
-		CutSceneTeasingBoss scene = CutSceneLevel.Build<CutSceneTeasingBoss>(TeasingBoss);
+		CutSceneTeasingBoss scene = CutSceneLevel.Build<CutSceneTeasingBoss>("1_12");
 		EngineHost.Step();
 		Assert.True(scene.immediate);
 		Assert.False(CutScene.OnRetry);
@@ -339,40 +240,10 @@ public class CutSceneTests : HostTest
 		Assert.True(CutSceneLevel.AtEnd(scene));
 	}
 
-	static BirdBehaviour Bird()
-	{
-		GameObject go = EngineHost.NewObject("Bird");
-		go.AddComponent<OTAnimatingSprite>()._animationName = "Bird_ani";
-		go.AddComponent<BoxCollider>();
-		BirdBehaviour bird = go.AddComponent<BirdBehaviour>();
-		EngineHost.Activate(go);
-		return bird;
-	}
-
-	static void Pet(CutsceneBossBirdDynamic s, string animation, float factor)
-	{
-		s.gameObject.AddComponent<OTAnimatingSprite>()._animationName = animation;
-		s.BirdBehaviour = Bird();
-		s.birdHitAnimationSpeedFactor = factor;
-	}
-
 	[Fact]
 	public void ScreamPetComesAtItsDistanceAndItsScreamHitsTheBirdOnce()
 	{
-		CutSceneBossPetScream scene = CutSceneLevel.Build<CutSceneBossPetScream>(s =>
-		{
-			Pet(s, "PetOwl_ani", 2);
-			s.numberOfAnimationOnHit = 2;
-			s.petPosition = new Vector2(-500, 0);
-			s.petDestination = new Vector2(-300, 0);
-			s.petMovingCurve = new AnimationCurve();
-			s.movingInDuration = 0.3f;
-			s.movingOutDuration = 0.3f;
-			s.delayBeforeAttack = 0.1f;
-			s.delayBeforeMovingOut = 0.2f;
-			s.screamDuration = 1;
-			s.screamSpeed = 2;
-		}, false, 3);
+		CutSceneBossPetScream scene = CutSceneLevel.Build<CutSceneBossPetScream>("3_5");
 		OTAnimatingSprite pet = scene.GetComponent<OTAnimatingSprite>();
 		OTAnimatingSprite bird = scene.BirdBehaviour.GetComponent<OTAnimatingSprite>();
 		Assert.False(pet.visible);
@@ -401,22 +272,7 @@ public class CutSceneTests : HostTest
 	[Fact]
 	public void TurretPetFiresItsShotsAndTheBirdIsHit()
 	{
-		CutSceneBossPetTurret scene = CutSceneLevel.Build<CutSceneBossPetTurret>(s =>
-		{
-			Pet(s, "PetPlant_ani", 3);
-			s.petPosition = new Vector2(-500, 0);
-			s.petDestination = new Vector2(-300, 0);
-			s.petMovingCurve = new AnimationCurve();
-			s.movingInDuration = 0.3f;
-			s.movingOutDuration = 0.3f;
-			s.delayBeforeAttack = 0.1f;
-			s.delayBeforeMovingOut = 0.2f;
-			s.fireTime = 3;
-			s.fireInterval = 0.2f;
-			s.projectileLifeDuration = 0.3f;
-			s.delayBetweenFireAndHit = 0.3f;
-			s.projectileOffset = new Vector3(50, 0, 0);
-		}, false);
+		CutSceneBossPetTurret scene = CutSceneLevel.Build<CutSceneBossPetTurret>("4_5");
 		OTAnimatingSprite bird = scene.BirdBehaviour.GetComponent<OTAnimatingSprite>();
 		HashSet<GameObject> shots = new HashSet<GameObject>();
 		float hitSpeed = 0;
@@ -438,22 +294,7 @@ public class CutSceneTests : HostTest
 	[Fact]
 	public void HeartPetHealsTheHeroineAndOpensThePetTutorialsWhileThePetIsNotAvailable()
 	{
-		CutScenePetHeart scene = CutSceneLevel.Build<CutScenePetHeart>(s =>
-		{
-			s.selrorixStand = new Vector2(100, 0);
-			s.movingInDuration = 0.3f;
-			s.petId = "pet_heart";
-			s.petPosition = new Vector2(-200, 100);
-			s.petActivePosition = new Vector2(50, 60);
-			s.petEndPosition = new Vector2(-300, 200);
-			s.petMovingAtActivePositionDuration = 0.3f;
-			s.petLeavingDuration = 0.3f;
-			s.petMovingCurve = new AnimationCurve();
-			s.durationBeforeRakooMovingIn = s.durationWaitBeforeAttacking = s.durationWaitBeforeSurprised = 0.1f;
-			s.durationPetSleeping = s.durationBeforePetMoving = s.durationBeforePetLeaving = 0.1f;
-			s.hedgehogBeginRow = 0;
-			s.hedgehogBeginCol = 10;
-		});
+		CutScenePetHeart scene = CutSceneLevel.Build<CutScenePetHeart>("1_5");
 		OTAnimatingSprite pet = Live("pet_heart")[0].GetComponent<OTAnimatingSprite>();
 		Assert.False(pet.GetComponent<PetSprite>().enabled);
 		Assert.True(EngineHost.WaitUntil(() => Live("LD_HegdehogWalk_FromRight").Length > 0, 2));
@@ -493,23 +334,7 @@ public class CutSceneTests : HostTest
 	public void ProtectorPetCirclesTheHeroineAndKillsTheCrabAndTheHippo()
 	{
 		LevelsMgr.GetLevelById("2_5").Completed = true;
-		CutScenePetProtector scene = CutSceneLevel.Build<CutScenePetProtector>(s =>
-		{
-			s.selrorixStand = new Vector2(100, 0);
-			s.movingInDuration = 0.3f;
-			s.petId = "pet_protector";
-			s.petPosition = new Vector2(-200, 100);
-			s.petActivePosition = new Vector2(200, 0);
-			s.petEndPosition = new Vector2(-300, 200);
-			s.petMovingAtActivePositionDuration = 0.3f;
-			s.petLeavingDuration = 0.3f;
-			s.petMovingCurve = new AnimationCurve();
-			s.durationBeforeRakooMovingIn = s.durationWaitBeforeAttacking = s.durationWaitBeforeSurprised = 0.1f;
-			s.durationPetSleeping = s.durationBeforePetMoving = s.durationBeforePetLeaving = 0.1f;
-			s.attackDuration = 1.5f;
-			s.crabBeginRow = 0; s.crabBeginCol = 8;
-			s.hypoBeginRow = 4; s.hypoBeginCol = 3;
-		});
+		CutScenePetProtector scene = CutSceneLevel.Build<CutScenePetProtector>("2_5");
 		OTAnimatingSprite pet = Live("pet_protector")[0].GetComponent<OTAnimatingSprite>();
 		Assert.Equal("sleep", pet.animationFrameset);
 		Assert.True(EngineHost.WaitUntil(() => pet.animationFrameset == "attack", 3));

@@ -12,9 +12,11 @@ public class ResultScreenTests : BackendTest
 		view.gameObject.SendMessage("OnPress", false);
 	}
 
-	/// <summary>The run of the active level in the registered run scene, its finish line off; it starts on the next frame.</summary>
-	static SelrorixGlobal Kgo()
+	/// <summary>The run of the level in the registered run scene, its finish line off; it starts on the next frame.</summary>
+	static SelrorixGlobal Kgo(string level = "1_2")
 	{
+		LevelsMgr.activeLevel = LevelsMgr.GetLevelById(level);
+		LevelsMgr.activeWorld = LevelsMgr.GetWorldById("w" + level[0]);
 		Application.LoadLevel(LevelScene.Name);
 		Finish.finishLine.enabled = false;
 		return SelrorixGlobal.KGO;
@@ -86,9 +88,7 @@ public class ResultScreenTests : BackendTest
 	/// <summary>A run of the level that ended, stopped where it is, with the flowers collected.</summary>
 	static SelrorixGlobal Played(string level, bool won, int flowers)
 	{
-		LevelsMgr.activeLevel = LevelsMgr.GetLevelById(level);
-		LevelsMgr.activeWorld = LevelsMgr.GetWorldById("w" + level[0]);
-		SelrorixGlobal kgo = Kgo();
+		SelrorixGlobal kgo = Kgo(level);
 		EngineHost.Step();
 		kgo.enabled = false;
 		kgo.Flowers = flowers;

@@ -1,13 +1,13 @@
 using UnityEngine;
 
-/// <summary>A run of a level in the registered run scene, and what stands in for the level's content and the missing physics: the sprite objects placed in it, a touch, a collect.</summary>
+/// <summary>A run of a level in the registered run scene, built from the level's data with its finish line off, and what stands in for the missing physics and for objects a test adds: sprite objects placed in it, a touch, a collect.</summary>
 static class RunScene
 {
-	public static SelrorixGlobal Build(string world = "w1")
+	public static SelrorixGlobal Build(string level = "1_2")
 	{
 		UpgradesMgr.LoadUpgrades();
-		LevelsMgr.activeWorld = LevelsMgr.GetWorldById(world);
-		LevelsMgr.activeLevel = LevelsMgr.activeWorld.levels[0];
+		LevelsMgr.activeWorld = LevelsMgr.GetWorldById("w" + level[0]);
+		LevelsMgr.activeLevel = LevelsMgr.GetLevelById(level);
 		Application.LoadLevel(LevelScene.Name);
 		Finish.finishLine.enabled = false;
 		EngineHost.Step(2);

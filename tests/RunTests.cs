@@ -145,7 +145,7 @@ public class RunTests : HostTest
 	[Fact]
 	public void PickupsShareTheirLevelsSignSheetAndShowTheirBoostsTexture()
 	{
-		SelrorixGlobal kgo = RunScene.Build("w3");
+		SelrorixGlobal kgo = RunScene.Build("3_2");
 		BoostableObject first = RunScene.Pickup("BoostLove", 1);
 		BoostableObject second = RunScene.Pickup("BoostLove", 1);
 		BoostableObject dash = RunScene.Pickup("BoostDash", 2);
@@ -232,7 +232,7 @@ public class RunTests : HostTest
 	[Fact]
 	public void HudFollowsFlowersMedalsAndTheWayToTheFinish()
 	{
-		LevelsMgr.GetWorldById("w1").levels[0].SetMedal(1);
+		LevelsMgr.GetLevelById("1_2").SetMedal(1);
 		GameObject finish = EngineHost.NewObject("Finish");
 		finish.transform.position = new Vector3(10000, 0, 0);
 		finish.AddComponent<Finish>();
@@ -264,7 +264,7 @@ public class RunTests : HostTest
 	[Fact]
 	public void HudShowsTheBoostTimerAndTheCutScenePanelsComeAndGo()
 	{
-		SelrorixGlobal kgo = RunScene.Build("w3");
+		SelrorixGlobal kgo = RunScene.Build("3_2");
 		BoostableObject pickup = RunScene.Pickup("BoostLove");
 		EngineHost.Step();
 		RunScene.Collect(kgo, pickup);
