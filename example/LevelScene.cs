@@ -3,7 +3,8 @@ using UnityEngine;
 /// <summary>
 /// The run's scene, one for every level, as its scene file would hold it, blank art: the persistent
 /// managers, the sprite view's camera, the LevelLoader, the heroine (her animating sprite, collider,
-/// collect trigger and shadow), the run (KGO) with its inactive result sequence, and the finish line.
+/// collect trigger and shadow), the run (KGO) with its inactive result sequence, and the finish line
+/// (the LevelLoader builds the active level and places it after the level's last pattern).
 /// UIMenu's test levels are the same scene; "TestLevels" holds UIMenu.
 /// </summary>
 public static class LevelScene
@@ -50,7 +51,6 @@ public static class LevelScene
 		EngineHost.Activate(run);
 
 		GameObject finish = EngineHost.NewObject("Finish");
-		finish.transform.position = new Vector3(10000, 0, 0);
 		finish.AddComponent<Finish>();
 		EngineHost.Activate(finish);
 	}

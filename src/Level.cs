@@ -20,6 +20,10 @@ public class Level
 	/// </summary>
 	public bool unlockedByDefault;
 	/// <summary>
+	/// The pattern files (Resources/Patterns) that make the level, in their order.
+	/// </summary>
+	public string[] patterns = new string[0];
+	/// <summary>
 	/// The cut-scene prefab (Prefabs/CutScenes) played at the run's start; null without one.
 	/// </summary>
 	public string cutscene;

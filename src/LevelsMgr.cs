@@ -4,7 +4,7 @@ using System.Xml;
 using UnityEngine;
 
 /// <summary>
-/// The worlds and their levels (their cut-scenes), read from xml/levels; the levels'
+/// The worlds and their levels (their patterns and cut-scenes), read from xml/levels; the levels'
 /// state is kept in the save. Holds the level and world being played and the lists of what the world
 /// map has still to display.
 /// </summary>
@@ -165,6 +165,7 @@ public static class LevelsMgr
 				level.unlockedByDefault = levelNode.GetAttribute("unlocked") == "true";
 				if (levelNode.HasAttribute("skip"))
 					level.skipValue = int.Parse(levelNode.GetAttribute("skip"));
+				level.patterns = levelNode.GetAttribute("patterns").Split(',');
 				if (levelNode.HasAttribute("cutscene"))
 					level.cutscene = levelNode.GetAttribute("cutscene");
 				foreach (XmlElement timed in levelNode.ChildNodes.OfType<XmlElement>())

@@ -113,5 +113,6 @@ public class FoundationTests : HostTest
 		Assert.Equal(new[] { "TestLevels", "ITW_Level_Test" }, EngineHost.LoadedScenes);
 		EngineHost.Wait(0.5f);
 		Assert.True(SelrorixGlobal.KGO.selrorixSprite.transform.position.x > 0);
+		Assert.Equal(40 * 64, Finish.finishLine.transform.position.x); // its one pattern, 40 columns long
 	}
 }

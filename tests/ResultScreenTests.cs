@@ -135,7 +135,7 @@ public class ResultScreenTests : BackendTest
 		SelrorixGlobal kgo = Played("1_1", true, 120);
 		kgo.CollectMedal(1);
 		kgo.CollectMedal(3);
-		LevelLoader.totalFlowers = 120;
+		LevelLoader.levelFlowers.Clear();
 		PurchaseMgr.GetPurchaseById("ultimate").virtualGood = new Applicasa.VirtualGood { VirtualGoodUserInventory = 1 };
 		AchievementsMgr.stageRewardToDisplay.Add(new FlowerReward(100));
 		AchievementsMgr.stageRewardToDisplay.Add(new DiamondReward(1));
@@ -211,7 +211,7 @@ public class ResultScreenTests : BackendTest
 	{
 		StartBackend();
 		SelrorixGlobal kgo = Played("1_1", false, 0);
-		kgo.Distance = 50;
+		kgo.Distance = kgo.Objectif / 2;
 		UIResultScreenStory screen = UIResultScreenStory.ResultScreenStory;
 		screen.Open();
 		Assert.Equal("Try again", screen.victoryStateLabel.text);

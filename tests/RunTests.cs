@@ -233,10 +233,6 @@ public class RunTests : HostTest
 	public void HudFollowsFlowersMedalsAndTheWayToTheFinish()
 	{
 		LevelsMgr.GetLevelById("1_2").SetMedal(1);
-		GameObject finish = EngineHost.NewObject("Finish");
-		finish.transform.position = new Vector3(10000, 0, 0);
-		finish.AddComponent<Finish>();
-		EngineHost.Activate(finish);
 		SelrorixGlobal kgo = RunScene.Build();
 
 		kgo.Flowers = 1234;
@@ -256,8 +252,8 @@ public class RunTests : HostTest
 
 		UIMiniMap map = UIMiniMap.Minimap;
 		EngineHost.Wait(1);
-		float percent = OT.view.camera.transform.localPosition.x / 10000f;
-		Assert.InRange(percent, 0.1f, 0.2f);
+		float percent = OT.view.camera.transform.localPosition.x / Finish.finishLine.transform.position.x;
+		Assert.InRange(percent, 0.3f, 0.5f);
 		Assert.Equal(map._spLineBar.transform.localPosition.x + 295 * percent, map._spFace.transform.localPosition.x, 0);
 	}
 
@@ -370,6 +366,52 @@ public class RunTests : HostTest
 		{
 			SelrorixGlobal.EventGameEnd -= onEnd;
 		}
+	}
+
+	static Vector2[] Placed(string name)
+	{
+		return Object.FindObjectsOfType<ABBSprite>().Where(a => a.name == name + "(Clone)").Select(a => a.sprite.position).ToArray();
+	}
+
+	[Fact]
+	public void LevelsOfTwoWorldsBuildTheirOwnPatternsAndEndAtTheirOwnFinishLines()
+	{
+		RunScene.Build("1_1");
+		// Patterns w1_1 then w1_2, 30 columns of 64 pixels each.
+		Assert.Equal(new[] { new Vector2(12 * 64, 64), new Vector2(22 * 64, -64), new Vector2(40 * 64, 0), new Vector2(54 * 64, 64) }, Placed("LD_CrabWalk_FromRight"));
+		Assert.Equal(16, LevelLoader.totalFlowers);
+		OTSprite palm = Object.FindObjectsOfType<OTSprite>().Last(d => d.name == "w1_palm");
+		Assert.Equal(new Vector2(30 * 64 + 1280, -192), palm.position);
+		Assert.True(palm.flipHorizontal && !palm.flipVertical && palm.transform.localScale == new Vector3(1.5f, 1.5f, 1));
+		Assert.Equal(60 * 64, Finish.finishLine.transform.position.x);
+
+		RunScene.Build("2_2");
+		// w2_2 (40 columns) then w2_1.
+		Assert.Empty(Placed("LD_CrabWalk_FromRight"));
+		Assert.Equal(new[] { new Vector2(26 * 64, -64), new Vector2(54 * 64, 64) }, Placed("LD_HegdehogWalk_FromRight"));
+		Assert.Equal(72 * 64, Finish.finishLine.transform.position.x);
+	}
+
+	[Fact]
+	public void ARunThatCollectsThreeOfTheLevelsFlowersShowsThemOnTheHudAndTheResultScreenCountsThemOutOfTheLevels()
+	{
+		SelrorixGlobal kgo = RunScene.Build();
+		Finish.finishLine.enabled = true;
+		int total = LevelLoader.totalFlowers;
+		foreach (GameObject flower in LevelLoader.levelFlowers.Take(3).ToArray())
+			RunScene.Collect(kgo, flower.GetComponent<Flower>());
+		EngineHost.Step();
+		Assert.Equal("3", UIFlowers.Flowers.flowers.text);
+		Assert.Equal(total - 3, LevelLoader.levelFlowers.Count);
+		Assert.Equal(total - 3, Object.FindObjectsOfType<Flower>().Length);
+
+		Assert.True(EngineHost.WaitUntil(() => kgo.resultSequence.activeSelf, 10));
+		EngineHost.Wait(0.5f);
+		EngineHost.Press("ResultScreenStoryPanel", "OnPress", true);
+		EngineHost.Wait(1.5f);
+		UIResultScreenStory screen = UIResultScreenStory.ResultScreenStory;
+		Assert.Equal("3", screen.flowersTotal.text);
+		Assert.Equal(Mathf.RoundToInt(300f / total) + " %", screen.flowers.text);
 	}
 
 	[Fact]
