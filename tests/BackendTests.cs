@@ -62,7 +62,7 @@ public abstract class BackendTest : HostTest
 		Static(typeof(CustomsMgr), "customs", null);
 		Static(typeof(LevelsMgr), "worlds", null);
 		Static(typeof(LevelsMgr), "EventWorldChanged", null);
-		LevelsMgr.worldsBoughtToDisplay.Clear();
+		LevelsMgr.ClearLists();
 		TipsMgr.tutorials.Clear();
 		DeviceInfo.IsAmazon = false;
 		SaveGame.LoadFromLocal();

@@ -12,9 +12,11 @@ public class ResultScreenTests : BackendTest
 		view.gameObject.SendMessage("OnPress", false);
 	}
 
-	/// <summary>The run of the active level in the registered run scene, its finish line off; it starts on the next frame.</summary>
-	static SelrorixGlobal Kgo()
+	/// <summary>The run of the level in the registered run scene, its finish line off; it starts on the next frame.</summary>
+	static SelrorixGlobal Kgo(string level = "1_2")
 	{
+		LevelsMgr.activeLevel = LevelsMgr.GetLevelById(level);
+		LevelsMgr.activeWorld = LevelsMgr.GetWorldById("w" + level[0]);
 		Application.LoadLevel(LevelScene.Name);
 		Finish.finishLine.enabled = false;
 		return SelrorixGlobal.KGO;
@@ -86,9 +88,7 @@ public class ResultScreenTests : BackendTest
 	/// <summary>A run of the level that ended, stopped where it is, with the flowers collected.</summary>
 	static SelrorixGlobal Played(string level, bool won, int flowers)
 	{
-		LevelsMgr.activeLevel = LevelsMgr.GetLevelById(level);
-		LevelsMgr.activeWorld = LevelsMgr.GetWorldById("w" + level[0]);
-		SelrorixGlobal kgo = Kgo();
+		SelrorixGlobal kgo = Kgo(level);
 		EngineHost.Step();
 		kgo.enabled = false;
 		kgo.Flowers = flowers;
@@ -135,7 +135,7 @@ public class ResultScreenTests : BackendTest
 		SelrorixGlobal kgo = Played("1_1", true, 120);
 		kgo.CollectMedal(1);
 		kgo.CollectMedal(3);
-		LevelLoader.totalFlowers = 120;
+		LevelLoader.levelFlowers.Clear();
 		PurchaseMgr.GetPurchaseById("ultimate").virtualGood = new Applicasa.VirtualGood { VirtualGoodUserInventory = 1 };
 		AchievementsMgr.stageRewardToDisplay.Add(new FlowerReward(100));
 		AchievementsMgr.stageRewardToDisplay.Add(new DiamondReward(1));
@@ -211,7 +211,7 @@ public class ResultScreenTests : BackendTest
 	{
 		StartBackend();
 		SelrorixGlobal kgo = Played("1_1", false, 0);
-		kgo.Distance = 50;
+		kgo.Distance = kgo.Objectif / 2;
 		UIResultScreenStory screen = UIResultScreenStory.ResultScreenStory;
 		screen.Open();
 		Assert.Equal("Try again", screen.victoryStateLabel.text);
@@ -288,6 +288,7 @@ public class ResultScreenTests : BackendTest
 	[Fact]
 	public void LoadingARunOpensTheStartStageFirstWaitsForTheStartSceneAndLetsTheStartStageCloseIt()
 	{
+		Object.Destroy(Object.FindObjectOfType<Intro>().gameObject); // its video would ask the loading screen for the menu meanwhile
 		LevelsMgr.activeWorld = LevelsMgr.GetWorldById("w2");
 		LevelsMgr.activeLevel = LevelsMgr.GetLevelById("2_3");
 		UILoadingScreen.levelToLoad = "Start_Pattern";
