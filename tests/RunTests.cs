@@ -15,6 +15,15 @@ public class RunTests : HostTest
 		return EngineHost.Objects.FirstOrDefault(g => g && g.name == name);
 	}
 
+	/// <summary>The missions of those ids, made active.</summary>
+	static Mission[] Active(params string[] ids)
+	{
+		MissionsMgr.GetActiveMissions();
+		Mission[] missions = EngineHost.Find("MissionsMgr").GetComponents<Mission>().Where(m => ids.Contains(m.id)).ToArray();
+		foreach (Mission m in missions) m.enabled = true;
+		return missions;
+	}
+
 	[Fact]
 	public void LoveBoostCutsInThenItsAuraKillsWhatItTouchesForTheUpgradedDurationAtTheRunsSpeed()
 	{
@@ -440,5 +449,36 @@ public class RunTests : HostTest
 		Assert.Equal(1, progress["m11"]);
 		Assert.Equal(4, AchievementsMgr.GetAchievementByID("A_kill").GetConditions()[0].Progress);
 		Assert.Equal(1, AchievementsMgr.GetAchievementByID("A_vampire").GetConditions()[0].Progress);
+	}
+
+	[Fact]
+	public void ADashPickupInW3RidesTheBroomForTheUpgradedDurationKillingTheRockInHerWay()
+	{
+		Mission m4 = Active("m4")[0];
+		SelrorixGlobal kgo = RunScene.Build("w3");
+		AKSprite heroine = kgo.selrorixSprite;
+		UpgradesMgr.UpgradeItem(EUpgrades.boostDash);
+		BoostableObject pickup = RunScene.Pickup("BoostDash");
+		EngineHost.Step();
+		RunScene.Collect(kgo, pickup);
+		Boost dash = Boost.CurrentBoost;
+		Assert.Equal(6.25f, dash.Duration);
+		EngineHost.Wait(1.7f);
+		Assert.Equal(State.Dashing, heroine.state);
+		Assert.Equal("broom", heroine.sprite.animationFrameset);
+
+		ABBSprite rock = RunScene.Place<ABBSprite>(heroine.sprite.position.x + 50);
+		RunScene.Touch(heroine, rock);
+		EngineHost.Step();
+		Assert.False(rock);
+		Assert.False(heroine.isDead());
+		Assert.Equal(1, m4.Progress);
+
+		EngineHost.Wait(6);
+		Assert.Equal(State.Dashing, heroine.state);
+		EngineHost.Wait(0.3f);
+		Assert.Equal(State.Running, heroine.state);
+		Assert.Equal("confiant", heroine.sprite.animationFrameset);
+		Assert.Null(Boost.CurrentBoost);
 	}
 }
