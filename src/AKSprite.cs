@@ -3,7 +3,8 @@ using UnityEngine;
 /// <summary>
 /// The heroine of a run: her animated sprite, what she is doing (state), her invincibility and
 /// her ride on a mount. A damaging object she touches kills her, unless she is invincible; while
-/// dashing she kills it, and while riding the mount takes the hit and kills it.
+/// dashing she kills it, and while riding the mount takes the hit and kills it. Running, she leaves
+/// a footprint at each step her run cycle lands.
 /// </summary>
 [RequireComponent(typeof(OTAnimatingSprite))]
 public class AKSprite : MonoBehaviour
@@ -14,6 +15,9 @@ public class AKSprite : MonoBehaviour
 	/// An enemy killed by her dash.
 	/// </summary>
 	public static event ABBSpriteDelegate EventDashKill;
+	/// <summary>
+	/// A footprint left at a landed step of her run.
+	/// </summary>
 	public static event VoidDelegate EventFootprint;
 
 	/// <summary>
@@ -31,6 +35,7 @@ public class AKSprite : MonoBehaviour
 	private OTAnimatingSprite _sprite;
 	private float invincibleTimer;
 	private bool blinking;
+	private int stepFrame = -1;
 
 	public OTAnimatingSprite sprite
 	{
@@ -70,6 +75,14 @@ public class AKSprite : MonoBehaviour
 		// Back to her run once a played animation is over or the run's frameset changed.
 		if (state == State.Running && (!sprite.isPlaying || sprite.animationFrameset != runFrameset))
 			sprite.PlayLoop(runFrameset);
+		// Her feet land on the first and the middle frame of her run cycle.
+		if (state == State.Running && sprite.isPlaying && sprite.frameIndex != stepFrame)
+		{
+			stepFrame = sprite.frameIndex;
+			OTAnimationFrameset run = sprite._animation.GetFrameset(runFrameset);
+			if ((stepFrame - run.startFrame) % (run.frameCount / 2) == 0 && EventFootprint != null)
+				EventFootprint();
+		}
 	}
 
 	public bool isDead()

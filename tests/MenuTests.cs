@@ -199,6 +199,9 @@ public class MenuTests : BackendTest
 		Click("BtnPlay");
 		Assert.True(EngineHost.WaitUntil(() => EngineHost.LoadedScenes.Contains(LevelScene.Name), 30));
 		Assert.Equal("1_1", LevelsMgr.activeLevel.id);
+		Assert.True(EngineHost.WaitUntil(() => UIMissions.Missions.state == EWindowState.opened, 60));
+		EngineHost.Press("MissionsPanel", "OnNextPressed");
+		Assert.True(Until(UIMissions.Missions, EWindowState.closed));
 		UIResultScreenStory result = UIResultScreenStory.ResultScreenStory;
 		Assert.True(EngineHost.WaitUntil(() => result.btnNext.activeInHierarchy, 60));
 		Assert.True(LevelsMgr.activeLevel.Completed);

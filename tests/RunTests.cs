@@ -481,4 +481,15 @@ public class RunTests : HostTest
 		Assert.Equal("confiant", heroine.sprite.animationFrameset);
 		Assert.Null(Boost.CurrentBoost);
 	}
+
+	[Fact]
+	public void RunningTenSecondsLeavesFootprintsThatCompleteTheFootprintMission()
+	{
+		Mission m3 = MissionsMgr.GetActiveMissions().Single(m => m.id == "m3");
+		RunScene.Build();
+		EngineHost.Wait(1);
+		Assert.InRange(m3.Progress, 2, 4);
+		EngineHost.Wait(9);
+		Assert.True(m3.Completed);
+	}
 }
