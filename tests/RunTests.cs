@@ -492,4 +492,17 @@ public class RunTests : HostTest
 		EngineHost.Wait(9);
 		Assert.True(m3.Completed);
 	}
+
+	[Fact]
+	public void TouchingARootMasterSetsItsRootsOffOnce()
+	{
+		Mission m8 = Active("m8")[0];
+		SelrorixGlobal kgo = RunScene.Build("w2");
+		RootMaster root = ((GameObject)Object.Instantiate(Resources.Load("Prefabs/LDPrefabs/D/LD_RootMaster"))).GetComponent<RootMaster>();
+		Assert.False(root.roots.activeSelf);
+		RunScene.Collect(kgo, root);
+		RunScene.Collect(kgo, root);
+		Assert.True(root.roots.activeSelf);
+		Assert.Equal(1, m8.Progress);
+	}
 }
