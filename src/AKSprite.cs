@@ -2,9 +2,9 @@ using UnityEngine;
 
 /// <summary>
 /// The heroine of a run: her animated sprite, what she is doing (state), her invincibility and
-/// her ride on a mount. A damaging object she touches kills her, unless she is invincible; while
-/// dashing she kills it, and while riding the mount takes the hit and kills it. Running, she leaves
-/// a footprint at each step her run cycle lands.
+/// her ride on a mount. A damaging object she touches kills her, unless she is invincible or the
+/// heart pet heals her of it; while dashing she kills it, and while riding the mount takes the hit
+/// and kills it. Running, she leaves a footprint at each step her run cycle lands.
 /// </summary>
 [RequireComponent(typeof(OTAnimatingSprite))]
 public class AKSprite : MonoBehaviour
@@ -31,6 +31,11 @@ public class AKSprite : MonoBehaviour
 	public State state = State.Running;
 	[HideInInspector]
 	public bool isRiding;
+	/// <summary>
+	/// The heart pet whose skill is on: it heals her of her next hit.
+	/// </summary>
+	[HideInInspector]
+	public PetSprite healer;
 
 	private OTAnimatingSprite _sprite;
 	private float invincibleTimer;
@@ -136,6 +141,11 @@ public class AKSprite : MonoBehaviour
 		{
 			touched.Kill();
 			if (EventDashKill != null) EventDashKill(touched);
+		}
+		else if (invincibleTimer <= 0 && healer != null)
+		{
+			healer.sprite.PlayOnce("regen");
+			healer = null;
 		}
 		else if (invincibleTimer <= 0)
 		{

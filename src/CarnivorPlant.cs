@@ -1,9 +1,17 @@
 /// <summary>
-/// A carnivorous plant of the run: the heroine can scare it or drive it mad.
+/// A carnivorous plant of the run, biting while it collides: the scream pet scares it, and it
+/// retracts and stops colliding.
 /// </summary>
 public class CarnivorPlant : ABBSprite
 {
 	public delegate void VoidDelegate();
 	public static event VoidDelegate EventScared;
 	public static event VoidDelegate EventFreaked;
+
+	public void Scare()
+	{
+		sprite.collidable = false;
+		if (EventScared != null)
+			EventScared();
+	}
 }

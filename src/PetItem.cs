@@ -3,6 +3,7 @@ using System;
 /// <summary>
 /// A pet taken into a run. It becomes available once its required level is completed; using it
 /// takes one from its stock, and an empty stock refills to the default after the recharge time.
+/// Used in a run, its prefab (Prefabs/Pet/id) joins the run beside the heroine.
 /// </summary>
 public class PetItem : Item
 {
@@ -66,6 +67,7 @@ public class PetItem : Item
 		base.Use();
 		if (base.Quantity == 0)
 			RechargedTime = DateTime.UtcNow.AddSeconds(rechargeTime);
+		Join();
 	}
 
 	/// <summary>
@@ -73,5 +75,12 @@ public class PetItem : Item
 	/// </summary>
 	public void UseForFree()
 	{
+		Join();
+	}
+
+	private void Join()
+	{
+		if (SelrorixGlobal.KGO != null)
+			UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Prefabs/Pet/" + id));
 	}
 }

@@ -505,4 +505,39 @@ public class RunTests : HostTest
 		Assert.True(root.roots.activeSelf);
 		Assert.Equal(1, m8.Progress);
 	}
+
+	[Fact]
+	public void ThePetTakenAtTheStartRunsBesideHerATapOnItHealsHerOfAHitAndTheFreeOneJoinsWithoutStock()
+	{
+		Mission m6 = Active("m6")[0];
+		LevelsMgr.GetLevelById("1_5").Completed = true;
+		SelrorixGlobal kgo = RunScene.Build();
+		AKSprite heroine = kgo.selrorixSprite;
+		PetItem heart = (PetItem)ItemsMgr.GetItemById("pet_heart");
+		UIPets pets = UIPets.Pets;
+		pets.Open("pet_heart");
+		EngineHost.Wait(0.5f);
+		pets.viewsParent.GetComponentsInChildren<UIPetView>()[0].gameObject.SendMessage("OnPress", false);
+		EngineHost.Wait(3.5f);
+		Assert.Equal(1, heart.Quantity);
+		Assert.NotNull(Live("pet_heart(Clone)"));
+		pets.Open(null);
+		EngineHost.Wait(0.5f);
+		pets.viewsParent.GetComponentsInChildren<UIPetView>()[0].gameObject.SendMessage("OnPress", false);
+		Assert.Equal(0, heart.Quantity);
+		PetSprite[] joined = Object.FindObjectsOfType<PetSprite>();
+		Assert.Equal(2, joined.Length);
+		EngineHost.Wait(1);
+		Assert.Equal(heroine.sprite.position + joined[1].offset, joined[1].sprite.position);
+
+		joined[1].sprite.SendMessage("OnClick");
+		Assert.Equal(1, m6.Progress);
+		RunScene.Touch(heroine, RunScene.Place<ABBSprite>(heroine.sprite.position.x + 50));
+		Assert.False(heroine.isDead());
+		Assert.Equal("regen", joined[1].sprite.animationFrameset);
+		joined[1].sprite.SendMessage("OnClick");
+		Assert.Equal(1, m6.Progress);
+		RunScene.Touch(heroine, RunScene.Place<ABBSprite>(heroine.sprite.position.x + 50));
+		Assert.True(heroine.isDead());
+	}
 }
