@@ -3,8 +3,9 @@ using UnityEngine;
 /// <summary>
 /// The heroine of a run: her animated sprite, what she is doing (state), her invincibility and
 /// her ride on a mount. A damaging object she touches kills her, unless she is invincible or the
-/// heart pet heals her of it; while dashing she kills it, and while riding the mount takes the hit
-/// and kills it. Running, she leaves a footprint at each step her run cycle lands.
+/// heart pet heals her of it; while dashing she kills it, while riding the mount takes the hit and
+/// kills it, and while jumping (a tap as she runs) she passes over it, freaking a biting plant.
+/// Running, she leaves a footprint at each step her run cycle lands.
 /// </summary>
 [RequireComponent(typeof(OTAnimatingSprite))]
 public class AKSprite : MonoBehaviour
@@ -77,6 +78,13 @@ public class AKSprite : MonoBehaviour
 			if (blinking)
 				sprite.alpha = invincibleTimer > 0 ? (Mathf.Cos(Mathf.PI * invincibleTimer * 8f) + 1) * 0.5f : 1;
 		}
+		if (state == State.Running && Input.GetMouseButtonDown(0) && !SelrorixGlobal.KGO.isGamePause())
+		{
+			state = State.Jumping;
+			sprite.PlayOnce("jump");
+		}
+		else if (state == State.Jumping && !sprite.isPlaying)
+			state = State.Running;
 		// Back to her run once a played animation is over or the run's frameset changed.
 		if (state == State.Running && (!sprite.isPlaying || sprite.animationFrameset != runFrameset))
 			sprite.PlayLoop(runFrameset);
@@ -141,6 +149,11 @@ public class AKSprite : MonoBehaviour
 		{
 			touched.Kill();
 			if (EventDashKill != null) EventDashKill(touched);
+		}
+		else if (state == State.Jumping)
+		{
+			if (touched is CarnivorPlant)
+				((CarnivorPlant)touched).Freak();
 		}
 		else if (invincibleTimer <= 0 && healer != null)
 		{

@@ -1,6 +1,6 @@
 /// <summary>
 /// A carnivorous plant of the run, biting while it collides: the scream pet scares it, and it
-/// retracts and stops colliding.
+/// retracts and stops colliding; the heroine jumping over it while it bites freaks it.
 /// </summary>
 public class CarnivorPlant : ABBSprite
 {
@@ -13,5 +13,11 @@ public class CarnivorPlant : ABBSprite
 		sprite.collidable = false;
 		if (EventScared != null)
 			EventScared();
+	}
+
+	public void Freak()
+	{
+		if (EventFreaked != null)
+			EventFreaked();
 	}
 }

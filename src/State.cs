@@ -4,6 +4,7 @@
 public enum State
 {
 	Running,
+	Jumping,
 	Dashing,
 	LoveCut,
 	Loving,

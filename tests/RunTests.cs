@@ -540,4 +540,29 @@ public class RunTests : HostTest
 		RunScene.Touch(heroine, RunScene.Place<ABBSprite>(heroine.sprite.position.x + 50));
 		Assert.True(heroine.isDead());
 	}
+
+	[Fact]
+	public void TheScreamPetScaresThePlantAheadAndAJumpOverABitingPlantFreaksIt()
+	{
+		Mission[] plants = Active("m9", "m10");
+		SelrorixGlobal kgo = RunScene.Build("w3");
+		AKSprite heroine = kgo.selrorixSprite;
+		((PetItem)ItemsMgr.GetItemById("pet_scream")).UseForFree();
+		float x = heroine.sprite.position.x;
+		CarnivorPlant ahead = RunScene.Place<CarnivorPlant>(x + 300), far = RunScene.Place<CarnivorPlant>(x + 900);
+		EngineHost.Step();
+		EngineHost.Press("pet_scream(Clone)", "OnClick");
+		Assert.False(ahead.sprite.collidable);
+		Assert.True(far.sprite.collidable);
+		Assert.Equal(1, plants[0].Progress);
+
+		EngineHost.Tap();
+		EngineHost.Step(2);
+		Assert.Equal(State.Jumping, heroine.state);
+		RunScene.Touch(heroine, far);
+		Assert.False(heroine.isDead());
+		Assert.Equal(1, plants[1].Progress);
+		EngineHost.Wait(0.6f);
+		Assert.Equal(State.Running, heroine.state);
+	}
 }
