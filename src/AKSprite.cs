@@ -2,8 +2,10 @@ using UnityEngine;
 
 /// <summary>
 /// The heroine of a run: her animated sprite, what she is doing (state), her invincibility and
-/// her ride on a mount. A damaging object she touches kills her, unless she is invincible; while
-/// dashing she kills it, and while riding the mount takes the hit and kills it.
+/// her ride on a mount. A damaging object she touches kills her, unless she is invincible or the
+/// heart pet heals her of it; while dashing she kills it, while riding the mount takes the hit and
+/// kills it, and while jumping (a tap as she runs) she passes over it, freaking a biting plant.
+/// Running, she leaves a footprint at each step her run cycle lands.
 /// </summary>
 [RequireComponent(typeof(OTAnimatingSprite))]
 public class AKSprite : MonoBehaviour
@@ -14,6 +16,9 @@ public class AKSprite : MonoBehaviour
 	/// An enemy killed by her dash.
 	/// </summary>
 	public static event ABBSpriteDelegate EventDashKill;
+	/// <summary>
+	/// A footprint left at a landed step of her run.
+	/// </summary>
 	public static event VoidDelegate EventFootprint;
 
 	/// <summary>
@@ -27,10 +32,16 @@ public class AKSprite : MonoBehaviour
 	public State state = State.Running;
 	[HideInInspector]
 	public bool isRiding;
+	/// <summary>
+	/// The heart pet whose skill is on: it heals her of her next hit.
+	/// </summary>
+	[HideInInspector]
+	public PetSprite healer;
 
 	private OTAnimatingSprite _sprite;
 	private float invincibleTimer;
 	private bool blinking;
+	private int stepFrame = -1;
 
 	public OTAnimatingSprite sprite
 	{
@@ -67,9 +78,24 @@ public class AKSprite : MonoBehaviour
 			if (blinking)
 				sprite.alpha = invincibleTimer > 0 ? (Mathf.Cos(Mathf.PI * invincibleTimer * 8f) + 1) * 0.5f : 1;
 		}
+		if (state == State.Running && Input.GetMouseButtonDown(0) && !SelrorixGlobal.KGO.isGamePause())
+		{
+			state = State.Jumping;
+			sprite.PlayOnce("jump");
+		}
+		else if (state == State.Jumping && !sprite.isPlaying)
+			state = State.Running;
 		// Back to her run once a played animation is over or the run's frameset changed.
 		if (state == State.Running && (!sprite.isPlaying || sprite.animationFrameset != runFrameset))
 			sprite.PlayLoop(runFrameset);
+		// Her feet land on the first and the middle frame of her run cycle.
+		if (state == State.Running && sprite.isPlaying && sprite.frameIndex != stepFrame)
+		{
+			stepFrame = sprite.frameIndex;
+			OTAnimationFrameset run = sprite._animation.GetFrameset(runFrameset);
+			if ((stepFrame - run.startFrame) % (run.frameCount / 2) == 0 && EventFootprint != null)
+				EventFootprint();
+		}
 	}
 
 	public bool isDead()
@@ -123,6 +149,16 @@ public class AKSprite : MonoBehaviour
 		{
 			touched.Kill();
 			if (EventDashKill != null) EventDashKill(touched);
+		}
+		else if (state == State.Jumping)
+		{
+			if (touched is CarnivorPlant)
+				((CarnivorPlant)touched).Freak();
+		}
+		else if (invincibleTimer <= 0 && healer != null)
+		{
+			healer.sprite.PlayOnce("regen");
+			healer = null;
 		}
 		else if (invincibleTimer <= 0)
 		{

@@ -15,6 +15,15 @@ public class RunTests : HostTest
 		return EngineHost.Objects.FirstOrDefault(g => g && g.name == name);
 	}
 
+	/// <summary>The missions of those ids, made active.</summary>
+	static Mission[] Active(params string[] ids)
+	{
+		MissionsMgr.GetActiveMissions();
+		Mission[] missions = EngineHost.Find("MissionsMgr").GetComponents<Mission>().Where(m => ids.Contains(m.id)).ToArray();
+		foreach (Mission m in missions) m.enabled = true;
+		return missions;
+	}
+
 	[Fact]
 	public void LoveBoostCutsInThenItsAuraKillsWhatItTouchesForTheUpgradedDurationAtTheRunsSpeed()
 	{
@@ -482,5 +491,134 @@ public class RunTests : HostTest
 		Assert.Equal(1, progress["m11"]);
 		Assert.Equal(4, AchievementsMgr.GetAchievementByID("A_kill").GetConditions()[0].Progress);
 		Assert.Equal(1, AchievementsMgr.GetAchievementByID("A_vampire").GetConditions()[0].Progress);
+	}
+
+	[Fact]
+	public void ADashPickupInW3RidesTheBroomForTheUpgradedDurationKillingTheRockInHerWay()
+	{
+		Mission m4 = Active("m4")[0];
+		UpgradesMgr.LoadUpgrades();
+		UpgradesMgr.UpgradeItem(EUpgrades.boostDash);
+		SelrorixGlobal kgo = RunScene.Build("3_2");
+		AKSprite heroine = kgo.selrorixSprite;
+		RunScene.Collect(kgo, Object.FindObjectsOfType<BoostableObject>().Single());
+		Boost dash = Boost.CurrentBoost;
+		Assert.Equal(6.25f, dash.Duration);
+		EngineHost.Wait(1.7f);
+		Assert.Equal(State.Dashing, heroine.state);
+		Assert.Equal("broom", heroine.sprite.animationFrameset);
+
+		ABBSprite rock = Live("LD_Rock(Clone)").GetComponent<ABBSprite>();
+		RunScene.Touch(heroine, rock);
+		EngineHost.Step();
+		Assert.False(rock);
+		Assert.False(heroine.isDead());
+		Assert.Equal(1, m4.Progress);
+
+		EngineHost.Wait(6);
+		Assert.Equal(State.Dashing, heroine.state);
+		EngineHost.Wait(0.3f);
+		Assert.Equal(State.Running, heroine.state);
+		Assert.Equal("confiant", heroine.sprite.animationFrameset);
+		Assert.Null(Boost.CurrentBoost);
+	}
+
+	[Fact]
+	public void AMagnetPickupDrawsTheFlowersWithinItsReachToHerCollectTrigger()
+	{
+		SelrorixGlobal kgo = RunScene.Build();
+		Transform heroine = kgo.selrorixSprite.transform;
+		RunScene.Collect(kgo, Object.FindObjectsOfType<BoostableObject>().Single());
+		EngineHost.Wait(1.7f);
+		List<GameObject> near = null;
+		Assert.True(EngineHost.WaitUntil(() => (near = LevelLoader.levelFlowers.Where(f => Vector3.Distance(f.transform.position, heroine.position) <= 400).ToList()).Count > 1, 2));
+		EngineHost.Wait(0.5f);
+		Assert.All(near, f => Assert.Equal(heroine.position, f.transform.position));
+		foreach (GameObject flower in near) RunScene.Collect(kgo, flower.GetComponent<Flower>());
+		Assert.Equal(near.Count, kgo.Flowers);
+	}
+
+	[Fact]
+	public void RunningTenSecondsLeavesFootprintsThatCompleteTheFootprintMission()
+	{
+		Mission m3 = MissionsMgr.GetActiveMissions().Single(m => m.id == "m3");
+		RunScene.Build();
+		EngineHost.Wait(1);
+		Assert.InRange(m3.Progress, 2, 4);
+		EngineHost.Wait(9);
+		Assert.True(m3.Completed);
+	}
+
+	[Fact]
+	public void TouchingARootMasterSetsItsRootsOffOnce()
+	{
+		Mission m8 = Active("m8")[0];
+		SelrorixGlobal kgo = RunScene.Build("2_2");
+		RootMaster root = Live("LD_RootMaster(Clone)").GetComponent<RootMaster>();
+		Assert.False(root.roots.activeSelf);
+		RunScene.Collect(kgo, root);
+		RunScene.Collect(kgo, root);
+		Assert.True(root.roots.activeSelf);
+		Assert.Equal(1, m8.Progress);
+	}
+
+	[Fact]
+	public void ThePetTakenAtTheStartRunsBesideHerATapOnItHealsHerOfAHitAndTheFreeOneJoinsWithoutStock()
+	{
+		Mission m6 = Active("m6")[0];
+		LevelsMgr.GetLevelById("1_5").Completed = true;
+		SelrorixGlobal kgo = RunScene.Build();
+		AKSprite heroine = kgo.selrorixSprite;
+		PetItem heart = (PetItem)ItemsMgr.GetItemById("pet_heart");
+		UIPets pets = UIPets.Pets;
+		pets.Open("pet_heart");
+		EngineHost.Wait(0.5f);
+		pets.viewsParent.GetComponentsInChildren<UIPetView>()[0].gameObject.SendMessage("OnPress", false);
+		EngineHost.Wait(3.5f);
+		Assert.Equal(1, heart.Quantity);
+		Assert.NotNull(Live("pet_heart(Clone)"));
+		pets.Open(null);
+		EngineHost.Wait(0.5f);
+		pets.viewsParent.GetComponentsInChildren<UIPetView>()[0].gameObject.SendMessage("OnPress", false);
+		Assert.Equal(0, heart.Quantity);
+		PetSprite[] joined = Object.FindObjectsOfType<PetSprite>();
+		Assert.Equal(2, joined.Length);
+		EngineHost.Wait(1);
+		Assert.Equal(heroine.sprite.position + joined[1].offset, joined[1].sprite.position);
+
+		joined[1].sprite.SendMessage("OnClick");
+		Assert.Equal(1, m6.Progress);
+		RunScene.Touch(heroine, RunScene.Place<ABBSprite>(heroine.sprite.position.x + 50));
+		Assert.False(heroine.isDead());
+		Assert.Equal("regen", joined[1].sprite.animationFrameset);
+		joined[1].sprite.SendMessage("OnClick");
+		Assert.Equal(1, m6.Progress);
+		RunScene.Touch(heroine, RunScene.Place<ABBSprite>(heroine.sprite.position.x + 50));
+		Assert.True(heroine.isDead());
+	}
+
+	[Fact]
+	public void TheScreamPetScaresThePlantAheadAndAJumpOverABitingPlantFreaksIt()
+	{
+		Mission[] plants = Active("m9", "m10");
+		SelrorixGlobal kgo = RunScene.Build("3_2");
+		AKSprite heroine = kgo.selrorixSprite;
+		((PetItem)ItemsMgr.GetItemById("pet_scream")).UseForFree();
+		CarnivorPlant[] level = Object.FindObjectsOfType<CarnivorPlant>().OrderBy(p => p.transform.position.x).ToArray();
+		CarnivorPlant ahead = level[0], far = level[1];
+		Assert.True(EngineHost.WaitUntil(() => ahead.transform.position.x - heroine.transform.position.x < 300, 5));
+		EngineHost.Press("pet_scream(Clone)", "OnClick");
+		Assert.False(ahead.sprite.collidable);
+		Assert.True(far.sprite.collidable);
+		Assert.Equal(1, plants[0].Progress);
+
+		EngineHost.Tap();
+		EngineHost.Step(2);
+		Assert.Equal(State.Jumping, heroine.state);
+		RunScene.Touch(heroine, far);
+		Assert.False(heroine.isDead());
+		Assert.Equal(1, plants[1].Progress);
+		EngineHost.Wait(0.6f);
+		Assert.Equal(State.Running, heroine.state);
 	}
 }
