@@ -192,14 +192,14 @@ public class ResultScreenTests : BackendTest
 		Assert.Equal(EWindowState.opened, screen.state);
 		Assert.True(screen.btnNext.activeSelf && UIChest.Chest.state == EWindowState.opened);
 
-		EngineHost.Press("ResultScreenStoryPanel", "OnNextPressed");
+		EngineHost.Press("BtnNext", "OnClick");
 		EngineHost.Wait(0.5f);
 		Assert.Equal(EWindowState.closed, screen.state);
 		Assert.NotEqual(EWindowState.closed, UIWorldMap.Map.state);
 		Assert.Null(MusicMgr.Instance.music);
 
 		Shown();
-		EngineHost.Press("ResultScreenStoryPanel", "OnReplayPressed");
+		EngineHost.Press("BtnRestart", "OnClick");
 		Assert.True(EngineHost.WaitUntil(() => UILoadingScreen.LoadingScreen.gameObject.activeSelf, 5));
 		Assert.Equal("Start_Pattern", UILoadingScreen.levelToLoad);
 		Assert.Equal(1, SaveGame.GetInt("CompletedLevel1_1"));
@@ -225,7 +225,7 @@ public class ResultScreenTests : BackendTest
 		Assert.True(screen.btnSkip.activeSelf && !screen.btnNext.activeSelf);
 		Assert.Equal("250", screen.lblSkipValue.text);
 
-		EngineHost.Press("ResultScreenStoryPanel", "OnSkipNextPressed");
+		EngineHost.Press("BtnSkip", "OnClick");
 		EngineHost.Wait(0.5f);
 		Assert.Equal(EWindowState.opened, UIShop.Shop.state);
 		Assert.False(screen.gameObject.activeSelf);
@@ -233,7 +233,7 @@ public class ResultScreenTests : BackendTest
 		EngineHost.Wait(0.5f);
 		ApplicasaMgr.GiveVirtualCurrency(300, Applicasa.Currency.MainCurrency);
 		Drain();
-		EngineHost.Press("ResultScreenStoryPanel", "OnSkipNextPressed");
+		EngineHost.Press("BtnSkip", "OnClick");
 		EngineHost.Wait(0.5f);
 		Drain();
 		Assert.Equal(300 + 100 - 250, GlobalConfig.Instance.Flowers); // entering the shop earned 100
@@ -244,12 +244,12 @@ public class ResultScreenTests : BackendTest
 		kgo.victory = false;
 		Shown();
 		Assert.True(screen.btnNext.activeSelf && !screen.btnSkip.activeSelf);
-		EngineHost.Press("ResultScreenStoryPanel", "OnMapPressed");
+		EngineHost.Press("BtnMap", "OnClick");
 		EngineHost.Wait(0.5f);
 		LevelsMgr.activeLevel = LevelsMgr.GetLevelById("1_boss");
 		Shown();
 		Assert.False(screen.btnNext.activeSelf || screen.btnSkip.activeSelf);
-		EngineHost.Press("ResultScreenStoryPanel", "OnReplayPressed");
+		EngineHost.Press("BtnRestart", "OnClick");
 		Assert.Equal(1, SaveGame.GetInt("LevelRetryNb1_boss"));
 		Assert.True(CutScene.OnRetry);
 		CutScene.OnRetry = false;
@@ -318,7 +318,7 @@ public class ResultScreenTests : BackendTest
 		Played("1_1", false, 0);
 		UIMenuAnimations.activeWindow = "credits";
 		Shown();
-		EngineHost.Press("ResultScreenStoryPanel", "OnMenuPressed");
+		EngineHost.Press("BtnMenu", "OnClick");
 		Assert.True(EngineHost.WaitUntil(() => UILoadingScreen.LoadingScreen.gameObject.activeSelf, 5));
 		Assert.Equal("Menu", UILoadingScreen.levelToLoad);
 		Assert.Equal("mainmenu", UIMenuAnimations.activeWindow);
@@ -329,7 +329,7 @@ public class ResultScreenTests : BackendTest
 		UILoadingScreen.levelToLoad = null;
 		Played("4_boss", true, 0);
 		Shown();
-		EngineHost.Press("ResultScreenStoryPanel", "OnReplayPressed");
+		EngineHost.Press("BtnRestart", "OnClick");
 		Assert.Null(UILoadingScreen.levelToLoad);
 		Assert.True(EngineHost.WaitUntil(() => UICredits.Credits.state == EWindowState.opened, 30));
 		Assert.True(Logged("ELRENORVideo.Play End.mp4"));
