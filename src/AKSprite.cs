@@ -85,9 +85,10 @@ public class AKSprite : MonoBehaviour
 		}
 		else if (state == State.Jumping && !sprite.isPlaying)
 			state = State.Running;
-		// Back to her run once a played animation is over or the run's frameset changed.
-		if (state == State.Running && (!sprite.isPlaying || sprite.animationFrameset != runFrameset))
-			sprite.PlayLoop(runFrameset);
+		// Back to her run, or her dash, once a played animation is over or its frameset changed.
+		string frameset = state == State.Dashing ? BoostDash.Frameset : runFrameset;
+		if ((state == State.Running || state == State.Dashing) && (!sprite.isPlaying || sprite.animationFrameset != frameset))
+			sprite.PlayLoop(frameset);
 		// Her feet land on the first and the middle frame of her run cycle.
 		if (state == State.Running && sprite.isPlaying && sprite.frameIndex != stepFrame)
 		{

@@ -29,9 +29,17 @@ public class BoostDash : Boost
 		get { return _timeLeft; }
 	}
 
-	private bool Broom
+	private static bool Broom
 	{
 		get { return LevelsMgr.activeWorld != null && LevelsMgr.activeWorld.id == "w3"; }
+	}
+
+	/// <summary>
+	/// The heroine's frameset while she dashes.
+	/// </summary>
+	public static string Frameset
+	{
+		get { return Broom ? "broom" : "dash"; }
 	}
 
 	protected override void OpenCutScene()
@@ -64,7 +72,7 @@ public class BoostDash : Boost
 			return;
 		dashing = true;
 		selrorix.state = State.Dashing;
-		selrorix.sprite.PlayLoop(Broom ? "broom" : "dash");
+		selrorix.sprite.PlayLoop(Frameset);
 	}
 
 	/// <summary>

@@ -77,6 +77,18 @@ public class CutSceneTests : HostTest
 	}
 
 	[Fact]
+	public void ABroomCollectedAsTheRunStartsIsBackOnceTheStartSceneIsOverWhileSheStillDashes()
+	{
+		CutSceneCuttleFish scene = CutSceneLevel.Build<CutSceneCuttleFish>("3_1");
+		EngineHost.Step();
+		RunScene.Collect(CutSceneLevel.Kgo, Object.FindObjectOfType<BoostableObject>());
+		Assert.True(CutSceneLevel.PlayToEnd());
+		EngineHost.Step();
+		Assert.Equal(State.Dashing, scene.selrorix.state);
+		Assert.Equal("broom", scene.selrorixSprite.animationFrameset);
+	}
+
+	[Fact]
 	public void CuttleFishDropsInkAsItDriftsAndTheHeroineJumpsAside()
 	{
 		CutSceneCuttleFish scene = CutSceneLevel.Build<CutSceneCuttleFish>("3_1");
@@ -108,7 +120,7 @@ public class CutSceneTests : HostTest
 			Assert.InRange(down.sprite.position.y, -255, -1);
 			Assert.Equal(scene.selrorixStand, scene.selrorixSprite.position);
 
-			RunScene.Touch(down, up);
+			Program.Collide("LD_Dodo_FromDown", "Selrorix");
 			Assert.Equal(new ABBSprite[] { up, down }, killed);
 			EngineHost.Step();
 			Assert.False(up);
@@ -212,7 +224,7 @@ public class CutSceneTests : HostTest
 		Assert.True(CutSceneLevel.Kgo.isGamePause());
 		Assert.False(scene.selrorix.enabled);
 
-		EngineHost.Press("CutScenePanel", "OnSkipPressed");
+		EngineHost.Press("Skip", "OnClick");
 		EngineHost.Step();
 		Assert.True(scene.immediate);
 		Assert.False(screen.skip.activeSelf);
@@ -304,7 +316,7 @@ public class CutSceneTests : HostTest
 		Assert.InRange(hedgehog.sprite.position.x, 400, 639);
 		Assert.Equal("attack", pet.animationFrameset);
 
-		RunScene.Touch(hedgehog, scene.selrorix);
+		Program.Collide("LD_HegdehogWalk_FromRight", "Selrorix");
 		EngineHost.Step();
 		Assert.Equal("hit2", scene.selrorixSprite.animationFrameset);
 		Assert.Equal("regen", pet.animationFrameset);

@@ -50,8 +50,8 @@ public class ResultPanelsTests : HostTest
 		EngineHost.Wait(0.5f);
 		Assert.Equal("Rate it now", rating.labelYes.text);
 		Assert.Equal("Remind me later", rating.labelLater.text);
-		EngineHost.Press("RatingPanel", "OnRatePressed");
-		EngineHost.Press("RatingPanel", "OnLaterPressed");
+		EngineHost.Press("BtnYes", "OnClick");
+		EngineHost.Press("BtnLater", "OnClick");
 		EngineHost.Wait(0.5f);
 		Assert.Equal(new[] { "rate" }, pressed);
 		Assert.Equal(EWindowState.closed, rating.state);
@@ -61,7 +61,7 @@ public class ResultPanelsTests : HostTest
 		Assert.Equal(EWindowState.closed, rating.state);
 		UniRate.Instance.LogEvent(true);
 		EngineHost.Wait(0.5f);
-		EngineHost.Press("RatingPanel", "OnRatePressed");
+		EngineHost.Press("BtnYes", "OnClick");
 		Assert.Single(EngineHost.OpenedUrls);
 		Assert.False(UniRate.Instance.ShouldPromptForRating());
 	}

@@ -182,7 +182,7 @@ public class ResultScreenTests : BackendTest
 		SaveGame.SetInt("first_rank", 1);
 		Played("1_1", true, 10);
 		UIResultScreenStory screen = Shown();
-		EngineHost.Press("ResultScreenStoryPanel", "OnShopPressed");
+		EngineHost.Press("Shop", "OnClick");
 		EngineHost.Wait(0.5f);
 		Assert.Equal(EWindowState.opened, UIShop.Shop.state);
 		Assert.Equal(EWindowState.closed, UIChest.Chest.state);

@@ -4,10 +4,11 @@ using Xunit;
 
 public class WorldMapTests : BackendTest
 {
-	static void Close(UIWindow window)
+	/// <summary>Once the window is open, presses its button.</summary>
+	static void Answer(UIWindow window, string button)
 	{
 		Assert.True(EngineHost.WaitUntil(() => window.state == EWindowState.opened));
-		window.Close();
+		EngineHost.Press(button, "OnClick");
 		EngineHost.Wait(0.5f);
 	}
 
@@ -55,21 +56,23 @@ public class WorldMapTests : BackendTest
 
 		Assert.Equal("diamond", reward.GetComponentsInChildren<SimpleUIStateSelector>(true)[0].State);
 		Assert.Equal("x5", reward.GetComponentInChildren<UILabel>().text);
-		Close(reward);
+		Answer(reward, "RewardPanel");
 		Assert.Equal("pet_heart", reward.GetComponentsInChildren<SimpleUIStateSelector>(true)[0].State);
-		Close(reward);
+		Answer(reward, "RewardPanel");
 		Assert.Empty(AchievementsMgr.stageRewardToDisplay);
 
 		NextTutorial("Choose a level on the map to start a run.");
 		NextTutorial("Each run costs a life. Lives come back over time.");
-		Assert.True(EngineHost.WaitUntil(() => UIRating.Rating.state == EWindowState.opened));
-		EngineHost.Wait(1f);
+		Answer(UIRating.Rating, "BtnLater");
+		Assert.Equal(EWindowState.closed, UIRating.Rating.state);
 		Assert.Equal(EWindowState.closed, UITutorial.Tutorial.state);
 		Assert.Equal(EWindowState.closed, UILoadingScreen.LoadingScreen.state);
 
 		LevelsMgr.isRetrying = true;
 		LevelsMgr.activeLevel = LevelsMgr.GetLevelById("1_2");
 		Application.LoadLevel(WorldMapScene.Name);
+		Answer(UIRating.Rating, "BtnNo");
+		Assert.Equal(EWindowState.closed, UIRating.Rating.state);
 		Assert.True(EngineHost.WaitUntil(() => UILoadingScreen.LoadingScreen.state != EWindowState.closed));
 		map = Object.FindObjectOfType<ScrollableArea>();
 		Assert.Equal(GameObject.Find("WorldMap/Map/Levels/1_2").transform.localPosition.x, -map.scrollPosition.x, 0);
@@ -99,7 +102,7 @@ public class WorldMapTests : BackendTest
 		ApplicasaMgr.GiveVirtualCurrency((int)CustomsMgr.GetCustomById("hat_cowboy").Price, Applicasa.Currency.MainCurrency);
 		Drain();
 		Assert.True(DisplayTutorialAction.DisplayTutorial("worldmap", null));
-		Close(UITutorial.Tutorial);
+		Answer(UITutorial.Tutorial, "BtnNext");
 		Assert.False(DisplayTutorialAction.DisplayTutorial("worldmap", null));
 		Application.LoadLevel(WorldMapScene.Name);
 		NextTutorial("Each run costs a life. Lives come back over time.");
