@@ -123,8 +123,12 @@ namespace UnityEngine
 
 		public static IList<string> GuiDrawn { get { return GUI.drawn; } }
 
+		/// <summary>The named active object; NAME#N is the N-th of that name in the order that Look lists them.</summary>
 		public static GameObject Find(string name)
 		{
+			int hash = name.LastIndexOf('#'), n;
+			if (hash > 0 && int.TryParse(name.Substring(hash + 1), out n))
+				return Listed().Where(g => g.name == name.Substring(0, hash) || g.name == name.Substring(0, hash) + "(Clone)").ElementAtOrDefault(n - 1);
 			return Engine.Objects.FirstOrDefault(g => g.activeInHierarchy && (g.name == name || g.name == name + "(Clone)"))
 				?? GameObject.Find(name);
 		}
@@ -154,6 +158,16 @@ namespace UnityEngine
 			foreach (GameObject go in Engine.Objects.Where(g => g.transform.parent == null && g.activeInHierarchy).ToArray()) Describe(go, 0, sb);
 			if (GUI.drawn.Count > 0) sb.AppendLine("GUI: " + string.Join(" ", GUI.drawn));
 			return sb.ToString();
+		}
+
+		private static IEnumerable<GameObject> Listed(GameObject go = null)
+		{
+			foreach (GameObject g in go == null ? Engine.Objects.Where(r => r.transform.parent == null && r.activeInHierarchy).ToArray() : new[] { go })
+			{
+				yield return g;
+				foreach (Transform child in g.transform.children)
+					if (child.gameObject.activeSelf) foreach (GameObject d in Listed(child.gameObject)) yield return d;
+			}
 		}
 
 		private static void Describe(GameObject go, int depth, StringBuilder sb)
