@@ -128,10 +128,12 @@ namespace UnityEngine
 		{
 			int hash = name.LastIndexOf('#'), n;
 			if (hash > 0 && int.TryParse(name.Substring(hash + 1), out n))
-				return Listed().Where(g => g.name == name.Substring(0, hash) || g.name == name.Substring(0, hash) + "(Clone)").ElementAtOrDefault(n - 1);
-			return Engine.Objects.FirstOrDefault(g => g.activeInHierarchy && (g.name == name || g.name == name + "(Clone)"))
+				return Listed().Select(e => e.go).Where(g => Named(g, name.Substring(0, hash))).ElementAtOrDefault(n - 1);
+			return Engine.Objects.FirstOrDefault(g => g.activeInHierarchy && Named(g, name))
 				?? GameObject.Find(name);
 		}
+
+		private static bool Named(GameObject go, string name) { return go.name == name || go.name == name + "(Clone)"; }
 
 		/// <summary>SendMessage to the named object, as a UI button does.</summary>
 		public static bool Press(string objectName, string message, object arg = null)
@@ -155,19 +157,23 @@ namespace UnityEngine
 		public static string Look()
 		{
 			StringBuilder sb = new StringBuilder();
-			foreach (GameObject go in Engine.Objects.Where(g => g.transform.parent == null && g.activeInHierarchy).ToArray()) Describe(go, 0, sb);
+			foreach ((GameObject go, int depth) in Listed()) Describe(go, depth, sb);
 			if (GUI.drawn.Count > 0) sb.AppendLine("GUI: " + string.Join(" ", GUI.drawn));
 			return sb.ToString();
 		}
 
-		private static IEnumerable<GameObject> Listed(GameObject go = null)
+		/// <summary>The active objects in the order that Look lists them: each root, then its active children under it, with their depth.</summary>
+		private static IEnumerable<(GameObject go, int depth)> Listed()
 		{
-			foreach (GameObject g in go == null ? Engine.Objects.Where(r => r.transform.parent == null && r.activeInHierarchy).ToArray() : new[] { go })
-			{
-				yield return g;
-				foreach (Transform child in g.transform.children)
-					if (child.gameObject.activeSelf) foreach (GameObject d in Listed(child.gameObject)) yield return d;
-			}
+			foreach (GameObject root in Engine.Objects.Where(g => g.transform.parent == null && g.activeInHierarchy).ToArray())
+				foreach ((GameObject go, int depth) e in Listed(root, 0)) yield return e;
+		}
+
+		private static IEnumerable<(GameObject go, int depth)> Listed(GameObject go, int depth)
+		{
+			yield return (go, depth);
+			foreach (Transform child in go.transform.children)
+				if (child.gameObject.activeSelf) foreach ((GameObject go, int depth) e in Listed(child.gameObject, depth + 1)) yield return e;
 		}
 
 		private static void Describe(GameObject go, int depth, StringBuilder sb)
@@ -186,8 +192,6 @@ namespace UnityEngine
 				sb.Append("]");
 			}
 			sb.AppendLine();
-			foreach (Transform child in go.transform.children)
-				if (child.gameObject.activeSelf) Describe(child.gameObject, depth + 1, sb);
 		}
 
 		private static object Member(Component c, string name)
