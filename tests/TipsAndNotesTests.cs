@@ -13,11 +13,13 @@ public class TipsAndNotesTests : BackendTest
 		heart.Use();
 		GlobalConfig.Instance.Lives = GlobalConfig.Instance.MaxLives - 2;
 		RakooLocalNotesMgr mgr = Object.FindObjectOfType<RakooLocalNotesMgr>();
+		int petSeconds = heart.SecondsToRecharged, livesSeconds = (int)GlobalConfig.Instance.SecondsToMaxLives;
 
 		EngineHost.SendToAll("OnApplicationPause", true);
 		Assert.Equal(new[] { "pet_heart", "next_life", "max_life" }, mgr.notes.Where(n => n.enabled).Select(n => n.id));
-		Assert.Equal(heart.SecondsToRecharged, mgr.GetLocalNote("pet_heart").delay);
-		Assert.Equal((int)GlobalConfig.Instance.SecondsToMaxLives, mgr.GetLocalNote("max_life").delay);
+		// the notes count real seconds, so a second may pass between these reads and the pause
+		Assert.InRange(mgr.GetLocalNote("pet_heart").delay, petSeconds - 1, petSeconds);
+		Assert.InRange(mgr.GetLocalNote("max_life").delay, livesSeconds - 1, livesSeconds);
 		Assert.Equal(3, NotificationServices.scheduledLocalNotifications.Length);
 		Assert.Equal("The heart pet is ready for a new run!", NotificationServices.scheduledLocalNotifications[0].alertBody);
 
