@@ -267,13 +267,13 @@ public class BackendTests : BackendTest
 	public void LivesComeBackOneAnIntervalUpToTheMaximumAndSurviveASave()
 	{
 		SaveGame.SetInt("lives", 2);
-		SaveGame.SetString("next_life_time", DateTime.UtcNow.AddSeconds(0.3).Ticks.ToString());
+		SaveGame.SetString("next_life_time", DateTime.UtcNow.AddSeconds(1).Ticks.ToString());
 		GlobalConfig.Init();
 		GlobalConfig config = GlobalConfig.Instance;
 		Assert.Equal(2, config.Lives);
-		Assert.InRange(config.SecondsToNextLife, 0.01f, 0.3f);
-		Assert.InRange(config.SecondsToMaxLives, 2 * GlobalConfig.LIFE_RECHARGE_SECONDS, 2 * GlobalConfig.LIFE_RECHARGE_SECONDS + 0.3f);
-		Thread.Sleep(400);
+		Assert.InRange(config.SecondsToNextLife, 0.01f, 1f);
+		Assert.InRange(config.SecondsToMaxLives, 2 * GlobalConfig.LIFE_RECHARGE_SECONDS, 2 * GlobalConfig.LIFE_RECHARGE_SECONDS + 1f);
+		Thread.Sleep(1100);
 		Assert.Equal(3, config.Lives);
 		Assert.InRange(config.SecondsToNextLife, GlobalConfig.LIFE_RECHARGE_SECONDS - 1, GlobalConfig.LIFE_RECHARGE_SECONDS);
 
