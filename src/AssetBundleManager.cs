@@ -81,11 +81,11 @@ public static class AssetBundleManager
 
         yield return request;
 
-        // On a failed request the name stays in the loading list, so IsLoading keeps returning
-        // true and later Load calls return early until Unload or UnloadAll clears it.
+        // A failed request leaves the loading list, so a later Load can try again.
         if (request.error != null)
         {
             Debug.LogError("Error Loading Bundle: " + request.error);
+            m_aLoadingBundles.Remove(sName);
             IsBusy = false;
             yield break;
         }
@@ -93,7 +93,12 @@ public static class AssetBundleManager
         AssetBundle bundle = request.assetBundle;
 
         if (!bundle)
-             Debug.LogError("Error Loading Bundle: Bundle is null.");
+        {
+            Debug.LogError("Error Loading Bundle: Bundle is null.");
+            m_aLoadingBundles.Remove(sName);
+            IsBusy = false;
+            yield break;
+        }
 
         // Unload or UnloadAll called during the download removes the name from the loading list,
         // so the finished bundle is discarded here instead of being registered.

@@ -252,6 +252,7 @@ public class SoftPatcher : MonoBehaviour
         {
             PatchingError = "Connection Failed";
             IsError = true;
+            IsChecking = false;
             yield break;
         }
 
@@ -298,6 +299,7 @@ public class SoftPatcher : MonoBehaviour
                 Debug.LogError("File is missing , check failed : " + sFileTargetDecompressed);
 
                 log.Close();
+                IsChecking = false;
                 yield break;
             }
             else
@@ -315,6 +317,7 @@ public class SoftPatcher : MonoBehaviour
                         File.Delete(sFileTargetDecompressed);
                         Debug.LogError("File is corrupted , check failed : " + sFileTargetDecompressed);
                         log.Close();
+                        IsChecking = false;
                         yield break;
                     }
                 }
@@ -322,6 +325,7 @@ public class SoftPatcher : MonoBehaviour
                 {
                     Debug.LogError("FileSize not found, check failed : " + sFileTargetDecompressed);
                     log.Close();
+                    IsChecking = false;
                     yield break;
                 }
             }
@@ -480,7 +484,7 @@ public class SoftPatcher : MonoBehaviour
                     writer.Write('\r'); writer.Write('\n');
 
                     List<string> responseParts = null;
-                    Dictionary<string, string> responseHeaders = new Dictionary<string, string>(13);
+                    Dictionary<string, string> responseHeaders = new Dictionary<string, string>(13, StringComparer.OrdinalIgnoreCase);
 
                     while (true)
                     {
@@ -488,10 +492,12 @@ public class SoftPatcher : MonoBehaviour
 
                         while (true)
                         {
-                            byte b = (byte)stream.ReadByte();
-                            if (b == (byte)'\n' || IsAborting)
+                            int b = stream.ReadByte();
+                            if (b == -1)
+                                throw new Exception("Connection closed before all headers were received!");
+                            if (b == '\n' || IsAborting)
                                 break;
-                            line.Add(b);
+                            line.Add((byte)b);
                         }
 
                         string sLine = Encoding.ASCII.GetString(line.ToArray()).Trim();
@@ -504,10 +510,9 @@ public class SoftPatcher : MonoBehaviour
                         }
                         else
                         {
-                            string[] parts = sLine.Split(':');
-                            string sKey = parts[0].Trim();
-                            string sValue = parts[1].Trim();
-                            responseHeaders.Add(sKey, sValue);
+                            string[] parts = sLine.Split(new char[] { ':' }, 2);
+                            if (parts.Length == 2)
+                                responseHeaders[parts[0].Trim()] = parts[1].Trim();
                         }
                     }
 
@@ -544,6 +549,9 @@ public class SoftPatcher : MonoBehaviour
 
                         while (bytesRead < iContentLength)
                         {
+                            if (IsAborting)
+                                throw new Exception("Download Aborted");
+
                             int newBytesRead = stream.Read(bytes, 0, DownFileBufferSize);
 
                             if (newBytesRead == 0)
@@ -587,7 +595,7 @@ public class SoftPatcher : MonoBehaviour
                     FileStream outFs = null;
                     string sUncompressedTargetFile = sTargetFile.Replace(".7z", string.Empty);
 
-                    string sTempFile2 = Path.ChangeExtension(sUncompressedTargetFile, ".decompressing");
+                    string sTempFile2 = sUncompressedTargetFile + ".decompressing";
 
                     try
                     {

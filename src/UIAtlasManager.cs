@@ -212,9 +212,11 @@ public class UIAtlasManager : MonoBehaviour
             if(string.IsNullOrEmpty(font.mAtlasName))
 	    		return;
 	    	if( atlasReferences.ContainsKey(font.mAtlasName) ){
-	    		// When the last user leaves, the count entry is dropped and the atlas is hidden.
+	    		// When the last user leaves, the count entry is dropped, a load still queued is dropped
+	    		// and the atlas is hidden.
 	    		if( atlasReferences[font.mAtlasName] ==1 ){
 	    			atlasReferences.Remove(font.mAtlasName);
+	    			atlasToLoad.Remove(font.mAtlasName);
 	    			UnloadAtlas(font.mAtlasName);
 	    		}else{
 	    			atlasReferences[font.mAtlasName]--;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml; 
+using System.Globalization;
 using UnityEngine;
     
 /// <summary>
@@ -71,7 +72,7 @@ public static class UpgradesMgr
                         
                         for (int i = 4; i < levelNode.Attributes.Count; i++)
                         {
-                            level.bonus.Add(levelNode.Attributes[i].Name, float.Parse(levelNode.Attributes[i].Value));
+                            level.bonus.Add(levelNode.Attributes[i].Name, float.Parse(levelNode.Attributes[i].Value, CultureInfo.InvariantCulture));
                         }
                         
                         // List index is the level, so the first child is level 0, the starting
@@ -268,8 +269,7 @@ public static class UpgradesMgr
     {
         Upgrade up = GetUpgradeByType(item);
         
-        // Equality only: a saved level above the count of defined levels is never seen as maxed.
-        return up.level == up.GetMaxLevel();
+        return up.level >= up.GetMaxLevel();
     }
     
     /// <summary>

@@ -109,7 +109,7 @@ public static class AchievementsMgr
 
         // Only ids starting with "A" are reported, and only while signed in; otherwise hasProgress
         // stays set so a later call can still send the change.
-        if (GameCenterMgr.isAuthenticated && achievement.id.StartsWith("A"))
+        if (GameCenterMgr.isAuthenticated && achievement.id != null && achievement.id.StartsWith("A"))
         {
             // Cleared before the service call, so repeated unforced reports are skipped until a
             // condition moves progress again; SaveAchievements tests the same flag, so an
@@ -125,7 +125,7 @@ public static class AchievementsMgr
             else if (!DeviceInfo.IsAmazon  && !String.IsNullOrEmpty(achievement.gpgs_id))
             {
                 // Incremental achievements send a step delta; all others go through
-                // unlockAchievement.
+                // unlockAchievement once completed.
                 if (achievement.isIncremantal)
                 {
                     // Metadata is fetched on first need and cached in achievementsMetadata; an
@@ -142,12 +142,13 @@ public static class AchievementsMgr
                     if (achievementMetadata != null)
                     {
                         // Sends only the gap between local and service steps: StepProgress 7
-                        // against 5 completed steps increments by 2, so repeated reports don't
-                        // count steps twice.
+                        // against 5 completed steps increments by 2; the cached steps then take
+                        // the sent total, so repeated reports don't count steps twice.
                         PlayGameServices.incrementAchievement(achievement.gpgs_id, achievement.StepProgress - (int)achievementMetadata.completedSteps);
+                        achievementMetadata.completedSteps = achievement.StepProgress;
                     }
                 }
-                else
+                else if (achievement._completed)
                 {
                     PlayGameServices.unlockAchievement(achievement.gpgs_id, true);
                 }

@@ -65,6 +65,10 @@ public abstract class BackendTest : HostTest
 		LevelsMgr.ClearLists();
 		TipsMgr.tutorials.Clear();
 		DeviceInfo.IsAmazon = false;
+		// The game service's achievements start over, and the game's copy of them with them.
+		MethodInfo add = typeof(PlayGameServices).GetMethod("Add", BindingFlags.Static | BindingFlags.NonPublic);
+		foreach (GPGAchievementMetadata a in PlayGameServices.getAllAchievementMetadata()) add.Invoke(null, new object[] { a.achievementId, a.numberOfSteps });
+		Static(typeof(AchievementsMgr), "achievementsMetadata", null);
 		SaveGame.LoadFromLocal();
 		GlobalConfig.Unload();
 		Application.LoadLevel(Scenes.Start);

@@ -53,7 +53,7 @@ public class FoundationTests : HostTest
 	}
 
 	[Fact]
-	public void AssetBundlesLoadFromTheFolderAndFailuresStayLoading()
+	public void AssetBundlesLoadFromTheFolderAndAFailedOneCanBeLoadedAgain()
 	{
 		AssetBundleManager.UnloadAll();
 		AssetBundleManager.AssetBundlesFolder = Folder;
@@ -64,12 +64,13 @@ public class FoundationTests : HostTest
 		runner.StartCoroutine(AssetBundleManager.Load("w9"));
 		Assert.True(EngineHost.WaitUntil(() => AssetBundleManager.IsLoaded("w1") && Logged("Error Loading Bundle")));
 		Assert.Equal(new byte[] { 1, 2, 3 }, AssetBundleManager.Get("w1").bytes);
-		Assert.True(AssetBundleManager.IsLoading("w9"));
-		Assert.True(Logged("Error Loading Bundle"));
+		Assert.False(AssetBundleManager.IsLoading("w9") || AssetBundleManager.IsLoaded("w9"));
 		AssetBundleManager.Unload("w1", true);
 		Assert.False(AssetBundleManager.IsLoaded("w1"));
+		File.WriteAllBytes(Path.Combine(Folder, "w9.bundle"), new byte[] { 9 });
+		runner.StartCoroutine(AssetBundleManager.Load("w9"));
+		Assert.True(EngineHost.WaitUntil(() => AssetBundleManager.IsLoaded("w9")));
 		AssetBundleManager.UnloadAll();
-		Assert.False(AssetBundleManager.IsLoading("w9"));
 	}
 
 	[Fact]

@@ -152,9 +152,14 @@ public class ProgressionTests : BackendTest
 		AchievementsMgr.RewardDelegate onDisplay = r => displayed.Add(r);
 		AchievementsMgr.EventDisplayReward += onDisplay;
 		GameCenterMgr.AuthenticateUser();
+		Func<string, GPGAchievementMetadata> service = id => PlayGameServices.getAllAchievementMetadata().Find(m => m.achievementId == id);
 
+		GlobalConfig.Instance.PlayerLevel = 3;
+		AchievementsMgr.ReportAllAchievementsProgress(true);
+		Assert.False(service("gpgs_levelup").unlocked);
 		GlobalConfig.Instance.PlayerLevel = 5;
 		GlobalConfig.Instance.PlayerLevel = 6;
+		Assert.True(service("gpgs_levelup").unlocked);
 		Assert.IsType<DiamondReward>(Assert.Single(AchievementsMgr.rewardToDisplay));
 		Assert.Empty(AchievementsMgr.GetAchievementByID("A_levelup").GetConditions());
 
@@ -163,8 +168,7 @@ public class ProgressionTests : BackendTest
 		Raise(typeof(SelrorixGlobal), "EventGameEnd");
 		AchievementsMgr.EventDisplayReward -= onDisplay;
 		Assert.Equal(1000, ((FlowerReward)Assert.Single(displayed)).iValue);
-		GPGAchievementMetadata distance = PlayGameServices.getAllAchievementMetadata().Find(m => m.achievementId == "gpgs_distance");
-		Assert.True(distance.unlocked);
+		Assert.True(service("gpgs_distance").unlocked);
 
 		Win("1_4");
 		Assert.Equal(400, ((FlowerReward)Assert.Single(AchievementsMgr.stageRewardToDisplay)).iValue);
@@ -174,14 +178,13 @@ public class ProgressionTests : BackendTest
 		Assert.Equal(1400, GlobalConfig.Instance.Flowers);
 
 		Achievement kill = AchievementsMgr.GetAchievementByID("A_kill");
-		GPGAchievementMetadata steps = PlayGameServices.getAllAchievementMetadata().Find(m => m.achievementId == "gpgs_kill");
 		for (int i = 0; i < 7; i++) Raise(typeof(SelrorixGlobal), "EventEnnemyKilled", Sprite<ABBSprite>());
 		AchievementsMgr.ReportAchievementProgress(kill);
-		Assert.Equal(7, steps.completedSteps);
+		Assert.Equal(7, service("gpgs_kill").completedSteps);
 		AchievementsMgr.ReportAchievementProgress(kill);
 		for (int i = 0; i < 3; i++) Raise(typeof(SelrorixGlobal), "EventEnnemyKilled", Sprite<CarnivorPlant>());
 		AchievementsMgr.ReportAllAchievementsProgress(false);
-		Assert.Equal(10, steps.completedSteps);
+		Assert.Equal(10, service("gpgs_kill").completedSteps);
 
 		DeviceInfo.IsAmazon = true;
 		Raise(typeof(SelrorixGlobal), "EventEnnemyKilled", Sprite<ABBSprite>());

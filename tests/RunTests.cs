@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -497,9 +498,13 @@ public class RunTests : HostTest
 	public void ADashPickupInW3RidesTheBroomForTheUpgradedDurationKillingTheRockInHerWay()
 	{
 		Mission m4 = Active("m4")[0];
+		// Upgrade bonuses are read alike where the decimal separator is a comma.
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		UpgradesMgr.LoadUpgrades();
 		UpgradesMgr.UpgradeItem(EUpgrades.boostDash);
 		SelrorixGlobal kgo = RunScene.Build("3_2");
+		CultureInfo.CurrentCulture = culture;
 		AKSprite heroine = kgo.selrorixSprite;
 		RunScene.Collect(kgo, Object.FindObjectsOfType<BoostableObject>().Single());
 		Boost dash = Boost.CurrentBoost;

@@ -165,6 +165,41 @@ public class SoftPatcherTests : HostTest
 	}
 
 	[Fact]
+	public void ADownloadReadsHeadersInAnyCaseRepeatedOrWithoutAColonAndFailsWhenTheyAreCutShort()
+	{
+		TcpListener raw = new TcpListener(IPAddress.Loopback, 0);
+		raw.Start();
+		byte[] body = Pack(Content("a"));
+		Queue<byte[]> answers = new Queue<byte[]>(new[] {
+			Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nset-cookie: a=1\r\nset-cookie: b=2\r\nX-Note\r\ncontent-length: " + body.Length + "\r\n\r\n").Concat(body).ToArray(),
+			Encoding.ASCII.GetBytes("HTTP/1.1 200 OK") });
+		Task.Run(() =>
+		{
+			while (answers.Count > 0)
+				using (TcpClient client = raw.AcceptTcpClient())
+				{
+					NetworkStream stream = client.GetStream();
+					string request = "";
+					while (!request.EndsWith("\r\n\r\n")) request += (char)stream.ReadByte();
+					stream.Write(answers.Dequeue());
+				}
+		});
+		string rawUrl = "http://127.0.0.1:" + ((IPEndPoint)raw.LocalEndpoint).Port + "/";
+		Directory.CreateDirectory(InPatch(""));
+
+		patcher.StartCoroutine(patcher.DownloadFile(rawUrl + "a.bundle.7z", InPatch("a.bundle.7z")));
+		Assert.True(EngineHost.WaitUntil(DownloadsEnded));
+		Assert.Null(patcher.PatchingError);
+		Assert.Equal(Content("a"), File.ReadAllBytes(InPatch("a.bundle")));
+
+		patcher.StartCoroutine(patcher.DownloadFile(rawUrl + "b.bundle.7z", InPatch("b.bundle.7z")));
+		Assert.True(EngineHost.WaitUntil(DownloadsEnded));
+		Assert.Equal("A problem has been encontered.", patcher.PatchingError);
+		Assert.True(Logged("Connection closed before all headers were received"));
+		raw.Stop();
+	}
+
+	[Fact]
 	public void AlreadyPatchedTakesTheStoredPatchWithoutDownloading()
 	{
 		PlayerPrefs.SetString("patchVersion", "1.0");

@@ -30,10 +30,14 @@ public static class PlayGameServices
 		achievements[id] = new GPGAchievementMetadata { achievementId = id, numberOfSteps = steps };
 	}
 
-	/// <summary>The service's achievements with the player's state in each.</summary>
+	/// <summary>The service's achievements with the player's state in each, as they stand now: later
+	/// reports don't change the entries handed out.</summary>
 	public static List<GPGAchievementMetadata> getAllAchievementMetadata()
 	{
-		return new List<GPGAchievementMetadata>(achievements.Values);
+		List<GPGAchievementMetadata> list = new List<GPGAchievementMetadata>();
+		foreach (GPGAchievementMetadata a in achievements.Values)
+			list.Add(new GPGAchievementMetadata { achievementId = a.achievementId, completedSteps = a.completedSteps, numberOfSteps = a.numberOfSteps, unlocked = a.unlocked });
+		return list;
 	}
 
 	public static void incrementAchievement(string achievementId, int numSteps)
