@@ -139,6 +139,11 @@ public class Arachnide : ABBSprite {
 
 			updateSpeed = false;
 
+			// The eye and leg made in Start go with the body.
+			if(eye != null) { Destroy(eye.gameObject); }
+
+			if(leg != null) { Destroy(leg.gameObject); }
+
 		}
 
 		SelrorixGlobal.EventGameEnd -= OnEndGame;
@@ -474,12 +479,15 @@ public class Arachnide : ABBSprite {
 
 	private void Leave() {
 
+		if(state == BossState.Leaving) { return; }
+
 		timer = 0;
 
 		state = BossState.Leaving;
 
-		// Removes the speed bonus added in Start.
-		SelrorixGlobal.KGO.gameSpeedMin -= additionalGameSpeed;
+		// Removes the speed bonus added in Start; of the minimum, only what the waiting phase has
+		// added so far.
+		SelrorixGlobal.KGO.gameSpeedMin -= additionalGameSpeed - Mathf.Max(0, gameSpeed - SelrorixGlobal.KGO.gameSpeedMin);
 
 		SelrorixGlobal.KGO.gameSpeedMax -= additionalGameSpeed;
 

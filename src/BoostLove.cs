@@ -108,9 +108,8 @@ public class BoostLove : Boost
 		{
 			if( timer < endDuration )
 			{
-				// The shrink size is (endDuration - timer) times full size, so it reaches full
-				// size only when endDuration is 1.
-				_otObject.size = ( endDuration - timer ) * new Vector2( aimantRadiusX*(2.0f) , aimantRadiusY*(2.0f) );
+				// The shrink size goes from full size down to 0 over endDuration.
+				_otObject.size = ( endDuration - timer ) / endDuration * new Vector2( aimantRadiusX*(2.0f) , aimantRadiusY*(2.0f) );
 				timer += Time.deltaTime;
 			}
 			else

@@ -158,6 +158,7 @@ public class BoostMount : Boost
                 }
                 else // otherwise, the mount is already on, the boost just ends
                 {
+                    timerActivated = false;
                     StartRiding();
                     EndBoostCollect();
                 }
@@ -199,12 +200,13 @@ public class BoostMount : Boost
 				else
 				{
 					degenFactor = degenBase;
+					timerDegen = 0;
 				}
 				
+				// timerDegen counts the scaled seconds since the additive delay has passed, held at
+				// degenBaseToMaxTime.
 				timerDegen += f;
-				// timerDegen goes up by 2f per frame here, since f is added on the line above and
-				// once more inside the clamp, then it is held at degenBaseToMaxTime.
-				timerDegen = Mathf.Clamp(timerDegen +=f,0,degenBaseToMaxTime);
+				timerDegen = Mathf.Clamp(timerDegen,0,degenBaseToMaxTime);
                 // Once life reaches 0, riding goes on for a last-chance window, and a hit during
                 // it resets the window through Collide.
                 if (life <= 0)
@@ -328,10 +330,19 @@ public class BoostMount : Boost
 
     void EndRiding()
     {
-        // speed float
-        SelrorixGlobal.KGO.gameSpeed *= 1f / SelrorixGlobal.KGO.mountSpeedFactor;
-        SelrorixGlobal.KGO.gameSpeedMin *= 1f / SelrorixGlobal.KGO.mountSpeedFactor;
-        SelrorixGlobal.KGO.gameSpeedMax *= 1f / SelrorixGlobal.KGO.mountSpeedFactor;
+        // speed float, given back only if riding had raised it; cancelled before riding, the heroine
+        // leaves the mount's cut and the mount on its way goes
+        if (riding)
+        {
+            SelrorixGlobal.KGO.gameSpeed *= 1f / SelrorixGlobal.KGO.mountSpeedFactor;
+            SelrorixGlobal.KGO.gameSpeedMin *= 1f / SelrorixGlobal.KGO.mountSpeedFactor;
+            SelrorixGlobal.KGO.gameSpeedMax *= 1f / SelrorixGlobal.KGO.mountSpeedFactor;
+        }
+        else if (selrorix.state == State.FruitRunning)
+        {
+            selrorix.state = State.Running;
+        }
+        Object.Destroy(mount);
         MountFading = false;
         selrorix.EndRiding();
         riding = false;

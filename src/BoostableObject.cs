@@ -134,7 +134,7 @@ public class BoostableObject : ABBSprite
         }
         if (boostSign != null)
         {
-            boostSign.SetActive(false);
+            Destroy(boostSign);
         }
 
         // static sheet unregistration
@@ -152,8 +152,8 @@ public class BoostableObject : ABBSprite
             SpriteSheetMgr.UnloadSpriteSheet("FX_BoostSign_" + level);
         }
 
-        // The animation of the current level is unloaded only when no pickup of any level is left.
-        if (fxSheetUsage.Count == 0)
+        // The animation of the level is unloaded when no pickup of that level is left.
+        if (!fxSheetUsage.ContainsKey(level))
         {
             SpriteSheetMgr.UnloadAnimation("FX_BoostSign_" + level + "_ani");
         }

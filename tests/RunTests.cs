@@ -153,6 +153,45 @@ public class RunTests : HostTest
 	}
 
 	[Fact]
+	public void MountBoostWithoutAMountToSpawnRidesOnceAndItsDrainRampsOnlyAfterTheAdditiveDelay()
+	{
+		SelrorixGlobal kgo = RunScene.Build();
+		BoostableObject pickup = RunScene.Pickup("BoostMount");
+		EngineHost.Step();
+		BoostMount boost = Object.FindObjectsOfType<BoostMount>().Single();
+		boost.mountObject = null;
+		RunScene.Collect(kgo, pickup);
+		EngineHost.Wait(3.1f);
+		Assert.True(kgo.selrorixSprite.isRiding);
+		EngineHost.Wait(1);
+		Assert.Equal(new[] { 15f, 15f, 30f }, new[] { kgo.gameSpeed, kgo.gameSpeedMin, kgo.gameSpeedMax });
+		Assert.InRange(boost.TimeLeft, 89, 91);
+
+		// 10 a second for 5 s, then from 10 up to 20 over the next 1.5 s.
+		EngineHost.Wait(5.5f);
+		Assert.InRange(boost.TimeLeft, 26, 29);
+	}
+
+	[Fact]
+	public void MountBoostCancelledWhileItsMountComesGivesTheSpeedBackAndTakesTheMountAway()
+	{
+		SelrorixGlobal kgo = RunScene.Build();
+		BoostableObject pickup = RunScene.Pickup("BoostMount");
+		EngineHost.Step();
+		RunScene.Collect(kgo, pickup);
+		EngineHost.Wait(3.1f);
+		Assert.NotNull(Live("Mount(Clone)"));
+
+		// As the spider boss does when it comes.
+		Boost.CurrentBoost.CancelBoost();
+		EngineHost.Step();
+		Assert.Null(Live("Mount(Clone)"));
+		Assert.Null(Boost.CurrentBoost);
+		Assert.Equal(new[] { 10f, 10f, 20f }, new[] { kgo.gameSpeed, kgo.gameSpeedMin, kgo.gameSpeedMax });
+		Assert.Equal(State.Running, kgo.selrorixSprite.state);
+	}
+
+	[Fact]
 	public void PickupsShareTheirLevelsSignSheetAndShowTheirBoostsTexture()
 	{
 		SelrorixGlobal kgo = RunScene.Build("3_2");
@@ -237,6 +276,9 @@ public class RunTests : HostTest
 		EngineHost.Wait(1.1f);
 		Assert.False(spider);
 		Assert.Equal("confiant", kgo.selrorixSprite.sprite.animationFrameset);
+		EngineHost.Step();
+		Assert.Null(Live("FX_ArachnidEye(Clone)"));
+		Assert.Null(Live("FX_ArachnidLeg(Clone)"));
 	}
 
 	[Fact]
