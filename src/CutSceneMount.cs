@@ -144,7 +144,7 @@ public class CutSceneMount : CutScene
 
 		// Clean Mount
 		if (mountSprite != null) 
-			Destroy(mountSprite);
+			Destroy(mountSprite.gameObject);
 
 		selrorixSprite.PlayLoop("confiant");
 

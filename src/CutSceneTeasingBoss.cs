@@ -81,7 +81,7 @@ public class CutSceneTeasingBoss : CutScene {
 		if(!immediate)
 			new OTSound(soundDragonHowling);
 		float timer = 0.0f;
-		while(timer < dragonShadowDuration && !immediate) {
+		while(timer < dragonShadowDuration && !immediate && dragonShadowSprite) {
 			// Linear sweep with no curve; with a duration of 2, half a second in puts the shadow a
 			// quarter of the way.
 			dragonShadowSprite.position = Vector2.Lerp(dragonShadowBegin, dragonShadowEnd, timer/dragonShadowDuration);
@@ -89,7 +89,8 @@ public class CutSceneTeasingBoss : CutScene {
 			ShakeCam.Instance.Shake();
 			yield return new WaitForEndOfFrame();
 		}
-		// Runs after a skip too, so the shake started above is always stopped.
+		// Runs after a skip too, or once Play has destroyed the shadow, so the shake started above is
+		// always stopped.
 		ShakeCam.Instance.End();
 	}
 }

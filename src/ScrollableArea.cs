@@ -182,9 +182,9 @@ public class ScrollableArea : MonoBehaviour
             }
             // A tap with no drag leaves lastTouchPos at zero, so it gives no fling.
             if (this.lastTouchPos != Vector2.zero) {
-                // The last frame's movement in screen pixels becomes the fling velocity. It is
-                // applied each Update without screenFactor.
-                this.str = touch.position - this.lastTouchPos;
+                // The last frame's movement, turned from screen pixels into world units as a drag
+                // is, becomes the fling velocity applied each Update.
+                this.str = (touch.position - this.lastTouchPos) * this.screenFactor;
             } else {
                 this.str = Vector2.zero;
             }

@@ -325,13 +325,17 @@ public class UIMenuAnimations : MonoBehaviour {
                 MusicMgr.Instance.PlayMusicOnce("menu_" + world.id + "_intro", true);
                 MusicMgr.Instance.PlayMusicLoopNext("menu_" + world.id + "_loop", false);
 
+                // The target is current from the fade's start, so a change back within the fade
+                // fades it out again; this fade then stops and leaves both backdrops to that one.
+                Transform previousWorld = _currentXfWorld;
+                _currentXfWorld = targetWorld;
                 // Target must be active before its sprites are collected, or
                 // GetComponentsInChildren skips them.
                 targetWorld.gameObject.SetActive(true);
                 OTSprite[] targetSprites = targetWorld.GetComponentsInChildren<OTSprite>();
-                OTSprite[] currentSprites = _currentXfWorld.GetComponentsInChildren<OTSprite>();
+                OTSprite[] currentSprites = previousWorld.GetComponentsInChildren<OTSprite>();
                 float timer = 0;
-                while(timer < 0.5f) {
+                while(timer < 0.5f && _currentXfWorld == targetWorld) {
                     foreach(OTSprite sprite in targetSprites) {
                         sprite.alpha = timer / 0.5f;
                     }
@@ -341,10 +345,16 @@ public class UIMenuAnimations : MonoBehaviour {
                     yield return new WaitForFixedUpdate();
                     timer += Time.deltaTime;
                 }
+                if(_currentXfWorld == targetWorld) {
+                    foreach(OTSprite sprite in targetSprites) {
+                        sprite.alpha = 1;
+                    }
+                }
                 // The old backdrop is deactivated only after the fade, so both are visible during
-                // it.
-                _currentXfWorld.gameObject.SetActive(false);
-                _currentXfWorld = targetWorld;
+                // it, and kept when a change back has made it current again.
+                if(previousWorld != _currentXfWorld) {
+                    previousWorld.gameObject.SetActive(false);
+                }
             }
         }
     }

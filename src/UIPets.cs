@@ -166,6 +166,7 @@ public class UIPets : UIWindow {
 			// freePetId is cleared, which lets Update run again. With openDuration 5, the timer
 			// becomes 3 and the panel closes two seconds later.
 			if(view.Pet.id == freePetId) {
+				viewSelected = true;
 				view.Selected = true;
 				view.Pet.UseForFree();
 				selectedView = view;

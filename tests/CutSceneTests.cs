@@ -153,6 +153,7 @@ public class CutSceneTests : HostTest
 
 		Assert.True(CutSceneLevel.PlayToEnd());
 		Assert.Null(mount.GetComponent<OTAnimatingSprite>());
+		Assert.False(mount);
 		Assert.Equal("w1_loop", MusicMgr.Instance.music);
 		Assert.True(CutSceneLevel.AtEnd(scene));
 	}
@@ -210,6 +211,19 @@ public class CutSceneTests : HostTest
 		Assert.True(CutSceneLevel.PlayToEnd());
 		Assert.False(shadow);
 		Assert.True(CutSceneLevel.AtEnd(scene));
+	}
+
+	[Fact]
+	public void TeasingBossShadowSweepOutlastingTheHeroinesReactionEndsWithTheShadowAndItsShake()
+	{
+		CutSceneTeasingBoss scene = CutSceneLevel.Build<CutSceneTeasingBoss>("1_12");
+		scene.dragonShadowDuration = 3;
+		Assert.True(CutSceneLevel.PlayToEnd());
+		Assert.True(CutSceneLevel.AtEnd(scene));
+		EngineHost.Step(3);
+		Assert.False(Logged("LaunchDragonShadow"));
+		ShakeCam.Instance.Shake();
+		Assert.Equal(0, scene.view.position.y);
 	}
 
 	[Fact]

@@ -170,6 +170,30 @@ public class MenuTests : BackendTest
 	}
 
 	[Fact]
+	public void AWorldChangeFadesItsBackdropFullyInAndAChangeBackWithinTheFadeEndsOnTheWorldChosenLast()
+	{
+		Menu();
+		Click("BtnPlay");
+		Assert.True(Until(UIWorldMap.Map, EWindowState.opened));
+		EngineHost.Wait(1);
+		Assert.True(EngineHost.Press("w2", "OnPress", false));
+		Assert.True(EngineHost.WaitUntil(() => LevelsMgr.activeWorld.id == "w2"));
+		EngineHost.Wait(1);
+		Assert.All(menu.world2.GetComponentsInChildren<OTSprite>(), s => Assert.Equal(1, s.alpha));
+
+		// The carousel reports w3, then w2 again a few frames later (a frame that comes late lets
+		// the second report fall within the fade).
+		UIWorldWidget[] widgets = UIWorldMap.Map.GetComponentsInChildren<UIWorldWidget>();
+		menu.SendMessage("OnWorldChanged", widgets.Single(w => w.World.id == "w3"));
+		EngineHost.Step(5);
+		menu.SendMessage("OnWorldChanged", widgets.Single(w => w.World.id == "w2"));
+		EngineHost.Wait(1);
+		Assert.True(menu.world2.gameObject.activeSelf);
+		Assert.False(menu.world3.gameObject.activeSelf);
+		Assert.All(menu.world2.GetComponentsInChildren<OTSprite>(), s => Assert.Equal(1, s.alpha));
+	}
+
+	[Fact]
 	public void StartReachesTheMainMenuThroughTheLoadingScreenWithTheBackendLoggedIn()
 	{
 		EngineHost.DebugBuild = true;

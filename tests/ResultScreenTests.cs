@@ -85,6 +85,26 @@ public class ResultScreenTests : BackendTest
 		Assert.Equal(EWindowState.closed, pets.state);
 	}
 
+	[Fact]
+	public void ASecondTapOnTheFreePetTakenUsesNoneFromStock()
+	{
+		StartBackend();
+		LevelsMgr.GetLevelById("1_5").Completed = true;
+		Kgo();
+		UIPets pets = UIPets.Pets;
+		pets.openDuration = 3;
+		pets.Open("pet_heart");
+		EngineHost.Wait(0.5f);
+		UIPetView heart = pets.viewsParent.GetComponentsInChildren<UIPetView>()[0];
+		int stock = heart.Pet.Quantity;
+		Assert.True(stock > 0);
+		Tap(heart);
+		Tap(heart);
+		Assert.Equal(stock, heart.Pet.Quantity);
+		Assert.Single(Object.FindObjectsOfType<PetSprite>());
+		Assert.True(EngineHost.WaitUntil(() => pets.state == EWindowState.closed, 5));
+	}
+
 	/// <summary>A run of the level that ended, stopped where it is, with the flowers collected.</summary>
 	static SelrorixGlobal Played(string level, bool won, int flowers)
 	{

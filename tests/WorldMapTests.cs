@@ -140,6 +140,28 @@ public class WorldMapTests : BackendTest
 	}
 
 	[Fact]
+	public void AFingerLiftedWhileDraggingGlidesTheMapOnInWorldUnits()
+	{
+		StartBackend();
+		Application.LoadLevel(WorldMapScene.Name);
+		EngineHost.Wait(5);
+		ScrollableArea map = Object.FindObjectOfType<ScrollableArea>();
+		Vector2 start = new Vector2(480, 600);
+		EngineHost.Touch(TouchPhase.Began, start);
+		EngineHost.Step();
+		float before = map.scrollPosition.x;
+		EngineHost.Touch(TouchPhase.Moved, start + new Vector2(-40, 0));
+		EngineHost.Step();
+		EngineHost.Touch(TouchPhase.Moved, start + new Vector2(-80, 0));
+		EngineHost.Step();
+		Assert.Equal(before - 80 * 5 / 320f, map.scrollPosition.x, 3);
+		// The last move's 40 pixels a frame glide on, fading, as the drag's world units.
+		EngineHost.Touch(TouchPhase.Ended, start + new Vector2(-120, 0));
+		EngineHost.Step(10);
+		Assert.InRange(map.scrollPosition.x, before - (120 + 40 * 10) * 5 / 320f, before - 120 * 5 / 320f);
+	}
+
+	[Fact]
 	public void VideoButtonsPlayWhenTheirLevelIsOpenUnlessThePressBecomesADrag()
 	{
 		StartBackend();
