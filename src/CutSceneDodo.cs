@@ -81,7 +81,7 @@ public class CutSceneDodo : CutScene
 
        	// Waiting for sprites to be ready
 
-    	while(!dodoFromUpSprite._isReady && !dodoFromDownSprite._isReady) 
+    	while(!dodoFromUpSprite._isReady || !dodoFromDownSprite._isReady) 
    			yield return new WaitForSeconds(0f);
 
    		// Launching dodos

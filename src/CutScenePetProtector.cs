@@ -96,9 +96,9 @@ public class CutScenePetProtector : CutScene {
 
 		petSprite.PlayLoop("attack");
 		float timer = 0f;
-		// This loop ignores immediate, so a skip still waits the full attackDuration; with
-		// attackDuration 0 it does not run at all.
-		while(timer < attackDuration) {
+		// Like every other phase, a skip ends the circle at once; with attackDuration 0 it does not
+		// run at all.
+		while(timer < attackDuration && immediate == false) {
 			// Both ends are selrorixStand, so the circle centre never moves; the lerp always yields
 			// selrorixStand.
 			UpdatePetPos(Vector2.Lerp(selrorixStand, selrorixStand, timer / attackDuration), timer);

@@ -90,8 +90,9 @@ public class UIChest : UIWindow {
 		
 		shopGrp.SetActive(displayShop);
 		
-		// OpenChest removes itself after one call, so re-adding here plays the chest-open effect
-		// once per opening.
+		// OpenChest removes itself after one call; it is removed first so that the one Awake added,
+		// or one left by an opening that never completed, does not play the chest-open effect twice.
+		EventOpened -= OpenChest;
 		EventOpened += OpenChest;
 		
 		UpdateShopNotification();

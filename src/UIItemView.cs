@@ -261,6 +261,7 @@ public class UIItemView : UICarousselElement
                 // A locked purchase has no requirement to show, so its price area is left blank
                 // and gets no lock icon.
                 price.text = string.Empty;
+                lock_.enabled = false;
             }
             else
             {

@@ -128,10 +128,10 @@ public class UIResultScreenStory : UIWindow
                     };
 
 
-            // Every value in lm starts at 0 and is never changed here, so this logs for any level
-            // named "4", "8" or "12".
+            // Logs once a session for a level named "4", "8" or "12": its value is set once logged.
             if (LevelsMgr.activeLevel.name != null && lm.ContainsKey(LevelsMgr.activeLevel.name) && lm[LevelsMgr.activeLevel.name] == 0)
             {
+                lm[LevelsMgr.activeLevel.name] = 1;
                 AnalyticsMgr.LogEventWithParameter("MedalsOnCompletedLevel_" + LevelsMgr.activeLevel.id, "number",
                     LevelsMgr.activeWorld.Medals.ToString());
             }
