@@ -46,17 +46,17 @@ public static class TipsMgr  {
 			{
 				// Tips are replaced on each load, while tutorials keep accumulating.
 				tips = new List<Tip>();
-				foreach(XmlNode childNodes in xmlDocument.DocumentElement.ChildNodes)
+				foreach(XmlNode childNode in xmlDocument.DocumentElement.ChildNodes)
 				{
-					if ( childNodes.NodeType != XmlNodeType.Comment) 
+					if ( childNode.NodeType != XmlNodeType.Comment) 
 					{
-						if ( childNodes.Name == "tip")
+						if ( childNode.Name == "tip")
 						{
-							tips.Add(new Tip(childNodes));
+							tips.Add(new Tip(childNode));
 						}
-						else if ( childNodes.Name == "tutorial")
+						else if ( childNode.Name == "tutorial")
 						{
-							tutorials.Add(new Tutorial(childNodes));
+							tutorials.Add(new Tutorial(childNode));
 						}
 						
 					}
@@ -93,8 +93,7 @@ public static class TipsMgr  {
 		else 
 		{
 			Debug.LogWarning ("No Tip Found");
-			Tip defaultTip = new Tip();
-			return defaultTip;
+			return new Tip();
 		}
 	}
 
