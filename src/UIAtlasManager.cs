@@ -230,14 +230,14 @@ public class UIAtlasManager : MonoBehaviour
         /// </summary>
         public void UnloadAll()
         {
-            foreach (var obj in atlases)
+            foreach (var pair in atlases)
             {
-                Destroy(obj.Value.gameObject);
+                Destroy(pair.Value.gameObject);
             }
             atlases = new Dictionary<string, UIAtlas>();
-            foreach (var obj in fonts)
+            foreach (var pair in fonts)
             {
-                Destroy(obj.Value.gameObject);
+                Destroy(pair.Value.gameObject);
             }
             fonts = new Dictionary<string, UIFont>();
             fontReferences = new Dictionary<string,int>();
