@@ -165,14 +165,14 @@ public class UICaroussel : UIWindow {
 			delta = UICamera.currentTouch.delta;
 		}
 		
-		// Swipe speed is signed by horizontal direction; num is the number of extra whole steps
-		// the fling adds.
+		// Swipe speed is signed by horizontal direction; extraSteps is the number of extra whole
+		// steps the fling adds.
 		float value = delta.x > 0 ? delta.magnitude : -delta.magnitude;
 		value = value*Time.deltaTime;
 		
-		int num = (int)(value*velocityFactor);
+		int extraSteps = (int)(value*velocityFactor);
 		
-		float floring = State%_stateStep + _stateStep*num;
+		float floring = State%_stateStep + _stateStep*extraSteps;
 		
 		_offset = 	-floring;
 		
