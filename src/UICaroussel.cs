@@ -121,7 +121,7 @@ public class UICaroussel : UIWindow {
 				else if (carousselType == ECarousselType.horinzontal) // si le type de caroussel"
 				{
 					float carousselposition = i*distanceStep - State*_distanceRange; // on calcule la position de l'element courant
-					float selectability = Mathf.Lerp(1, 0.6f, Mathf.Abs(carousselposition)/(float)distanceStep); // on calcule la selectabilitÃ©
+					float selectability = Mathf.Lerp(1, 0.6f, Mathf.Abs(carousselposition)/distanceStep); // on calcule la selectabilitÃ©
 
 					elements[i].Selectability = selectability;
 					
