@@ -88,21 +88,15 @@ public class UIItemView : UICarousselElement
         foreach (UISprite sprite in GetComponentsInChildren<UISprite>())
             sprite.color = Color.white;
 
-        UISprite sprite1 = boxBackground;
-        Color color = boxBackgroundColor;
-        circleOut.color = color;
-        sprite1.color = color;
+        boxBackground.color = circleOut.color = boxBackgroundColor;
 
         background.color = currentBackgroundColor;
         currencyBackground.color = currencyBackgroundColor;
         stockBackground.color = stockBackgroundColor;
 
-        UISprite sprite2 = full;
         // The chained assignment gives the full label outline, its background and the full sprite
         // the same green.
-        fullLabel.effectColor = color = Color.green;
-        fullBackground.color = color = color;
-        sprite2.color = color;
+        full.color = fullBackground.color = fullLabel.effectColor = Color.green;
 
     }
 
@@ -112,11 +106,8 @@ public class UIItemView : UICarousselElement
         foreach (UISprite sprite in GetComponentsInChildren<UISprite>())
             sprite.color = Color.gray;
 
-        UISprite sprite1 = boxBackground;
         background.color = colorLock;
-        Color color;
-        circleOut.color = color = colorLock;
-        sprite1.color = color;
+        boxBackground.color = circleOut.color = colorLock;
     }
 
     protected override void Update()
