@@ -621,11 +621,7 @@ public class UIMainMenu : UIWindow
 
                 if (GUILayout.Button("Complete Missions", GUILayout.MinHeight(minH)))
                 {
-                    List<Mission> missions;
-
-                    missions = MissionsMgr.GetActiveMissions();
-
-                    foreach (Mission mission in missions)
+                    foreach (Mission mission in MissionsMgr.GetActiveMissions())
                     {
                         if (mission != null)
                             mission.Completed = true;
