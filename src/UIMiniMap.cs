@@ -64,7 +64,7 @@ public class UIMiniMap : UIWindow {
 			{
 				// Camera x over finish x; e.g. 300 of 1200 gives 0.25, so the face sits a quarter
 				// along the bar minus a 5-unit margin.
-				percent = (float)(value/(float)(m_iObj));
+				percent = value/(float)m_iObj;
 			}
 			
 			Vector3 v = new Vector3((( _spLineBar.transform.localScale.x-5)*percent), 0, 0);;
