@@ -173,13 +173,13 @@ public class CutSceneDodo : CutScene
 	/// Ignores which collider hit and kills both dodos, so a second call only repeats the kills and
 	/// resets the flag to true.
 	/// </summary>
-	void OnCollision(Collider owner) 	
+	void OnCollision(Collider other) 	
 	{
-		ABBSprite bossABB = dodoFromUpSprite.GetComponent<ABBSprite>();
-		if (bossABB != null) bossABB.Kill();
+		ABBSprite fromUpABB = dodoFromUpSprite.GetComponent<ABBSprite>();
+		if (fromUpABB != null) fromUpABB.Kill();
 
-		ABBSprite bombABB = dodoFromDownSprite.GetComponent<ABBSprite>();
-		if (bombABB != null) bombABB.Kill();
+		ABBSprite fromDownABB = dodoFromDownSprite.GetComponent<ABBSprite>();
+		if (fromDownABB != null) fromDownABB.Kill();
 
 		OnDodoHit = true;
 	}

@@ -196,8 +196,8 @@ public class CutSceneMount : CutScene
 	/// </summary>
 	void OnCollision(Collider other)
 	{
-		ABBSprite rockABB = other.GetComponent<ABBSprite>();
-		if (rockABB != null)
-			rockABB.Kill();
+		ABBSprite hitABB = other.GetComponent<ABBSprite>();
+		if (hitABB != null)
+			hitABB.Kill();
 	}
 }

@@ -244,9 +244,9 @@ public class CutScenePetProtector : CutScene {
 
 	void OnPetCollision(Collider item) {
 		// Kills any collider that has an ABBSprite, not only the crab.
-		ABBSprite crab = item.GetComponent<ABBSprite>();
-		if(crab != null) {
-			crab.Kill();
+		ABBSprite hitABB = item.GetComponent<ABBSprite>();
+		if(hitABB != null) {
+			hitABB.Kill();
 		}
 	}
 
