@@ -32,8 +32,8 @@ public class Intro : MonoBehaviour {
 			float textureAspect = (float)_logo.texture.width/(float)_logo.texture.height;
 			// Scales only the height, so a 2:1 texture on a 16:9 screen gets y scaled by about
 			// 0.89.
-			float factor = aspect/textureAspect;
-			_logo.transform.localScale = new Vector3(1,1*factor,1);
+			float heightFactor = aspect/textureAspect;
+			_logo.transform.localScale = new Vector3(1,1*heightFactor,1);
 		}
 	}
 	void Start () {
