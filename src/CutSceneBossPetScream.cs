@@ -121,12 +121,12 @@ public class CutSceneBossPetScream : CutsceneBossBirdDynamic
 
         _screamInstance = Instantiate(prefab) as GameObject;
 
-        OTSprite _screamSprite = _screamInstance.GetComponent<OTSprite>();
+        OTSprite screamSprite = _screamInstance.GetComponent<OTSprite>();
 
         // Fixed depth, not offset by camera depth like the pet.
-        _screamSprite.depth = -7;
+        screamSprite.depth = -7;
 
-        _screamSprite.onCollision = OnScreamCollide;
+        screamSprite.onCollision = OnScreamCollide;
         // Reset per scream so each call to Fire can hit once.
         alreadyHit = false;
 
@@ -141,7 +141,7 @@ public class CutSceneBossPetScream : CutsceneBossBirdDynamic
                 // Height grows at 0.6 of width, e.g. speed 2 over 0.5 s adds 1 wide, 0.6 tall.
                 _screamInstance.transform.localScale += new Vector3(scaleDelta, scaleDelta * 0.6f, 0);
                 _screamInstance.transform.position = this.transform.position;
-                _screamSprite.alpha = 1 - timer / screamDuration;
+                screamSprite.alpha = 1 - timer / screamDuration;
                 timer += Time.deltaTime * SelrorixGlobal.KGO.speedFactor;
                 yield return new WaitForEndOfFrame();
             }

@@ -85,13 +85,13 @@ public class CutSceneBossPetTurret : CutsceneBossBirdDynamic
 
         for (int i = 0; i < this.fireTime; ++i)
         {
-            float _timer = 0;
+            float shotTimer = 0;
             // Waits before each shot, so the first projectile appears one interval after the
             // attack starts.
-            while (_timer < fireInterval)
+            while (shotTimer < fireInterval)
             {
                 yield return new WaitForEndOfFrame();
-                _timer += Time.deltaTime * SelrorixGlobal.KGO.speedFactor;
+                shotTimer += Time.deltaTime * SelrorixGlobal.KGO.speedFactor;
 
             }
             GameObject projectileGo = Instantiate(
