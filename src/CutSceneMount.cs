@@ -184,8 +184,8 @@ public class CutSceneMount : CutScene
 		while (mountSprite != null && mountBehaviour != null && !immediate)
 		{
 			// Moving the mount
-			float d = - (Time.deltaTime * 100f) * mountBehaviour.runningSpeed;
-			mountSprite.position = mountSprite.position + new Vector2(d, 0);
+			float dX = - (Time.deltaTime * 100f) * mountBehaviour.runningSpeed;
+			mountSprite.position = mountSprite.position + new Vector2(dX, 0);
 
 			yield return new WaitForEndOfFrame();
 		}
