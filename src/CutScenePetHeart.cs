@@ -67,7 +67,7 @@ public class CutScenePetHeart : CutScene {
 		hedgehogABB._col = hedgehogBeginCol;
 		hedgehogABB.SetPositionFromRowCol();
 		hedgehogSprite.visible = true;
-		// The hit flag is set by this callback; the wait on line 75 ends only through it or
+		// The hit flag is set by this callback; the wait for the hit ends only through it or
 		// through immediate.
 		hedgehogSprite.onCollision = OnCollision;
 
