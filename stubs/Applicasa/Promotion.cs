@@ -46,14 +46,14 @@ namespace Applicasa
 		public string tag;
 		public string dispatch_time;
 
-		private static string File_
+		private static string PushFile
 		{
 			get { return Path.Combine(Core.Folder, "push.txt"); }
 		}
 
 		private static string[] Pending()
 		{
-			return File.Exists(File_) ? File.ReadAllLines(File_) : new string[0];
+			return File.Exists(PushFile) ? File.ReadAllLines(PushFile) : new string[0];
 		}
 
 		public static int PendingNotificationCount()
@@ -73,7 +73,7 @@ namespace Applicasa
 
 		public static void ClearRemoteNotifications()
 		{
-			File.Delete(File_);
+			File.Delete(PushFile);
 		}
 	}
 }
