@@ -19,7 +19,7 @@ public class ProgressionTests : BackendTest
 		AchievementsMgr.LoadAchievements();
 	}
 
-	/// <summary>Raises a game event as the class that declares it does (the run's classes raise them once they join).</summary>
+	/// <summary>Raises a game event as the class that declares it does.</summary>
 	static void Raise(Type type, string name, params object[] args)
 	{
 		Delegate handlers = (Delegate)type.GetField(name, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);

@@ -1,4 +1,4 @@
-// Stand-in for more of the UI widget library (NGUI) that the menu uses: the checkbox, the camera's
+// Stand-in for the UI widget library (NGUI) that the menu uses: the checkbox, the camera's
 // current touch, the button that forwards its click as a message, and the scale tween. Nothing is
 // drawn; each keeps what the scripts set.
 using UnityEngine;

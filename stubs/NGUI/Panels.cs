@@ -1,4 +1,4 @@
-// Stand-in for more of the UI widget library (NGUI): the panel over its widgets and the slider.
+// Stand-in for the UI widget library (NGUI): the panel over its widgets and the slider.
 // Nothing is drawn; each keeps what the scripts set.
 using UnityEngine;
 
