@@ -258,7 +258,7 @@ public class Arachnide : ABBSprite {
 
 
 
-	private void OnAnimationFrame(OTObject obj) {
+	private void OnAnimationFrame(OTObject owner) {
 
 		// Start frames are looked up once and cached; -1 means not yet read.
 		if (runStartFrame == -1) {
@@ -389,9 +389,7 @@ public class Arachnide : ABBSprite {
 
 		} else if(state == BossState.Running){
 
-			float xx = OT.view.position.x - xMax;
-
-			sprite.position = new Vector2(xx, initY);
+			sprite.position = new Vector2(OT.view.position.x - xMax, initY);
 
 
 
