@@ -208,7 +208,7 @@ public class Arachnide : ABBSprite {
 
 			camXf = OT.view.camera.transform;
 
-			startPos = (int)camXf.transform.position.x;
+			startPos = (int)camXf.position.x;
 
 
 
@@ -394,7 +394,7 @@ public class Arachnide : ABBSprite {
 
 
 			// Distance is counted in camera x travelled since Start.
-			if(camXf.transform.position.x - startPos > distanceDuration) {
+			if(camXf.position.x - startPos > distanceDuration) {
 
 				Leave();
 
