@@ -180,12 +180,12 @@ public class BoostMount : Boost
             {
                 speedxf.localPosition = selrorix.transform.localPosition + speedlinesOffset;
             }
-            float f = Time.deltaTime * SelrorixGlobal.KGO.speedFactor;
+            float scaledDelta = Time.deltaTime * SelrorixGlobal.KGO.speedFactor;
 			if(timerRegen <= 0)
 			{
 				// Without a recent hit, life drains at degenFactor per scaled second.
-				float value = f*degenFactor;
-				life = Mathf.Clamp(life - value,0,totalLife);
+				float drain = scaledDelta*degenFactor;
+				life = Mathf.Clamp(life - drain,0,totalLife);
                 if (life < mountCrisis && !MountFading)
                 {
                     MountFading = true;
@@ -205,13 +205,13 @@ public class BoostMount : Boost
 				
 				// timerDegen counts the scaled seconds since the additive delay has passed, held at
 				// degenBaseToMaxTime.
-				timerDegen += f;
+				timerDegen += scaledDelta;
 				timerDegen = Mathf.Clamp(timerDegen,0,degenBaseToMaxTime);
                 // Once life reaches 0, riding goes on for a last-chance window, and a hit during
                 // it resets the window through Collide.
                 if (life <= 0)
                 {
-                    lastChanceTimer -= f;
+                    lastChanceTimer -= scaledDelta;
                     if (lastChanceTimer <= 0)
                     {
                         EndRiding();
@@ -224,25 +224,25 @@ public class BoostMount : Boost
 				// with a step that grows as timerFillingBar nears regenDelay.
 				if(timerRegen <= regenTimer)
 				{
-					float value = Mathf.Lerp(0, lifeToRegen, (timerFillingBar/regenDelay));
-					life = Mathf.Clamp(life + value, 0, totalLife);
+					float regen = Mathf.Lerp(0, lifeToRegen, (timerFillingBar/regenDelay));
+					life = Mathf.Clamp(life + regen, 0, totalLife);
 					// Pending regen is capped so that life plus pending never exceeds totalLife.
-					lifeToRegen = Mathf.Clamp(lifeToRegen - value, 0 ,totalLife - life);
+					lifeToRegen = Mathf.Clamp(lifeToRegen - regen, 0 ,totalLife - life);
 					if(EventLifeToRegenChanged != null) EventLifeToRegenChanged(((int)lifeToRegen));
 					if(EventLifeChanged != null) EventLifeChanged(((int)life));
-					timerFillingBar+=f;
+					timerFillingBar+=scaledDelta;
 				}
                 if (MountFading)
                 {
                     MountFading = false;
                 }
-				timerRegen -= f;
+				timerRegen -= scaledDelta;
 			}
 			
-			timerDelayDegen += f;
+			timerDelayDegen += scaledDelta;
             if (MountFading)
             {
-                _fadingTime += f;
+                _fadingTime += scaledDelta;
                 // The flash blinks twice per second, since cos(4πt) has a period of 0.5 s, and it
                 // tints the heroine red while fading her alpha.
                 float fade = (Mathf.Cos(Mathf.PI * _fadingTime * 4.0f) + 1) * 0.5f;
