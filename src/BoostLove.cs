@@ -156,9 +156,9 @@ public class BoostLove : Boost
         _otObject.dirtyChecks = true;
 	}
 
-    private void TransformToFlower(Collider owner)
+    private void TransformToFlower(Collider other)
     {
-        ABBSprite reaction = owner.GetComponent<ABBSprite>();
+        ABBSprite reaction = other.GetComponent<ABBSprite>();
         // Carnivorous plants are turned into flowers even when they are not collidable.
         if (reaction != null && (reaction.Collidable() || reaction is CarnivorPlant))
         {
