@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 /*
  * place le script sur l'objet trigger (premier collider)
@@ -56,8 +55,7 @@ public class BoostLove : Boost
 		// table is read with the key "duration".
 		level = Mathf.Clamp( level, 0, UpgradesMgr.GetMaxLevel( EUpgrades.boostLove ) );
 
-        Dictionary<string, float> bonuses = UpgradesMgr.GetUpgradeBonus( EUpgrades.boostLove, level );
-        _durationFactor = bonuses["duration"];
+        _durationFactor = UpgradesMgr.GetUpgradeBonus( EUpgrades.boostLove, level )["duration"];
 	}
 	
 	protected override void Update()
