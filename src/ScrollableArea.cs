@@ -39,7 +39,7 @@ public class ScrollableArea : MonoBehaviour
 
     private int fingerId = -1;
 
-    private Vector2 str;
+    private Vector2 flingVelocity;
 
     private Vector2 lastTouchPos;
 
@@ -84,10 +84,10 @@ public class ScrollableArea : MonoBehaviour
     public void InitBound() {
         this.bcol = (base.collider as BoxCollider);
         float orthographicSize = this.currentCam.orthographicSize;
-        float num = orthographicSize * this.currentCam.aspect;
+        float halfWidth = orthographicSize * this.currentCam.aspect;
         if (this.horizontalScroll) {
-            this.xMin = -(this.bcol.size.x * 0.5f + this.bcol.center.x) + num;
-            this.xMax = this.bcol.size.x * 0.5f - this.bcol.center.x - num;
+            this.xMin = -(this.bcol.size.x * 0.5f + this.bcol.center.x) + halfWidth;
+            this.xMax = this.bcol.size.x * 0.5f - this.bcol.center.x - halfWidth;
         }
         if (this.verticalScroll) {
             this.yMin = -(this.bcol.size.y * 0.5f + this.bcol.center.y) + orthographicSize;
@@ -105,21 +105,21 @@ public class ScrollableArea : MonoBehaviour
     /// </summary>
     public IEnumerator MoveTo(Vector3 pos, float scrollSpeed) {
         Vector2 initPos = this.scrollPosition;
-        Vector2 pos2 = new Vector2(-pos.x, -pos.y);
+        Vector2 destination = new Vector2(-pos.x, -pos.y);
         if (!this.verticalScroll) {
-            pos2.y = initPos.y;
+            destination.y = initPos.y;
         }
         if (!this.horizontalScroll) {
-            pos2.x = initPos.x;
+            destination.x = initPos.x;
         }
         if (scrollSpeed > 0f) {
             float timer = 0f;
-            float travelTime = Vector2.Distance(initPos, pos2) / scrollSpeed;
+            float travelTime = Vector2.Distance(initPos, destination) / scrollSpeed;
             // The extra second keeps short trips from becoming instant.
             travelTime += 1f;
             Debug.Log("Traveling to : " + pos + " during " + travelTime);
             while (timer < travelTime) {
-                Vector2 targetPos = Vector2.Lerp(initPos, pos2, this.moveCurve.Evaluate(timer / travelTime));
+                Vector2 targetPos = Vector2.Lerp(initPos, destination, this.moveCurve.Evaluate(timer / travelTime));
                 this.scrollPosition = targetPos;
                 // The setter clamps, so this check tests the raw lerp value. The glide stops once
                 // the path leaves the bounds, leaving the position at the clamped edge.
@@ -152,16 +152,16 @@ public class ScrollableArea : MonoBehaviour
             this.fingerId = touch.fingerId;
             this.initScrollPos = this.scrollPosition;
             this.initMousePos = touch.position;
-            this.str = Vector2.zero;
+            this.flingVelocity = Vector2.zero;
             Ray ray = this.currentCam.ScreenPointToRay(touch.position);
             int cullingMask = this.currentCam.cullingMask;
-            float num = this.currentCam.farClipPlane - this.currentCam.nearClipPlane;
-            RaycastHit[] array = Physics.RaycastAll(ray, num, cullingMask);
-            if (array.Length > 0) {
+            float rayLength = this.currentCam.farClipPlane - this.currentCam.nearClipPlane;
+            RaycastHit[] hits = Physics.RaycastAll(ray, rayLength, cullingMask);
+            if (hits.Length > 0) {
                 // Only the nearest hit gets the message, so elements in front receive it before
                 // the area behind them.
-                Array.Sort<RaycastHit>(array, (RaycastHit r1, RaycastHit r2) => r1.distance.CompareTo(r2.distance));
-                array[0].collider.gameObject.SendMessage("OnPress", SendMessageOptions.DontRequireReceiver);
+                Array.Sort<RaycastHit>(hits, (RaycastHit r1, RaycastHit r2) => r1.distance.CompareTo(r2.distance));
+                hits[0].collider.gameObject.SendMessage("OnPress", SendMessageOptions.DontRequireReceiver);
             }
         }
     }
@@ -174,32 +174,32 @@ public class ScrollableArea : MonoBehaviour
             Debug.Log("OnEnd");
             Ray ray = this.currentCam.ScreenPointToRay(touch.position);
             int cullingMask = this.currentCam.cullingMask;
-            float num = this.currentCam.farClipPlane - this.currentCam.nearClipPlane;
-            RaycastHit[] array = Physics.RaycastAll(ray, num, cullingMask);
-            if (array.Length > 0) {
-                Array.Sort<RaycastHit>(array, (RaycastHit r1, RaycastHit r2) => r1.distance.CompareTo(r2.distance));
-                array[0].collider.gameObject.SendMessage("OnRelease", SendMessageOptions.DontRequireReceiver);
+            float rayLength = this.currentCam.farClipPlane - this.currentCam.nearClipPlane;
+            RaycastHit[] hits = Physics.RaycastAll(ray, rayLength, cullingMask);
+            if (hits.Length > 0) {
+                Array.Sort<RaycastHit>(hits, (RaycastHit r1, RaycastHit r2) => r1.distance.CompareTo(r2.distance));
+                hits[0].collider.gameObject.SendMessage("OnRelease", SendMessageOptions.DontRequireReceiver);
             }
             // A tap with no drag leaves lastTouchPos at zero, so it gives no fling.
             if (this.lastTouchPos != Vector2.zero) {
                 // The last frame's movement, turned from screen pixels into world units as a drag
                 // is, becomes the fling velocity applied each Update.
-                this.str = (touch.position - this.lastTouchPos) * this.screenFactor;
+                this.flingVelocity = (touch.position - this.lastTouchPos) * this.screenFactor;
             } else {
-                this.str = Vector2.zero;
+                this.flingVelocity = Vector2.zero;
             }
             this.fingerId = -1;
         }
     }
 
     private void Update() {
-        this.scrollPosition += this.str;
+        this.scrollPosition += this.flingVelocity;
     }
 
     private void FixedUpdate() {
         // Damping in FixedUpdate runs at the physics rate, so the glide fades with time rather
         // than with frame rate.
-        this.str *= 0.95f;
+        this.flingVelocity *= 0.95f;
     }
 
     private void OnDrag(ELRENORTouch touch) {
