@@ -17,19 +17,19 @@ public class MetagoalElement : MonoBehaviour
 
     private static GameObject fxUnlock;
 
-    private Color blackCorlor = new Color(0.1f, 0.1f, 0.1f, 1f);
+    private Color blackColor = new Color(0.1f, 0.1f, 0.1f, 1f);
 
     public void Init() {
-        Level levelById = LevelsMgr.GetLevelById(this.levelID);
-        if (levelById != null) {
+        Level level = LevelsMgr.GetLevelById(this.levelID);
+        if (level != null) {
             // Completed goals use the plain transparent material at full color; anything else,
             // including an unknown level ID, uses the override material tinted near-black.
-            this.sprite.materialReference = levelById.CompletionDisplayed ? "transparent" : "override";
-            this.sprite.tintColor = (levelById.CompletionDisplayed ? Color.white : this.blackCorlor);
+            this.sprite.materialReference = level.CompletionDisplayed ? "transparent" : "override";
+            this.sprite.tintColor = (level.CompletionDisplayed ? Color.white : this.blackColor);
             return;
         }
         this.sprite.materialReference = "override";
-        this.sprite.tintColor = this.blackCorlor;
+        this.sprite.tintColor = this.blackColor;
     }
 
     /// <summary>
@@ -44,12 +44,12 @@ public class MetagoalElement : MonoBehaviour
             MetagoalElement.fxUnlock = (Resources.Load("Prefabs/FX/FX_metagoal_unlock") as GameObject);
         }
         new OTSound(this.soundToPlay);
-        GameObject go2 = null;
+        GameObject fx = null;
         if (MetagoalElement.fxUnlock != null) {
-            go2 = (Object.Instantiate(MetagoalElement.fxUnlock) as GameObject);
-            go2.transform.parent = this.transform;
-            go2.transform.localPosition = Vector3.zero;
-            go2.transform.localScale = Vector3.one * this.fxScaleFactor;
+            fx = (Object.Instantiate(MetagoalElement.fxUnlock) as GameObject);
+            fx.transform.parent = this.transform;
+            fx.transform.localPosition = Vector3.zero;
+            fx.transform.localScale = Vector3.one * this.fxScaleFactor;
         } else {
             Debug.LogWarning("FX not found");
         }
@@ -59,14 +59,14 @@ public class MetagoalElement : MonoBehaviour
             this.timer += Time.deltaTime;
             // The ratio can pass 1 on the last frame; Color.Lerp clamps it, so the tint stops at
             // white.
-            this.sprite.tintColor = Color.Lerp(this.blackCorlor, Color.white, this.timer / this.fadeDuration);
+            this.sprite.tintColor = Color.Lerp(this.blackColor, Color.white, this.timer / this.fadeDuration);
             yield return new WaitForEndOfFrame();
         }
         yield return new WaitForSeconds(this.fxDuration);
-        if (go2 != null) {
+        if (fx != null) {
             // The effect is destroyed 2 seconds after fxDuration has elapsed, so it can outlast
             // the coroutine.
-            Object.Destroy(go2, 2f);
+            Object.Destroy(fx, 2f);
         }
         this.sprite.materialReference = "transparent";
         this.sprite.tintColor = Color.white;
