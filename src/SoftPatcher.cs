@@ -443,7 +443,7 @@ public class SoftPatcher : MonoBehaviour
         bool bDecompressDone = false;
         int iStatusCode = 0;
         string sError = null;
-        TimeLog l = new TimeLog("Download File " + Path.GetFileName(sTargetFile));
+        TimeLog log = new TimeLog("Download File " + Path.GetFileName(sTargetFile));
         string sTempFile = Path.ChangeExtension(sTargetFile, ".downloading");
 
         StatFileName = Path.GetFileNameWithoutExtension(sUrl);
@@ -595,12 +595,12 @@ public class SoftPatcher : MonoBehaviour
                     FileStream outFs = null;
                     string sUncompressedTargetFile = sTargetFile.Replace(".7z", string.Empty);
 
-                    string sTempFile2 = sUncompressedTargetFile + ".decompressing";
+                    string sDecompressingFile = sUncompressedTargetFile + ".decompressing";
 
                     try
                     {
                         inFs = File.OpenRead(sTargetFile);
-                        outFs = File.Create(sTempFile2);
+                        outFs = File.Create(sDecompressingFile);
 
                         byte[] properties = new byte[5];
                         inFs.Read(properties, 0, 5);
@@ -623,8 +623,8 @@ public class SoftPatcher : MonoBehaviour
                         Debug.LogError(sError);
                         if (outFs != null)
                             outFs.Close();
-                        if (File.Exists(sTempFile2))
-                            File.Delete(sTempFile2);
+                        if (File.Exists(sDecompressingFile))
+                            File.Delete(sDecompressingFile);
                     }
                     finally
                     {
@@ -638,8 +638,8 @@ public class SoftPatcher : MonoBehaviour
 
                         if (File.Exists(sUncompressedTargetFile))
                             File.Delete(sUncompressedTargetFile);
-                        if(File.Exists(sTempFile2))
-                            File.Move(sTempFile2, sUncompressedTargetFile);
+                        if(File.Exists(sDecompressingFile))
+                            File.Move(sDecompressingFile, sUncompressedTargetFile);
                         bDecompressDone = true;
                     }
                 }
@@ -658,7 +658,7 @@ public class SoftPatcher : MonoBehaviour
         if (!string.IsNullOrEmpty(sError))
             PatchingError = "A problem has been encontered.";
 
-        l.Close();
+        log.Close();
 
         StatFilesLeft--;
     }
