@@ -60,7 +60,7 @@ public class UIResultScreenStory : UIWindow
 
     bool _firstOpen = true;
 
-    private static Dictionary<string, int> lm;
+    private static Dictionary<string, int> medalsLogged;
 
     private static string panelName = "ResultScreenStoryPanel";
 
@@ -119,8 +119,8 @@ public class UIResultScreenStory : UIWindow
 
             flowerx2Tween.ResetForward();
 
-            if (lm == null)
-                lm = new Dictionary<string, int>
+            if (medalsLogged == null)
+                medalsLogged = new Dictionary<string, int>
                     {
                         {"4", 0},
                         {"8", 0},
@@ -129,9 +129,9 @@ public class UIResultScreenStory : UIWindow
 
 
             // Logs once a session for a level named "4", "8" or "12": its value is set once logged.
-            if (LevelsMgr.activeLevel.name != null && lm.ContainsKey(LevelsMgr.activeLevel.name) && lm[LevelsMgr.activeLevel.name] == 0)
+            if (LevelsMgr.activeLevel.name != null && medalsLogged.ContainsKey(LevelsMgr.activeLevel.name) && medalsLogged[LevelsMgr.activeLevel.name] == 0)
             {
-                lm[LevelsMgr.activeLevel.name] = 1;
+                medalsLogged[LevelsMgr.activeLevel.name] = 1;
                 AnalyticsMgr.LogEventWithParameter("MedalsOnCompletedLevel_" + LevelsMgr.activeLevel.id, "number",
                     LevelsMgr.activeWorld.Medals.ToString());
             }
@@ -292,7 +292,7 @@ public class UIResultScreenStory : UIWindow
 
         if (SelrorixGlobal.KGO.victory)
         {
-            int localMedalI = 1;
+            int medalSoundNumber = 1;
 
             if (SelrorixGlobal.KGO.MedalCollectedInLevel(0))
             {
@@ -301,11 +301,11 @@ public class UIResultScreenStory : UIWindow
 
                 if (!immediate)
                 {
-                    new OTSound("result_medal_" + localMedalI);
+                    new OTSound("result_medal_" + medalSoundNumber);
                     yield return new WaitForSeconds(medal1Tween.duration);
                 }
 
-                localMedalI++;
+                medalSoundNumber++;
             }
 
             if (SelrorixGlobal.KGO.MedalCollectedInLevel(1))
@@ -315,11 +315,11 @@ public class UIResultScreenStory : UIWindow
 
                 if (!immediate)
                 {
-                    new OTSound("result_medal_" + localMedalI);
+                    new OTSound("result_medal_" + medalSoundNumber);
                     yield return new WaitForSeconds(medal2Tween.duration);
                 }
 
-                localMedalI++;
+                medalSoundNumber++;
             }
 
             if (SelrorixGlobal.KGO.MedalCollectedInLevel(2))
@@ -329,11 +329,11 @@ public class UIResultScreenStory : UIWindow
 
                 if(!immediate)
                 {
-                    new OTSound("result_medal_" + localMedalI);
+                    new OTSound("result_medal_" + medalSoundNumber);
                     yield return new WaitForSeconds(medal3Tween.duration);
                 }
 
-                localMedalI++;
+                medalSoundNumber++;
             }
 
             int totalFlowers = LevelLoader.totalFlowers;
