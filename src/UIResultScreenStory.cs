@@ -70,7 +70,7 @@ public class UIResultScreenStory : UIWindow
         {
             if (_instance == null)
             {
-                GameObject panel = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/UI/Panels/" + panelName)) as GameObject;
+                UnityEngine.Object.Instantiate(Resources.Load("Prefabs/UI/Panels/" + panelName));
             }
             return _instance;
         }
