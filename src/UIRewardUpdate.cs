@@ -1,7 +1,7 @@
 /*
  * Queues rewards announced by AchievementsMgr.EventDisplayReward and shows them one at a time on a
  * panel that stays disabled between shows. Update starts the display coroutine only while the
- * driver flag is false, and the coroutine clears the flag when it ends. The static accessor loads
+ * displaying flag is false, and the coroutine clears the flag when it ends. The static accessor loads
  * the panel prefab on demand, and the new copy's Awake sets _instance.
  */
 using UnityEngine;
@@ -52,14 +52,14 @@ public class UIRewardUpdate : UIWindow {
 
 	}
 	
-	bool driver;
+	bool displaying;
 	
 	List<Reward> Queue = new List<Reward>();
 	
 	void Update () {
-		// Rewards that arrive during a show wait here in arrival order until driver is cleared.
-		if (Queue.Count > 0 && !driver) {
-			driver = true;
+		// Rewards that arrive during a show wait here in arrival order until displaying is cleared.
+		if (Queue.Count > 0 && !displaying) {
+			displaying = true;
 			panel.enabled = true;
 			StartCoroutine(display(Queue[0]));
 			Queue.RemoveAt(0);
@@ -75,8 +75,8 @@ public class UIRewardUpdate : UIWindow {
 		// seconds.
 		yield return new WaitForSeconds(openingTween.duration+delay);
 		openingTween.Play(false);
-		// Clearing driver lets the next Update take the next queued reward.
-		driver = false;
+		// Clearing displaying lets the next Update take the next queued reward.
+		displaying = false;
 		panel.enabled = false;
 	}
 	
