@@ -20,13 +20,13 @@ public class VideoElement : MonoBehaviour
     private ScrollableArea scrollableArea;
 
     public void Init() {
-        Level levelById = LevelsMgr.GetLevelById(this.levelID);
+        Level level = LevelsMgr.GetLevelById(this.levelID);
         if (this.whenCompleted) {
             // whenCompleted requires the level to be finished; otherwise being unlocked is enough.
             // An unknown level ID is never available.
-            this.available = (levelById != null && levelById.Completed);
+            this.available = (level != null && level.Completed);
         } else {
-            this.available = (levelById != null && !levelById.Locked);
+            this.available = (level != null && !level.Locked);
         }
         if (this.available) {
             this.sprite.frameName = "level_button";
@@ -40,11 +40,11 @@ public class VideoElement : MonoBehaviour
     private void Awake() {
         // Finds the nearest ScrollableArea among the ancestors. The object's own transform is not
         // searched.
-        for (Transform transform = base.transform.parent; transform != null; transform = transform.parent) {
+        for (Transform parent = this.transform.parent; parent != null; parent = parent.parent) {
             if (this.scrollableArea != null) {
                 break;
             }
-            this.scrollableArea = transform.GetComponent<ScrollableArea>();
+            this.scrollableArea = parent.GetComponent<ScrollableArea>();
         }
     }
 
