@@ -229,11 +229,11 @@ public static class AchievementsMgr
         }
 
         achievements.Clear();
-        UnityEngine.Object rewardPrefab = Resources.Load("xml/achievements");
+        UnityEngine.Object xmlFile = Resources.Load("xml/achievements");
 
-        if (rewardPrefab != null)
+        if (xmlFile != null)
         {
-            TextAsset txt = rewardPrefab as TextAsset;
+            TextAsset txt = xmlFile as TextAsset;
             XmlDocument xmlDocument = new XmlDocument();
             // A null resolver stops XmlDocument from fetching external DTDs or entities while
             // parsing.
@@ -521,8 +521,8 @@ public static class AchievementsMgr
 
         foreach (Achievement ac in AchievementsMgr.achievements)
         {
-            List<AchievementCondition> condition = ac.GetConditions().FindAll(c => c is LevelCompletedCondition && (c as LevelCompletedCondition).levelId == levelId);
-            if (condition.Count > 0)
+            List<AchievementCondition> conditions = ac.GetConditions().FindAll(c => c is LevelCompletedCondition && (c as LevelCompletedCondition).levelId == levelId);
+            if (conditions.Count > 0)
             {
                 achievementList.Add(ac);
             }
