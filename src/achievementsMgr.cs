@@ -144,7 +144,7 @@ public static class AchievementsMgr
                         // Sends only the gap between local and service steps: StepProgress 7
                         // against 5 completed steps increments by 2; the cached steps then take
                         // the sent total, so repeated reports don't count steps twice.
-                        PlayGameServices.incrementAchievement(achievement.gpgs_id, achievement.StepProgress - (int)achievementMetadata.completedSteps);
+                        PlayGameServices.incrementAchievement(achievement.gpgs_id, achievement.StepProgress - achievementMetadata.completedSteps);
                         achievementMetadata.completedSteps = achievement.StepProgress;
                     }
                 }
