@@ -26,8 +26,8 @@ public static class AchievementsMgr
     public static event AchievementDelegate EventAchievementCompleted;
 
     /// <summary>
-    /// Raised by DisplayReward; in the shown code only achievements containing a DistanceCondition
-    /// send their rewards through it, at the moment the rewards are granted.
+    /// Raised by DisplayReward; only achievements containing a DistanceCondition send their rewards
+    /// through it, at the moment the rewards are granted.
     /// </summary>
     public delegate void RewardDelegate(Reward reward);
     public static event RewardDelegate EventDisplayReward;
